@@ -1,0 +1,11 @@
+namespace Derby.Input
+{
+    /// <summary>
+    /// Default steering or device tilt.
+    /// </summary>
+    public enum SteerInputMode
+    {
+        Default,
+        Accelerometer
+    }
+}
