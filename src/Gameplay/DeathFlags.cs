@@ -8,6 +8,7 @@ namespace Derby.Gameplay
     [Flags]
     public enum DeathFlags
     {
+        None = 0,
         Impact = 1 << 0,
         Suicide = 1 << 1,
         ContactTimer = 1 << 2

@@ -1,10 +1,7 @@
 using Derby.Actors.Cars.Derby;
 using Derby.Garage;
 using Derby.Input;
-using Derby.Outlaws;
 using Derby.Props;
-using Derby.Props.Hidden;
-using Derby.Props.Powerups;
 using Derby.Progression.Challenges;
 using AlvoLor.Gameplay;
 using AlvoLor.IO.Formats.NP;

@@ -261,7 +261,7 @@ namespace Derby.Tutorial {
 
         #region Tutorial Pointers
 
-        public static TutorialPointer[] PointToButtons(Button[] buttons, RectTransform origin, bool makeSelectable) {
+        public static TutorialPointer[] PointToButtons(Button[] buttons, RectTransform origin, bool makeSelectable = false) {
             TutorialPointer[] pointers = new TutorialPointer[buttons.Length];
             for (int i = 0; i < buttons.Length; i++) {
                 pointers[i] = PointToButton(buttons[i], origin, makeSelectable);
@@ -269,7 +269,7 @@ namespace Derby.Tutorial {
             return pointers;
         }
 
-        public static TutorialPointer PointToButton(Button button, RectTransform origin, bool makeSelectable, UnityAction callback = null) {
+        public static TutorialPointer PointToButton(Button button, RectTransform origin, bool makeSelectable = false, UnityAction callback = null) {
             // Every pointer has a line and a frame. makeSelectable adds a clear overlay button
             // that catches clicks on top of the UI.
             TutorialPointer pointer = PointToObject(button.GetComponent<RectTransform>(), origin);

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using Derby.Actors.Cars.Derby;
 using Derby.Garage.Tuning;
 using AlvoLor.Core;
+using Derby.Progression;
 using AlvoLor.UI;
 using UnityEngine;
 using UnityEngine.UI;

@@ -14,7 +14,7 @@ namespace Derby.Tutorial.Steps
     public abstract class InGameStep : TutorialStep
     {
         /// <inheritdoc />
-        protected InGameStep(string id) : base(id) { }
+        protected InGameStep(string id) : base(id, null) { }
 
         /// <inheritdoc />
         public override bool EvaluateContext()

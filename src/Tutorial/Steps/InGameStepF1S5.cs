@@ -1,7 +1,6 @@
 using Derby.Gameplay.GameModes.Derby;
 using Derby.Gameplay.GameModes.Derby.Hud;
 using AlvoLor.Core;
-using AlvoLor.Extensions;
 using AlvoLor.UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;

@@ -150,7 +150,7 @@ namespace Derby.UI.Menus
 
             UpdateNewsfeedScroller();
 
-            if (Input.GetKeyUp(KeyCode.Escape))
+            if (UnityEngine.Input.GetKeyUp(KeyCode.Escape))
                 Application.Quit();
         }
 

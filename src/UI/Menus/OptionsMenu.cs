@@ -125,7 +125,7 @@ namespace Derby.UI.Menus
 
 		private void OnToggleInputMethodButtonClicked()
 		{
-			SteerInputMode inputMethod = DerbyInputManager.Instance.SteerInputMode == SteerInputMode.Accelerometer ? SteerInputMode.Arrows : SteerInputMode.Accelerometer;
+			SteerInputMode inputMethod = DerbyInputManager.Instance.SteerInputMode == SteerInputMode.Accelerometer ? SteerInputMode.Default : SteerInputMode.Accelerometer;
 			DerbyInputManager.SetSteerInputMode( inputMethod, false );
 			if( inputMethod == SteerInputMode.Accelerometer ) { GameAnalytics.NewDesignEvent( "options:accelerometeractivated" ); }
 			UpdateInputMethodUi();

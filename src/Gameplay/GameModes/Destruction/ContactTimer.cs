@@ -1,4 +1,3 @@
-using Derby.Stuff;
 using AlvoLor.Networking;
 using UnityEngine;
 

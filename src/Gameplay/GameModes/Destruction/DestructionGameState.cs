@@ -1,6 +1,5 @@
 using Derby.Actors.Cars.Derby;
 using Derby.Gameplay.GameModes.Derby;
-using Derby.UI.Parts;
 using AlvoLor.Networking;
 using AlvoLor.UI;
 using AlvoLor.World.Actors.Pawns;

@@ -6,7 +6,6 @@ using AlvoLor.Networking.Lobby;
 using AlvoLor.Core.Commands.ConVars;
 using AlvoLor.Utility.Attributes;
 using UnityEngine.SceneManagement;
-using Derby.Core;
 
 namespace Derby.Gameplay.GameModes.Lobby {
     public class DerbyLobbyGameMode : LobbyGameMode {

@@ -1,5 +1,4 @@
 using Derby.Gameplay.GameModes.Derby;
-using Derby.Localization;
 using AlvoLor.Networking;
 using AlvoLor.UI;
 using AlvoLor.World.Actors.Pawns;

@@ -1,7 +1,6 @@
 using Derby.Gameplay.GameModes.Destruction;
 using Derby.Gameplay.GameModes.Deathmatch;
 using Derby.Gameplay.GameModes.Derby;
-using Derby.UI.Parts;
 using AlvoLor.Networking;
 using AlvoLor.UI;
 using AlvoLor.World.Actors.Pawns;

@@ -15,7 +15,6 @@ using AlvoLor.World;
 using Derby.Gameplay.GameModes.Derby;
 using Derby.Gameplay.GameModes.Lobby;
 using Derby.Gameplay.GameModes.Deathmatch;
-using Derby.Server;
 using Derby.Tools;
 using Derby.UI.Components.LevelSelect;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using System;
-using Derby.Stuff;
 using Derby.UI;
 using Derby.UI.Components;
 using Derby.App;
@@ -11,19 +10,15 @@ using AlvoLor.Networking;
 using AlvoLor.UI;
 using AlvoLor.UI.Hud.Parts;
 using Derby.UI.Menus;
-using Derby.Utility;
 using Derby.Input;
 using Derby.Gameplay.GameModes.Deathmatch;
-using Derby.Physics;
 using AlvoLor.Input.Trackers;
-using Derby.Input.Remapping;
 using Derby.Progression;
 using AlvoLor.Input;
 using Derby.Gameplay.GameModes.Destruction;
 using AlvoLor.Utility;
 using Derby.Progression.Challenges;
 using Derby.Gameplay.GameModes.Derby.Hud.Components;
-using Derby.Sound;
 
 namespace Derby.Gameplay.GameModes.Derby.Hud
 {

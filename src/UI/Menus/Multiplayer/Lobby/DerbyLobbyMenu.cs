@@ -13,7 +13,6 @@ using Derby.Gameplay.GameModes.Derby;
 using Derby.Gameplay.GameModes.Lobby;
 using Derby.Tools;
 using Derby.Tutorial;
-using Derby.Server;
 using Derby.Progression;
 
 namespace Derby.UI.Menus.Multiplayer.Lobby

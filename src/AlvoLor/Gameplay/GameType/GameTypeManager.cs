@@ -1,0 +1,34 @@
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace AlvoLor.Gameplay.GameType
+{
+    /// <summary>The registered game-mode prefabs: every GameMode prefab under Resources/GameModes.</summary>
+    public static class GameTypeManager
+    {
+        public const string ResourcesPath = "GameModes";
+
+        private static List<GameMode> gameModes;
+
+        public static T GetGameMode<T>() where T : GameMode
+        {
+            if (gameModes == null)
+            {
+                gameModes = new List<GameMode>(Resources.LoadAll<GameMode>(ResourcesPath));
+            }
+            T derived = null;
+            for (int i = 0; i < gameModes.Count; i++)
+            {
+                if (gameModes[i].GetType() == typeof(T))
+                {
+                    return (T)gameModes[i];
+                }
+                if (derived == null)
+                {
+                    derived = gameModes[i] as T;
+                }
+            }
+            return derived;
+        }
+    }
+}

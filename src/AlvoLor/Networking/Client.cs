@@ -1,0 +1,48 @@
+using System;
+using UnityEngine.Networking;
+
+namespace AlvoLor.Networking
+{
+    public class Client
+    {
+        public static Client Instance { get; internal set; }
+
+        /// <summary>Why the last session ended; read by the main menu.</summary>
+        public static DisconnectReason DisconnectReason { get; set; }
+
+        public NetworkClient NetworkClient { get; internal set; }
+        public NetworkConnection Connection => NetworkClient != null ? NetworkClient.connection : null;
+        public ServerInfo ServerInfo { get; internal set; }
+
+        public event Action<DisconnectReason> OnStopping;
+        public event Action<ServerInfo> OnServerInfoUpdated;
+
+        public static void RegisterMessageHandler(short msgType, NetworkMessageDelegate handler)
+        {
+            if (Instance != null && Instance.NetworkClient != null)
+            {
+                Instance.NetworkClient.RegisterHandler(msgType, handler);
+            }
+        }
+
+        public static void UnregisterMessageHandler(short msgType)
+        {
+            if (Instance != null && Instance.NetworkClient != null)
+            {
+                Instance.NetworkClient.UnregisterHandler(msgType);
+            }
+        }
+
+        internal void SetServerInfo(ServerInfo info)
+        {
+            ServerInfo = info;
+            OnServerInfoUpdated?.Invoke(info);
+        }
+
+        internal void Stop(DisconnectReason reason)
+        {
+            DisconnectReason = reason;
+            OnStopping?.Invoke(reason);
+        }
+    }
+}

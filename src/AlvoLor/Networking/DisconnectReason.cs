@@ -1,0 +1,11 @@
+namespace AlvoLor.Networking
+{
+    public enum DisconnectReason
+    {
+        None,
+        AlvoLorAppRestart,
+        Host,
+        Kicked,
+        PausedDuringGameplay
+    }
+}

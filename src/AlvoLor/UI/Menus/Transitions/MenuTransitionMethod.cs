@@ -1,0 +1,7 @@
+namespace AlvoLor.UI.Menus.Transitions
+{
+    public enum MenuTransitionMethod
+    {
+        Disappear
+    }
+}

@@ -1,0 +1,54 @@
+// Stand-in for the Unity engine (UnityEngine): Application, Screen.
+using System;
+using System.Runtime.InteropServices;
+
+namespace UnityEngine
+{
+    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+
+    public static class Application
+    {
+        public delegate void LogCallback(string condition, string stackTrace, LogType type);
+        public static event LogCallback logMessageReceived;
+        internal static void Raise(string c, string s, LogType t) { logMessageReceived?.Invoke(c, s, t); }
+
+        public static bool isEditor { get { return false; } }
+        public static bool isPlaying { get { return true; } }
+        public static string persistentDataPath { get { return EngineHost.DataPath; } }
+        public static string version { get; set; } = "1.0";
+        public static int targetFrameRate { get; set; } = -1;
+
+        public static RuntimePlatform platform
+        {
+            get
+            {
+                return RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
+                    : RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+            }
+        }
+
+        /// <summary>Records the URL in EngineHost.OpenedUrls; nothing is opened.</summary>
+        public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
+
+        /// <summary>Sends OnApplicationQuit, saves PlayerPrefs and sets EngineHost.QuitRequested; the host ends its loop.</summary>
+        public static void Quit()
+        {
+            if (EngineHost.QuitRequested) return;
+            EngineHost.QuitRequested = true;
+            EngineHost.Broadcast("OnApplicationQuit");
+            PlayerPrefs.Save();
+        }
+    }
+
+    public static class SleepTimeout
+    {
+        public const int NeverSleep = -1, SystemSetting = -2;
+    }
+
+    public static class Screen
+    {
+        public static int width { get; set; } = 1280;
+        public static int height { get; set; } = 720;
+        public static int sleepTimeout { get; set; } = SleepTimeout.SystemSetting;
+    }
+}

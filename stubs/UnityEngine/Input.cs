@@ -1,0 +1,49 @@
+// Stand-in for the Unity engine (UnityEngine): Input; keys are fed by EngineHost.PressKey, there is no mouse, touch or sensor.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+    public enum KeyCode
+    {
+        None = 0, Backspace = 8, Tab = 9, Clear = 12, Return = 13, Pause = 19, Escape = 27, Space = 32,
+        Alpha0 = 48, Alpha1, Alpha2, Alpha3, Alpha4, Alpha5, Alpha6, Alpha7, Alpha8, Alpha9,
+        A = 97, B, C, D, E, F, G, H, I, J, K, L, M, N, O, P, Q, R, S, T, U, V, W, X, Y, Z, Delete = 127,
+        Keypad0 = 256, Keypad1, Keypad2, Keypad3, Keypad4, Keypad5, Keypad6, Keypad7, Keypad8, Keypad9, KeypadEnter = 271,
+        UpArrow = 273, DownArrow, RightArrow, LeftArrow, Insert, Home, End, PageUp, PageDown,
+        F1 = 282, F2, F3, F4, F5, F6, F7, F8, F9, F10, F11, F12,
+        RightShift = 303, LeftShift, RightControl, LeftControl, RightAlt, LeftAlt, BackQuote = 96,
+        Mouse0 = 323, Mouse1, Mouse2, Menu = 319
+    }
+
+    public static class Input
+    {
+        internal static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(),
+            down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+
+        internal static void BeginFrame()
+        {
+            lock (pending) Take();
+        }
+
+        static void Take()
+        {
+            up.Clear();
+            up.UnionWith(held);
+            held.Clear();
+            down.Clear();
+            down.UnionWith(pending);
+            held.UnionWith(pending);
+            pending.Clear();
+        }
+
+        internal static void Reset() { lock (pending) pending.Clear(); held.Clear(); down.Clear(); up.Clear(); }
+
+        public static bool GetKey(KeyCode key) { return held.Contains(key); }
+        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
+        public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
+        public static float GetAxis(string axisName) { return 0f; }
+        public static Vector3 mousePosition { get { return Vector3.zero; } }
+        public static int touchCount { get { return 0; } }
+        public static Vector3 acceleration { get { return Vector3.zero; } }
+    }
+}

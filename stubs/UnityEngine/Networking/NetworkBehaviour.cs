@@ -1,0 +1,65 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): base of networked scripts, with the weaver's SyncVar helpers.
+using System.Collections.Generic;
+
+namespace UnityEngine.Networking
+{
+    /// <summary>
+    /// SyncVar helpers are public here (protected in Unity) so hand-written weaver code outside the class can use them.
+    /// </summary>
+    public class NetworkBehaviour : MonoBehaviour
+    {
+        private NetworkIdentity identity;
+
+        /// <summary>True while a weaver-style setter runs the hook on a host, so the hook's own write does not recurse.</summary>
+        public bool syncVarHookGuard;
+
+        public uint syncVarDirtyBits { get; private set; }
+
+        private NetworkIdentity Identity => identity != null ? identity : (identity = GetComponent<NetworkIdentity>());
+
+        public bool localPlayerAuthority => Identity != null && Identity.localPlayerAuthority;
+        public bool isServer => Identity != null && Identity.isServer;
+        public bool isClient => Identity != null && Identity.isClient;
+        public bool isLocalPlayer => Identity != null && Identity.isLocalPlayer;
+        public bool hasAuthority => Identity != null && Identity.hasAuthority;
+        public NetworkInstanceId netId => Identity != null ? Identity.netId : NetworkInstanceId.Zero;
+        public short playerControllerId => Identity != null ? Identity.playerControllerId : (short) -1;
+        public NetworkConnection connectionToServer => Identity != null ? Identity.connectionToServer : null;
+        public NetworkConnection connectionToClient => Identity != null ? Identity.connectionToClient : null;
+
+        /// <summary>Writes the field and marks it dirty when the value changed (hooks are the caller's part).</summary>
+        public void SetSyncVar<T>(T value, ref T fieldValue, uint dirtyBit)
+        {
+            if (EqualityComparer<T>.Default.Equals(value, fieldValue)) return;
+            fieldValue = value;
+            SetDirtyBit(dirtyBit);
+        }
+
+        public void SetDirtyBit(uint dirtyBit) { syncVarDirtyBits |= dirtyBit; }
+
+        public void ClearAllDirtyBits() { syncVarDirtyBits = 0; }
+
+        public virtual bool OnSerialize(NetworkWriter writer, bool initialState)
+        {
+            if (!initialState) writer.WritePackedUInt32(0);
+            return false;
+        }
+
+        public virtual void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            if (!initialState) reader.ReadPackedUInt32();
+        }
+
+        public virtual void OnStartServer() { }
+
+        public virtual void OnStartClient() { }
+
+        public virtual void OnStartLocalPlayer() { }
+
+        public virtual void OnStartAuthority() { }
+
+        public virtual void OnStopAuthority() { }
+
+        public virtual void OnNetworkDestroy() { }
+    }
+}

@@ -1,0 +1,48 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): NetworkManager, here only the shared match state.
+using UnityEngine.Networking.Match;
+
+namespace UnityEngine.Networking
+{
+    public class NetworkManager : MonoBehaviour
+    {
+        private static NetworkManager instance;
+
+        public string networkAddress = "localhost";
+        public int networkPort = 7777;
+        public MatchInfo matchInfo;
+        public NetworkMatch matchMaker;
+
+        /// <summary>The running NetworkManager; one is created (and kept across scenes) when none exists.</summary>
+        public static NetworkManager singleton
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    GameObject go = new GameObject("NetworkManager");
+                    DontDestroyOnLoad(go);
+                    instance = go.AddComponent<NetworkManager>();
+                }
+                return instance;
+            }
+            set { instance = value; }
+        }
+
+        private void Awake()
+        {
+            if (instance == null) instance = this;
+        }
+
+        public void StartMatchMaker()
+        {
+            matchMaker = gameObject.GetComponent<NetworkMatch>();
+            if (matchMaker == null) matchMaker = gameObject.AddComponent<NetworkMatch>();
+        }
+
+        public void StopMatchMaker()
+        {
+            if (matchMaker != null) Destroy(matchMaker);
+            matchMaker = null;
+        }
+    }
+}

@@ -1,0 +1,27 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): UNet's per-frame update, run by a hidden persistent object.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Networking
+{
+    internal class NetworkUpdater : MonoBehaviour
+    {
+        private static NetworkUpdater instance;
+        private static readonly Queue<Action> pending = new Queue<Action>();
+
+        /// <summary>Runs action on the next frame's update.</summary>
+        public static void Post(Action action)
+        {
+            pending.Enqueue(action);
+            if (instance != null) return;
+            GameObject go = new GameObject("UNetUpdater");
+            DontDestroyOnLoad(go);
+            instance = go.AddComponent<NetworkUpdater>();
+        }
+
+        private void Update()
+        {
+            for (int n = pending.Count; n > 0; n--) pending.Dequeue()();
+        }
+    }
+}

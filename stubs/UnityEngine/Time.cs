@@ -1,0 +1,42 @@
+// Stand-in for the Unity engine (UnityEngine): Time (simulated; EngineHost advances it) and Random (own seeded generator).
+using System;
+
+namespace UnityEngine
+{
+    public static class Time
+    {
+        internal static float t, ft, dt, ut, udt, real;
+        internal static int frames;
+        internal static bool inFixed;
+        static float scale = 1f;
+
+        public static float time { get { return inFixed ? ft : t; } }
+        public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
+        public static float unscaledTime { get { return ut; } }
+        public static float unscaledDeltaTime { get { return udt; } }
+        public static float realtimeSinceStartup { get { return real; } }
+        public static float fixedTime { get { return ft; } }
+        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static int frameCount { get { return frames; } }
+        public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
+
+        internal static void Reset()
+        {
+            t = ft = ut = real = 0f;
+            frames = 0;
+            scale = 1f;
+            fixedDeltaTime = 0.02f;
+            inFixed = false;
+        }
+    }
+
+    public static class Random
+    {
+        static System.Random rng = new System.Random();
+
+        public static void InitState(int seed) { rng = new System.Random(seed); }
+        public static float value { get { return (float)rng.NextDouble(); } }
+        public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
+        public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
+    }
+}
