@@ -1,9 +1,14 @@
 // The host program: it does the engine's part and no more. It points the engine stand-in at the game's data, calls the
 // start, runs the frame loop in real time and feeds typed input: `click <name>`, `type <name> <text>`, `key <KeyCode>`,
-// `wait <seconds>`, `quit`; any other line goes to the game's console.
+// `wait <seconds>`, `quit`; any other line goes to the game's console. It prints the screen as text when it changes: the
+// active menu, its visible texts and its buttons. With piped input, time is simulated and frames pass without sleeping.
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
+using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
+using AlvoLor.UI;
 using Derby.App;
 using UnityEngine;
 using UnityEngine.UI;
@@ -23,6 +28,8 @@ public static class Program
         }) { IsBackground = true }.Start();
 
         Boot.Start();
+        for (var end = Time.time + 1f; Time.time < end;)
+            Frame();
         while (!lines.IsCompleted)
         {
             if (lines.TryTake(out var line) && !Execute(line.Trim()))
@@ -32,10 +39,38 @@ public static class Program
         return 0;
     }
 
+    private static string screen;
+
     private static void Frame()
     {
         EngineHost.Step();
-        Thread.Sleep((int) (EngineHost.FrameTime * 1000));
+        if (!System.Console.IsInputRedirected)
+            Thread.Sleep((int) (EngineHost.FrameTime * 1000));
+        var window = MenuManager.MainWindow;
+        var now = window == null ? "" : Screen(window);
+        if (now != screen)
+            System.Console.Write(screen = now);
+    }
+
+    private static string Screen(Window window)
+    {
+        var text = new StringBuilder();
+        var menu = window.ActiveMenu;
+        text.AppendLine("== " + (menu != null ? menu.GetType().Name : "") + " ==");
+        foreach (var label in window.GetComponentsInChildren<Text>())
+            if (label.GetComponentInParent<Button>() == null && !string.IsNullOrEmpty(label.text))
+                text.AppendLine("  " + Plain(label.text));
+        foreach (var button in window.GetComponentsInChildren<Button>().Where(b => b.interactable))
+        {
+            var label = button.GetComponentInChildren<Text>();
+            text.AppendLine("  [" + button.name + (label != null && label.text != "" ? ": " + Plain(label.text) : "") + "]");
+        }
+        return text.ToString();
+    }
+
+    private static string Plain(string richText)
+    {
+        return Regex.Replace(richText, "<[^>]*>", "").Replace("\n", " ");
     }
 
     private static bool Execute(string line)
@@ -81,7 +116,7 @@ public static class Program
     private static T Find<T>(string name) where T : Component
     {
         foreach (var c in Object.FindObjectsOfType<T>())
-            if (c.name == name && c.gameObject.activeInHierarchy)
+            if (c.gameObject.activeInHierarchy && (c.name == name || c.GetComponentInChildren<Text>()?.text == name))
                 return c;
         return null;
     }

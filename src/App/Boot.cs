@@ -36,10 +36,21 @@ namespace Derby.App
 
         public static void Start()
         {
+            SceneManager.sceneLoaded += OnSceneLoaded;
             foreach (var type in Managers)
                 CreateManager(type);
 
             SceneManager.LoadScene(MainMenuScene);
+        }
+
+        /// <summary>
+        /// Scenes are not files: a scene's objects are the prefab Resources/SceneObjects/&lt;scene name&gt;.
+        /// </summary>
+        private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            var prefab = Resources.Load<GameObject>("SceneObjects/" + scene.name);
+            if (prefab != null)
+                Object.Instantiate(prefab).name = scene.name;
         }
 
         /// <summary>

@@ -329,7 +329,18 @@ namespace UnityEngine
             g.tr.par = owner.tr;
             owner.tr.kids.Add(g.tr);
             if (template) g.self = false;
-            return isGo ? g : (Object)g.AddComponent(t);
+            if (typeof(UI.Selectable).IsAssignableFrom(t)) g.AddComponent<UI.Image>(); // as the editor's UI buttons come
+            if (isGo) return g;
+            var c = g.AddComponent(t);
+            if (!Serial.IsEngine(t) && depth < 4)
+            {
+                depth++; // the placeholder's own references get placeholders too
+                try { Serial.InitFields(c); Placeholders(c, g, new HashSet<string>()); }
+                finally { depth--; }
+            }
+            return c;
         }
+
+        static int depth;
     }
 }
