@@ -30,16 +30,22 @@ public static class Program
         Boot.Start();
         for (var end = Time.time + 1f; Time.time < end;)
             Frame();
-        while (!lines.IsCompleted)
+        while (!lines.IsCompleted && !EngineHost.QuitRequested)
         {
-            if (lines.TryTake(out var line) && !Execute(line.Trim()))
-                break;
+            if (lines.TryTake(out var line))
+            {
+                Print(previous);
+                if (!Execute(line.Trim()))
+                    break;
+            }
             Frame();
         }
+        Print(previous);
+        Application.Quit();
         return 0;
     }
 
-    private static string screen;
+    private static string screen, previous;
 
     private static void Frame()
     {
@@ -48,7 +54,14 @@ public static class Program
             Thread.Sleep((int) (EngineHost.FrameTime * 1000));
         var window = MenuManager.MainWindow;
         var now = window == null ? "" : Screen(window);
-        if (now != screen)
+        if (now == previous) // printed once it holds still for a frame or input comes, not during animations
+            Print(now);
+        previous = now;
+    }
+
+    private static void Print(string now)
+    {
+        if (now != null && now != screen)
             System.Console.Write(screen = now);
     }
 
@@ -58,7 +71,7 @@ public static class Program
         var menu = window.ActiveMenu;
         text.AppendLine("== " + (menu != null ? menu.GetType().Name : "") + " ==");
         foreach (var label in window.GetComponentsInChildren<Text>())
-            if (label.GetComponentInParent<Button>() == null && !string.IsNullOrEmpty(label.text))
+            if (label.GetComponentInParent<Button>() == null && !string.IsNullOrEmpty(label.text) && label.color.a > 0)
                 text.AppendLine("  " + Plain(label.text));
         foreach (var button in window.GetComponentsInChildren<Button>().Where(b => b.interactable))
         {
@@ -91,9 +104,10 @@ public static class Program
                 EngineHost.PressKey(Enum.Parse<KeyCode>(parts[1], true));
                 return true;
             case "click":
-                var button = Find<Button>(parts[1]);
+                var name = line.Substring(verb.Length).Trim();
+                var button = Find<Button>(name);
                 if (button == null || !button.interactable)
-                    System.Console.WriteLine("No active button named " + parts[1]);
+                    System.Console.WriteLine("No active button named " + name);
                 else
                     button.onClick.Invoke();
                 return true;

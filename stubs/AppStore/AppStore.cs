@@ -8,9 +8,10 @@ public static class AppStore
     /// <summary>Raised with a product id when a purchase completes (only through CompletePurchaseForTest).</summary>
     public static event Action<string> PurchaseCompleted;
 
+    /// <summary>Restoring is offered; like a purchase, it answers failed (nothing paid).</summary>
     public static bool CanRestore
     {
-        get { return false; }
+        get { return true; }
     }
 
     /// <summary>Requests a purchase; onFailed gets the product id and the error.</summary>

@@ -30,12 +30,14 @@ namespace UnityEngine
         /// <summary>Records the URL in EngineHost.OpenedUrls; nothing is opened.</summary>
         public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }
 
-        /// <summary>Sends OnApplicationQuit, saves PlayerPrefs and sets EngineHost.QuitRequested; the host ends its loop.</summary>
+        /// <summary>Sends OnApplicationQuit, destroys every object (OnDestroy), saves PlayerPrefs and sets EngineHost.QuitRequested; the host ends its loop.</summary>
         public static void Quit()
         {
             if (EngineHost.QuitRequested) return;
             EngineHost.QuitRequested = true;
             EngineHost.Broadcast("OnApplicationQuit");
+            foreach (var g in EngineHost.objects.ToArray())
+                if (!g.destroyed && g.transform.parent == null) EngineHost.DestroyNow(g);
             PlayerPrefs.Save();
         }
     }

@@ -53,10 +53,9 @@ namespace AlvoLor.Core
             return true;
         }
 
+        /// <summary>Instance stays set: a destroyed manager equals null, and ChallengeManager reads it after base.OnDestroy.</summary>
         protected virtual void OnDestroy()
         {
-            if (ReferenceEquals(instance, this))
-                instance = null;
         }
     }
 }
