@@ -2,6 +2,7 @@ using System.IO;
 using AlvoLor.Gameplay;
 using AlvoLor.UI.Menus;
 using Derby.Progression;
+using Derby.Progression.RankBadges;
 using Derby.UI.Components;
 using Derby.UI.Menus;
 using UnityEngine;
@@ -83,6 +84,23 @@ namespace Derby.Tests
             game.Show<TitleScreenMenu>();
             game.Click("StartButton");
             Assert.IsType<MainMenu>(game.ActiveMenu);
+        }
+
+        [Fact]
+        public void ProfileBarShowsTheGearBadgeOfTheRank()
+        {
+            var profile = DerbyPlayerProfile.Instance;
+            var badgeRoot = PlayerProfileBar.Instance.RankBadgeDisplay.BadgeRoot;
+
+            profile.Level = 16;
+            var badge = badgeRoot.GetChild(badgeRoot.childCount - 1).GetComponentInChildren<GearBadgeBase>();
+            Assert.Equal((4, 2, false), (badge.Level, badge.Stars.Length, badge.BackgroundImage.enabled));
+
+            profile.Level = 30;
+            badge = badgeRoot.GetChild(badgeRoot.childCount - 1).GetComponentInChildren<GearBadgeBase>();
+            Assert.Equal((6, 3, true), (badge.Level, badge.Stars.Length, badge.BackgroundImage.enabled));
+            Assert.Equal("BadgeBackground6", badge.BackgroundImage.sprite.name);
+            profile.Level = 1;
         }
 
         [Fact]
