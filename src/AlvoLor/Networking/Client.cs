@@ -1,4 +1,6 @@
 using System;
+using AlvoLor.Gameplay;
+using AlvoLor.Networking.Messages;
 using UnityEngine.Networking;
 
 namespace AlvoLor.Networking
@@ -31,6 +33,24 @@ namespace AlvoLor.Networking
             {
                 Instance.NetworkClient.UnregisterHandler(msgType);
             }
+        }
+
+        internal void Send(short msgType, MessageBase msg)
+        {
+            if (NetworkClient != null)
+            {
+                NetworkClient.Send(msgType, msg);
+            }
+        }
+
+        /// <summary>The level has loaded here: the client is ready and asks for its player.</summary>
+        internal void OnSceneLoaded()
+        {
+            if (!ClientScene.ready)
+            {
+                ClientScene.Ready(Connection);
+            }
+            ClientScene.AddPlayer(Connection, 0, new JoinMessage { Name = PlayerProfile.Main.PlayerName });
         }
 
         internal void SetServerInfo(ServerInfo info)

@@ -6,6 +6,7 @@ using AlvoLor.Networking.Messages;
 using AlvoLor.World;
 using AlvoLor.World.Actors.Pawns;
 using AlvoLor.World.Actors.Pawns.Vehicles.Base;
+using AlvoLor.World.Controlling;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -18,7 +19,12 @@ namespace AlvoLor.Gameplay.GameType
 
         public static GameMode Instance { get; private set; }
 
+        /// <summary>Pawns closer than this to a spawn point make it taken.</summary>
+        private const float SpawnPointClearance = 4f;
+
         public GameState GameStatePrefab;
+        /// <summary>A networked player object: the PlayerState and the player's PlayerController.</summary>
+        public PlayerState PlayerStatePrefab;
         public List<SceneInfo> Scenes = new List<SceneInfo>();
 
         public GameState GameState { get; private set; }
@@ -27,6 +33,8 @@ namespace AlvoLor.Gameplay.GameType
         public List<PlayerState> Players => GameState.Players;
         public List<PlayerState> BotPlayers => GameState.BotPlayers;
         public List<PlayerState> HumanPlayers => GameState.HumanPlayers;
+
+        private int nextSpawnPoint;
 
         protected virtual void Awake()
         {
@@ -69,17 +77,101 @@ namespace AlvoLor.Gameplay.GameType
         /// <summary>Adds a bot player with its state and controller at once.</summary>
         public PlayerState AddBot(string name)
         {
-            throw new System.NotImplementedException("practice match against bots");
+            var info = new PlayerInfo { Name = name, IsBot = true, ControllerId = -1 };
+            Server.PlayerInfos.Add(info);
+            Server.BotPlayerInfos.Add(info);
+            PlayerState state = CreatePlayerState(info);
+            NetworkServer.Spawn(state.gameObject);
+            state.DeserializeBotPlayerProfile();
+            FinishJoining(info);
+            return state;
         }
 
+        /// <summary>A client's player joins: its state becomes the connection's player; the profile it sends finishes the join.</summary>
+        internal void AddPlayer(PlayerInfo info)
+        {
+            PlayerState state = CreatePlayerState(info);
+            state.IsHost = info.Connection.connectionId == 0;
+            NetworkServer.AddPlayerForConnection(info.Connection, state.gameObject, info.ControllerId);
+        }
+
+        internal void ReceivePlayerProfile(PlayerInfo info, NetworkReader reader)
+        {
+            info.PlayerState.DeserializePlayerProfile(reader);
+            if (!info.PlayerState.HasFinishedJoining)
+            {
+                FinishJoining(info);
+            }
+        }
+
+        internal void ReceiveSpawnRequest(PlayerInfo info)
+        {
+            OnPlayerRequestedSpawn(info);
+        }
+
+        /// <summary>A state and controller linked both ways, with the lowest free 1-based NumId.</summary>
+        private PlayerState CreatePlayerState(PlayerInfo info)
+        {
+            PlayerState state = Instantiate(PlayerStatePrefab);
+            state.name = info.Name;
+            state.Name = info.Name;
+            state.IsBot = info.IsBot;
+            state.ControllerId = info.ControllerId;
+            state.PlayerInfo = info;
+            uint numId = 1;
+            while (Players.Exists(p => p.NumId.Value == numId))
+            {
+                numId++;
+            }
+            state.NumId = new NetworkInstanceId(numId);
+            state.Controller = state.TryAddComponent<PlayerController>();
+            state.Controller.Player = state;
+            info.PlayerState = state;
+            return state;
+        }
+
+        private void FinishJoining(PlayerInfo info)
+        {
+            OnPlayerStateSpawned(info.PlayerState);
+            info.PlayerState.NetworkHasFinishedJoining = true;
+            OnPlayerFinishedJoining(info);
+        }
+
+        /// <summary>The next spawn point of the level (round robin) that no live pawn stands on; any one if all are taken.</summary>
         public Transform ClaimSpawnPoint()
         {
-            throw new System.NotImplementedException("practice match against bots");
+            SceneSettings scene = SceneSettings.Instance;
+            if (scene == null || scene.SpawnPoints.Length == 0)
+            {
+                Debug.LogWarning("The level has no spawn points");
+                return null;
+            }
+            Transform[] points = scene.SpawnPoints;
+            for (int i = 0; i < points.Length; i++)
+            {
+                Transform point = points[(nextSpawnPoint + i) % points.Length];
+                if (!Players.Exists(p => IsNear(p.Controller != null ? p.Controller.Pawn : null, point)))
+                {
+                    nextSpawnPoint += i + 1;
+                    return point;
+                }
+            }
+            return points[nextSpawnPoint++ % points.Length];
         }
 
+        private static bool IsNear(Pawn pawn, Transform point)
+        {
+            return pawn != null && pawn.IsAlive && Vector3.Distance(pawn.Transform.position, point.position) < SpawnPointClearance;
+        }
+
+        /// <summary>Spawns the pawn for every client at the spawn point and gives it to the player's controller.</summary>
         public Pawn SpawnPlayerPawn(PlayerInfo playerInfo, Pawn pawnPrefab, Transform spawnPoint)
         {
-            throw new System.NotImplementedException("practice match against bots");
+            Pawn pawn = spawnPoint != null ? Instantiate(pawnPrefab, spawnPoint.position, spawnPoint.rotation) : Instantiate(pawnPrefab);
+            pawn.name = pawnPrefab.name;
+            NetworkServer.Spawn(pawn.gameObject);
+            playerInfo.PlayerState.Controller.Possess(pawn);
+            return pawn;
         }
 
         public virtual Pawn SpawnPlayerPawn(PlayerInfo playerInfo)

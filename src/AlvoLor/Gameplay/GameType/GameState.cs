@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using AlvoLor.Networking;
+using AlvoLor.Networking.Messages;
 using AlvoLor.World.Actors.Pawns;
 using AlvoLor.World.Actors.Pawns.Vehicles.Base;
 using UnityEngine.Networking;
@@ -11,6 +12,11 @@ namespace AlvoLor.Gameplay.GameType
     public class GameState : NetworkBehaviour
     {
         internal static GameMode PendingGameModePrefab;
+
+        /// <summary>Hits between the same two vehicles closer together than this count as one collision.</summary>
+        private const float RecentVehicleCollisionTime = 1f;
+
+        private readonly Dictionary<(Vehicle, Vehicle), float> vehicleCollisionTimes = new Dictionary<(Vehicle, Vehicle), float>();
 
         public static GameState Instance { get; private set; }
 
@@ -36,6 +42,22 @@ namespace AlvoLor.Gameplay.GameType
         public event Action<PlayerState> OnPlayerJoined;
         public event Action<PlayerState> OnPlayerLeft;
         public event Action<PlayerState, Pawn, Pawn> OnPlayerPawnChangedEvent;
+
+        /// <summary>
+        /// Weaver-style SyncVar write (the Network… setters): on a host every server write runs the hook first, even for
+        /// an unchanged value; the field is then set and marked dirty, so remote clients run the hook for it too.
+        /// </summary>
+        protected void SetSyncVarHooked<T>(T value, ref T field, uint dirtyBit, Action<T> hook)
+        {
+            if (NetworkServer.localClientActive && !syncVarHookGuard)
+            {
+                syncVarHookGuard = true;
+                hook(value);
+                syncVarHookGuard = false;
+            }
+            field = value;
+            SetDirtyBit(dirtyBit);
+        }
 
         protected virtual void Awake()
         {
@@ -71,6 +93,10 @@ namespace AlvoLor.Gameplay.GameType
 
         protected virtual void Stop(DisconnectReason reason)
         {
+            if (Client.Instance != null && Client.Instance.NetworkClient != null)
+            {
+                UnregisterMessageHandlers(Client.Instance.NetworkClient);
+            }
         }
 
         protected virtual void RegisterMessageHandlers(NetworkClient client)
@@ -101,23 +127,54 @@ namespace AlvoLor.Gameplay.GameType
 
         public void RequestSpawn(short controllerId)
         {
-            throw new NotImplementedException("practice match against bots");
+            if (Client.Instance != null)
+            {
+                Client.Instance.Send(NetplayMsgType.SpawnRequest, new SpawnRequestMessage { ControllerId = controllerId });
+            }
         }
 
         /// <summary>Re-sends each local player's profile blob to the server.</summary>
         public void SendPlayerProfiles()
         {
-            throw new NotImplementedException("practice match against bots");
+            for (int i = 0; i < LocalPlayers.Count; i++)
+            {
+                SendPlayerProfile(LocalPlayers[i]);
+            }
         }
 
-        /// <summary>True if the two vehicles already collided just before the current hit.</summary>
+        internal void SendPlayerProfile(PlayerState player)
+        {
+            if (Client.Instance == null)
+            {
+                return;
+            }
+            var writer = new NetworkWriter();
+            player.SerializePlayerProfile(writer);
+            Client.Instance.Send(NetplayMsgType.PlayerProfile, new PlayerProfileMessage { ControllerId = player.ControllerId, Data = writer.ToArray() });
+        }
+
+        /// <summary>True if the two vehicles already collided just before the current hit (which it records).</summary>
         public bool HasRecentVehicleCollision(Vehicle a, Vehicle b)
         {
-            throw new NotImplementedException("practice match against bots");
+            float now = NetplayManager.Time, last;
+            bool recent = (vehicleCollisionTimes.TryGetValue((a, b), out last) || vehicleCollisionTimes.TryGetValue((b, a), out last))
+                && now - last < RecentVehicleCollisionTime;
+            vehicleCollisionTimes[(a, b)] = vehicleCollisionTimes[(b, a)] = now;
+            return recent;
+        }
+
+        /// <summary>The session ends (disconnect): the state saves what it must and stops listening.</summary>
+        internal void StopMatch(DisconnectReason reason)
+        {
+            Stop(reason);
         }
 
         internal void AddPlayerState(PlayerState player)
         {
+            if (Players.Contains(player))
+            {
+                return;
+            }
             Players.Add(player);
             (player.IsBot ? BotPlayers : HumanPlayers).Add(player);
             if (player.isLocalPlayer)
@@ -130,7 +187,10 @@ namespace AlvoLor.Gameplay.GameType
 
         internal void RemovePlayerState(PlayerState player)
         {
-            Players.Remove(player);
+            if (!Players.Remove(player))
+            {
+                return;
+            }
             BotPlayers.Remove(player);
             HumanPlayers.Remove(player);
             LocalPlayers.Remove(player);

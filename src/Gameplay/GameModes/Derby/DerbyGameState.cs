@@ -130,6 +130,13 @@ namespace Derby.Gameplay.GameModes.Derby
 		[SyncVar]
 		private float returnToLobbyTime;
 
+		public float NetworkroundStartTime { get { return roundStartTime; } set { SetSyncVarHooked(value, ref roundStartTime, 1u, SetRoundStartTime); } }
+		public float NetworkroundEndTime { get { return roundEndTime; } set { SetSyncVarHooked(value, ref roundEndTime, 2u, SetRoundEndTime); } }
+		public bool NetworkhasRoundStarted { get { return hasRoundStarted; } set { SetSyncVarHooked(value, ref hasRoundStarted, 4u, SetHasRoundStarted); } }
+		public bool NetworkhasRoundEnded { get { return hasRoundEnded; } set { SetSyncVarHooked(value, ref hasRoundEnded, 8u, SetHasRoundEnded); } }
+		public bool NetworkhasCountdownEnded { get { return hasCountdownEnded; } set { SetSyncVarHooked(value, ref hasCountdownEnded, 16u, SetHasCountdownEnded); } }
+		public float NetworkreturnToLobbyTime { get { return returnToLobbyTime; } set { SetSyncVar(value, ref returnToLobbyTime, 32u); } }
+
 		public DerbyHudPart DerbyHudPart { get; private set; }
 
 		public NotificationHudPart NotificationHud { get; private set; }
@@ -142,7 +149,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			set
 			{
-				roundStartTime = value;
+				NetworkroundStartTime = value;
 			}
 		}
 
@@ -154,7 +161,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			set
 			{
-				roundEndTime = value;
+				NetworkroundEndTime = value;
 			}
 		}
 
@@ -178,7 +185,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			set
 			{
-				hasRoundStarted = value;
+				NetworkhasRoundStarted = value;
 			}
 		}
 
@@ -190,7 +197,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			set
 			{
-				hasRoundEnded = value;
+				NetworkhasRoundEnded = value;
 			}
 		}
 
@@ -202,7 +209,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			set
 			{
-				hasCountdownEnded = value;
+				NetworkhasCountdownEnded = value;
 			}
 		}
 
@@ -224,7 +231,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			set
 			{
-				returnToLobbyTime = value;
+				NetworkreturnToLobbyTime = value;
 			}
 		}
 

@@ -16,12 +16,13 @@ namespace Derby.Gameplay.GameModes.Destruction {
         /// Writes go through SetContactTimer so subclasses can adjust every timer assigned.
         /// </summary>
         public ContactTimer ContactTimer { get { return contactTimer; } set { SetContactTimer(value); } }
-        public float MaxContactTime { get { return maxContactTime; } set { maxContactTime = value; } }
+        public float MaxContactTime { get { return maxContactTime; } set { NetworkmaxContactTime = value; } }
 
         /// <summary>
         /// Synced from the server so clients build their local timer with the server's interval.
         /// </summary>
         [SyncVar] private float maxContactTime;
+        public float NetworkmaxContactTime { get { return maxContactTime; } set { SetSyncVar(value, ref maxContactTime, 64u); } }
 
         private ContactTimer contactTimer;
 

@@ -11,13 +11,14 @@ using UnityEngine.Networking;
 namespace Derby.Gameplay.GameModes.Tutorial {
     public class TutorialGameState : DeathmatchGameState {
         public new static TutorialGameState Instance { get; private set; }
-        public bool AreContactTimersEnabled { get { return areContactTimersEnabled; } set { areContactTimersEnabled = value; } }
+        public bool AreContactTimersEnabled { get { return areContactTimersEnabled; } set { NetworkareContactTimersEnabled = value; } }
 
         /// <summary>
         /// The hook runs on clients when the server changes the value, which toggles the local
         /// timer.
         /// </summary>
         [SyncVar(hook = "SetContactTimersEnabled")] private bool areContactTimersEnabled;
+        public bool NetworkareContactTimersEnabled { get { return areContactTimersEnabled; } set { SetSyncVarHooked(value, ref areContactTimersEnabled, 128u, SetContactTimersEnabled); } }
 
         protected override void Awake() {
             base.Awake();
