@@ -182,6 +182,8 @@ namespace Derby.Progression
 					SetLevel(level + 1, false);
 					xp = overflowExp;
 				}
+				if (HasReachedMaxLevel)
+					xp = 0;
 			}
 
 			// Notify listeners

@@ -102,6 +102,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour m) EngineHost.behaviours.Add(m);
                 if (c is Rigidbody rb) EngineHost.bodies.Add(rb);
+                if (c is Collider col) Physics.colliders.Add(col);
             }
             return c;
         }

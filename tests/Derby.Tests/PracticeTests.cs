@@ -113,6 +113,7 @@ namespace Derby.Tests
                 }
                 game.Run(1);
                 Assert.False(hud.CountdownEnabled);
+                foreach (var p in state.BotPlayers) p.Controller.InputEnabled = false;
                 Assert.Equal("1:59", hud.TimeLeftText.text);
                 Assert.False(hud.RoundTimePopoutBox.gameObject.activeSelf);
                 var ranking = (DeathmatchGameState) state;
@@ -194,15 +195,16 @@ namespace Derby.Tests
             try
             {
                 game.Run(4);
+                foreach (var p in state.BotPlayers) p.Controller.InputEnabled = false;
                 var bot = (DerbyPlayerState) state.BotPlayers[0];
                 var pawn = state.LocalPlayerState.Controller.Pawn;
                 pawn.ApplyDamage(new DamageEvent(pawn, bot.Controller.Pawn, pawn.Health));
-                game.Run(2.5f);
-                var cam = Assert.IsType<DeathCamMenu>(game.ActiveMenu);
+                RunUntil(() => game.ActiveMenu is DeathCamMenu, 2.5f);
+                var cam = (DeathCamMenu) game.ActiveMenu;
                 Assert.Equal(bot.Name.ToRichText(), cam.NameText.text);
                 Assert.Equal(((DeathmatchGameState) state).GetRankingPosition(bot) + "/" + state.Players.Count, cam.PositionText.text);
                 Assert.Equal(bot.Controller.Pawn.Health.ToString(), cam.HealthText.text);
-                game.Run(2);
+                game.Run(2.5f);
                 Assert.Null(game.ActiveMenu);
                 Assert.True(state.LocalPlayerState.Controller.Pawn.IsAlive);
             }

@@ -4,6 +4,7 @@ using AlvoLor.Core.Commands.ConVars;
 using AlvoLor.Networking;
 using AlvoLor.Networking.Messages;
 using AlvoLor.World;
+using AlvoLor.World.Actors;
 using AlvoLor.World.Actors.Pawns;
 using AlvoLor.World.Actors.Pawns.Vehicles.Base;
 using AlvoLor.World.Controlling;
@@ -170,8 +171,19 @@ namespace AlvoLor.Gameplay.GameType
             Pawn pawn = spawnPoint != null ? Instantiate(pawnPrefab, spawnPoint.position, spawnPoint.rotation) : Instantiate(pawnPrefab);
             pawn.name = pawnPrefab.name;
             NetworkServer.Spawn(pawn.gameObject);
+            var vehicle = pawn as Vehicle;
+            if (vehicle != null)
+            {
+                vehicle.OnCollidedWithVehicle += AcceptVehicleCollision;
+            }
             playerInfo.PlayerState.Controller.Possess(pawn);
             return pawn;
+        }
+
+        /// <summary>The server simulates every vehicle, so a collision one reports (after its damage) is accepted as it comes.</summary>
+        private void AcceptVehicleCollision(Vehicle receiver, Vehicle instigator, ActorCollision collision)
+        {
+            OnVehicleCollisionAccepted(receiver, instigator, new VehicleCollisionMessage());
         }
 
         public virtual Pawn SpawnPlayerPawn(PlayerInfo playerInfo)

@@ -117,6 +117,7 @@ namespace Derby.Gameplay.GameModes.Deathmatch
 			// The look-at view holds for two seconds before switching to the chase camera and
 			// showing the menu.
 			yield return new WaitForSeconds(2f);
+			if (HasRoundEnded) yield break;
 			
 			playerCameraManager.SetCameraController<CarThirdPersonCameraController>(false);
 

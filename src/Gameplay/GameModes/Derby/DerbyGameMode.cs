@@ -217,6 +217,7 @@ namespace Derby.Gameplay.GameModes.Derby
                 DerbyPlayerState p = (DerbyPlayerState) Players[i];
                 p.NetworkKills = 0;
                 p.NetworkScore = 0;
+                p.NetworkDeaths = 0;
             }
         }
 

@@ -45,7 +45,7 @@ namespace Derby.Gameplay.GameModes.Derby.AntiCheat
 				return false;
 			}
 
-			float roundDuration = DerbyGameState.Instance.RoundDuration;
+			float roundDuration = DerbyGameState.Instance.ElapsedRoundTime;
 
 			const float oneMinute = 60f;
 
@@ -144,7 +144,7 @@ namespace Derby.Gameplay.GameModes.Derby.AntiCheat
 				return false;
 			}
 
-			roundDuration = gameState.RoundDuration;
+			roundDuration = gameState.ElapsedRoundTime;
 
 			// avoid dividing by zero and weird initialization issues when
 			// starting the round by doing this check:
