@@ -27,6 +27,7 @@ namespace Derby.Tests
         {
             EngineHost.DataPath = Directory.CreateTempSubdirectory("derby-tests").FullName;
             Application.logMessageReceived += (message, stackTrace, type) => Log.Add(message);
+            UnityEngine.Random.InitState(1);
             PlayerPrefs.SetInt("HasFinishedTutorial", 1);
             Boot.Start();
             Run(1);

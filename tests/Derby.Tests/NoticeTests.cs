@@ -75,8 +75,9 @@ namespace Derby.Tests
             MainMenuManager.FindNewMatch = true;
             ReturnToMainMenu();
 
-            Assert.IsType<OnlineMatchMenu>(game.ActiveMenu);
+            Assert.NotNull(Client.Instance); // quick match ran: it hosts a public lobby when none is listed
             Assert.False(MainMenuManager.FindNewMatch);
+            NetplayManager.Disconnect();
             ReturnToMainMenu();
             Assert.IsType<MainMenu>(game.ActiveMenu);
         }

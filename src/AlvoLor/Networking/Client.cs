@@ -1,5 +1,6 @@
 using System;
 using AlvoLor.Gameplay;
+using AlvoLor.Gameplay.GameType;
 using AlvoLor.Networking.Messages;
 using UnityEngine.Networking;
 
@@ -15,6 +16,9 @@ namespace AlvoLor.Networking
         public NetworkClient NetworkClient { get; internal set; }
         public NetworkConnection Connection => NetworkClient != null ? NetworkClient.connection : null;
         public ServerInfo ServerInfo { get; internal set; }
+
+        /// <summary>A remote client's scene being loaded at the server's word.</summary>
+        internal string PendingScene { get; set; }
 
         public event Action<DisconnectReason> OnStopping;
         public event Action<ServerInfo> OnServerInfoUpdated;
@@ -41,6 +45,25 @@ namespace AlvoLor.Networking
             {
                 NetworkClient.Send(msgType, msg);
             }
+        }
+
+        /// <summary>A remote client: losing the server, the server's settings (load its scene) and its clock.</summary>
+        internal void RegisterHandlers()
+        {
+            NetworkClient.RegisterHandler(MsgType.Disconnect, m => NetplayManager.OnServerLost());
+            NetworkClient.RegisterHandler(NetplayMsgType.Time, m => NetplayManager.SetClock(m.ReadMessage<TimeMessage>().Time));
+            NetworkClient.RegisterHandler(NetplayMsgType.ServerSettings, OnServerSettings);
+        }
+
+        private void OnServerSettings(NetworkMessage netMsg)
+        {
+            var msg = netMsg.ReadMessage<ServerSettingsMessage>();
+            GameMode gameMode = GameTypeManager.GetGameMode(msg.GameMode);
+            gameMode.RegisterSpawnablePrefabs();
+            GameState.PendingGameModePrefab = gameMode;
+            PendingScene = msg.Scene;
+            SetServerInfo(new ServerInfo { IsPrivate = msg.IsPrivate, MaxPlayers = msg.MaxPlayers });
+            UnityEngine.SceneManagement.SceneManager.LoadScene(msg.Scene);
         }
 
         /// <summary>The level has loaded here: the client is ready and asks for its player.</summary>

@@ -2,21 +2,28 @@ using System;
 using AlvoLor.Gameplay.GameType;
 using AlvoLor.Networking.Lobby.UI;
 using AlvoLor.UI;
+using UnityEngine.Networking;
 
 namespace AlvoLor.Networking
 {
     /// <summary>The lobby's game state: opens the lobby menu on each client and tells it of the match countdown.</summary>
     public class LobbyGameState : GameState
     {
-        public bool IsMatchStarting { get; private set; }
-        public float MatchStartTime { get; private set; }
+        [SyncVar] private float matchStartTime;
+        [SyncVar(hook = "SetMatchStarting")] private bool isMatchStarting;
+
+        public bool IsMatchStarting => isMatchStarting;
+        public float MatchStartTime => matchStartTime;
 
         public event Action<bool, float> OnMatchStartingChanged;
 
-        public override void OnStartClient()
+        /// <summary>The lobby menu opens on each client once the lobby has started (on a host, after the game mode's Awake).</summary>
+        private void Start()
         {
-            base.OnStartClient();
-            ActivateLobbyMenu();
+            if (isClient)
+            {
+                ActivateLobbyMenu();
+            }
         }
 
         protected virtual LobbyMenu ActivateLobbyMenu()
@@ -24,10 +31,17 @@ namespace AlvoLor.Networking
             return MenuManager.ActivateMenu<LobbyMenu>();
         }
 
-        internal void SetMatchStarting(bool isStarting, float matchStartTime)
+        /// <summary>Server: the countdown starts or stops (both fields replicate, bits 1 and 2).</summary>
+        internal void SetMatchStarting(bool isStarting, float startTime)
         {
-            IsMatchStarting = isStarting;
-            MatchStartTime = matchStartTime;
+            matchStartTime = startTime;
+            SetDirtyBit(3u);
+            SetMatchStarting(isStarting);
+        }
+
+        private void SetMatchStarting(bool isStarting)
+        {
+            isMatchStarting = isStarting;
             OnMatchStartingChanged?.Invoke(isStarting, matchStartTime);
         }
     }

@@ -1,5 +1,6 @@
 using AlvoLor.Core;
 using AlvoLor.Gameplay.GameType;
+using AlvoLor.Networking.Messages;
 using AlvoLor.UI;
 using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
@@ -11,7 +12,10 @@ namespace AlvoLor.Networking
     /// <summary>Starts and stops the host or client; its Time is the one clock of server and clients.</summary>
     public class NetplayManager : Manager<NetplayManager>
     {
-        public static float Time => UnityEngine.Time.time;
+        /// <summary>The server's clock minus this process's (0 on a host); remote clients follow the server's time messages.</summary>
+        private static float clockOffset;
+
+        public static float Time => UnityEngine.Time.time + clockOffset;
 
         protected override void AwakeManager()
         {
@@ -25,10 +29,27 @@ namespace AlvoLor.Networking
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
         }
 
+        /// <summary>A server with remote clients tells them its clock every frame.</summary>
+        private void Update()
+        {
+            if (Server.Instance == null)
+            {
+                return;
+            }
+            foreach (NetworkConnection conn in NetworkServer.connections)
+            {
+                if (conn.connectionId != 0)
+                {
+                    conn.Send(NetplayMsgType.Time, new TimeMessage { Time = Time });
+                }
+            }
+        }
+
         /// <summary>Server and its local client in this process; the level loads next, then the game mode starts and the player joins.</summary>
         public static void StartHost(ServerSettings settings)
         {
             Shutdown(DisconnectReason.None);
+            clockOffset = 0f;
             SetMatchInfo(settings.MatchInfo);
             NetworkServer.Listen(NetworkManager.singleton.networkPort);
             Server.Instance = new Server { Settings = settings };
@@ -41,10 +62,15 @@ namespace AlvoLor.Networking
             UnityEngine.SceneManagement.SceneManager.LoadScene(settings.Scene);
         }
 
+        /// <summary>Connects to the match's host; the host's settings message then loads its scene here.</summary>
         public static void StartClient(MatchInfo matchInfo)
         {
+            Shutdown(DisconnectReason.None);
             SetMatchInfo(matchInfo);
-            throw new System.NotImplementedException("online play");
+            var networkClient = new NetworkClient();
+            Client.Instance = new Client { NetworkClient = networkClient };
+            Client.Instance.RegisterHandlers();
+            networkClient.Connect(matchInfo);
         }
 
         public static void Disconnect()
@@ -55,7 +81,23 @@ namespace AlvoLor.Networking
         /// <summary>Ends the session (the game state saves what it must), then loads the main menu.</summary>
         public static void DisconnectImmediate()
         {
-            if (!Shutdown(DisconnectReason.None))
+            Leave(DisconnectReason.None);
+        }
+
+        /// <summary>The remote client lost its server: the host left (or could not be reached).</summary>
+        internal static void OnServerLost()
+        {
+            Leave(DisconnectReason.Host);
+        }
+
+        internal static void SetClock(float serverTime)
+        {
+            clockOffset = serverTime - UnityEngine.Time.time;
+        }
+
+        private static void Leave(DisconnectReason reason)
+        {
+            if (!Shutdown(reason))
             {
                 return;
             }
@@ -81,20 +123,32 @@ namespace AlvoLor.Networking
             NetworkClient.ShutdownAll();
             NetworkServer.Shutdown();
             server?.Stop();
+            MatchInfo match = NetworkManager.singleton.matchInfo;
+            if (server != null && match != null && NetworkManager.singleton.matchMaker != null)
+            {
+                NetworkManager.singleton.matchMaker.DestroyMatch(match.networkId, 0, null);
+            }
             SetMatchInfo(null);
+            clockOffset = 0f;
             return true;
         }
 
         private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
             Server server = Server.Instance;
-            if (server == null || scene.name != server.Settings.Scene)
+            Client client = Client.Instance;
+            if (server != null && scene.name == server.Settings.Scene)
             {
-                return;
+                MenuManager.DeactivateMenus();
+                server.LoadGameMode();
+                client.OnSceneLoaded();
             }
-            MenuManager.DeactivateMenus();
-            server.LoadGameMode();
-            Client.Instance.OnSceneLoaded();
+            else if (server == null && client != null && scene.name == client.PendingScene)
+            {
+                MenuManager.DeactivateMenus();
+                client.PendingScene = null;
+                client.OnSceneLoaded();
+            }
         }
 
         private static void SetMatchInfo(MatchInfo matchInfo)

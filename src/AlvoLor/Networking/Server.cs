@@ -4,6 +4,8 @@ using AlvoLor.Networking.Messages;
 using UnityEngine;
 using UnityEngine.Networking;
 using UnityEngine.Networking.NetworkSystem;
+using AlvoLor.World.Controlling;
+using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace AlvoLor.Networking
 {
@@ -20,26 +22,105 @@ namespace AlvoLor.Networking
 
         private GameMode gameMode;
 
-        /// <summary>Switches game mode and scene for everyone, keeping players and bots.</summary>
+        /// <summary>Switches game mode and scene for everyone, keeping players and bots (they join the new game mode).</summary>
         public void ChangeSettings(ServerSettings settings)
         {
-            throw new System.NotImplementedException("online play");
+            Settings = settings;
+            Stop();
+            gameMode = null;
+            NetworkServer.SetAllClientsNotReady();
+            foreach (ClientInfo client in ClientInfos)
+            {
+                client.IsReady = false;
+            }
+            foreach (PlayerInfo player in PlayerInfos)
+            {
+                player.PlayerState = null;
+            }
+            if (Client.Instance != null)
+            {
+                Client.Instance.SetServerInfo(new ServerInfo { IsPrivate = settings.IsPrivate, MaxPlayers = settings.MaxPlayers });
+            }
+            foreach (ClientInfo client in ClientInfos)
+            {
+                SendSettings(client.Connection);
+            }
+            SceneManager.LoadScene(settings.Scene);
         }
 
         internal void Start()
         {
-            NetworkServer.RegisterHandler(MsgType.Connect, m => ClientInfos.Add(new ClientInfo { Connection = m.conn }));
+            NetworkServer.RegisterHandler(MsgType.Connect, OnConnect);
+            NetworkServer.RegisterHandler(MsgType.Disconnect, OnDisconnect);
             NetworkServer.RegisterHandler(MsgType.AddPlayer, OnAddPlayer);
             NetworkServer.RegisterHandler(NetplayMsgType.PlayerProfile, OnPlayerProfile);
             NetworkServer.RegisterHandler(NetplayMsgType.SpawnRequest, OnSpawnRequest);
+            NetworkServer.RegisterHandler(NetplayMsgType.Input, OnInput);
         }
 
-        /// <summary>The level has loaded: the game mode of the settings starts (and spawns the game state).</summary>
+        /// <summary>The level has loaded: the game mode of the settings starts (and spawns the game state); kept bots join it.</summary>
         internal void LoadGameMode()
         {
             Settings.GameMode.RegisterSpawnablePrefabs();
             gameMode = Object.Instantiate(Settings.GameMode);
             gameMode.name = Settings.GameMode.name;
+            Debug.Log("Server: " + gameMode.name + " on " + Settings.Scene);
+            foreach (PlayerInfo bot in BotPlayerInfos.ToArray())
+            {
+                gameMode.AddBot(bot);
+            }
+        }
+
+        /// <summary>A remote client hears which scene and game mode to load; the host's own client loads with the server.</summary>
+        private void SendSettings(NetworkConnection conn)
+        {
+            if (conn.connectionId == 0)
+            {
+                return;
+            }
+            conn.Send(NetplayMsgType.ServerSettings, new ServerSettingsMessage
+            {
+                Scene = Settings.Scene, GameMode = Settings.GameMode.name, IsPrivate = Settings.IsPrivate, MaxPlayers = Settings.MaxPlayers
+            });
+        }
+
+        private void OnConnect(NetworkMessage netMsg)
+        {
+            ClientInfos.Add(new ClientInfo { Connection = netMsg.conn });
+            SendSettings(netMsg.conn);
+        }
+
+        /// <summary>A remote client left: its players leave the game mode and their objects go.</summary>
+        private void OnDisconnect(NetworkMessage netMsg)
+        {
+            ClientInfo client = ClientInfos.Find(c => c.Connection == netMsg.conn);
+            if (client == null || Instance != this)
+            {
+                return;
+            }
+            ClientInfos.Remove(client);
+            foreach (PlayerInfo player in client.Players)
+            {
+                PlayerInfos.Remove(player);
+                if (gameMode != null)
+                {
+                    gameMode.RemovePlayer(player);
+                }
+            }
+        }
+
+        private void OnInput(NetworkMessage netMsg)
+        {
+            var msg = netMsg.ReadMessage<InputMessage>();
+            PlayerInfo info = FindPlayer(netMsg.conn, msg.ControllerId);
+            PlayerController controller = info != null && info.PlayerState != null ? info.PlayerState.Controller : null;
+            if (controller != null)
+            {
+                controller.InputEnabled = msg.Enabled;
+                controller.ControllerInput.MoveX.Value = msg.MoveX;
+                controller.ControllerInput.MoveY.Value = msg.MoveY;
+                controller.ControllerInput.Speed = msg.Speed;
+            }
         }
 
         internal void Stop()
@@ -63,9 +144,13 @@ namespace AlvoLor.Networking
                 return;
             }
             client.IsReady = true;
-            var info = new PlayerInfo { Name = join.Name, ControllerId = msg.playerControllerId, Connection = netMsg.conn };
-            PlayerInfos.Add(info);
-            client.Players.Add(info);
+            PlayerInfo info = FindPlayer(netMsg.conn, msg.playerControllerId);
+            if (info == null)
+            {
+                info = new PlayerInfo { Name = join.Name, ControllerId = msg.playerControllerId, Connection = netMsg.conn };
+                PlayerInfos.Add(info);
+                client.Players.Add(info);
+            }
             gameMode.AddPlayer(info);
         }
 

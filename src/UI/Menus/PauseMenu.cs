@@ -83,7 +83,7 @@ namespace Derby.UI.Menus
 			// Confirm
 			if( TutorialManager.IsTutorialInProgress == true )
 			{
-				MessageBox messageBox = MenuManager.ActivateMessageBox( "Tutorial", "Are you sure you want to to quit?\n<color=orange>This will stop the tutorial!</color>", MessageBox.MessageBoxOptions.YesNo );
+				MessageBox messageBox = MenuManager.ActivateMessageBox( "Tutorial", "Are you sure you want to quit?\n<color=orange>This will stop the tutorial!</color>", MessageBox.MessageBoxOptions.YesNo );
 				messageBox.OnYesClicked += () =>
 				{
 					TutorialManager.StopTutorial();

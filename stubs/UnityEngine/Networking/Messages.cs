@@ -26,7 +26,8 @@ namespace UnityEngine.Networking
             return fields;
         }
 
-        private static void Write(NetworkWriter w, Type t, object v)
+        /// <summary>Writes a value as the weaver writes a field of type t (public here for hand-written weaver code).</summary>
+        public static void Write(NetworkWriter w, Type t, object v)
         {
             if (t.IsEnum)
             {
@@ -67,7 +68,7 @@ namespace UnityEngine.Networking
             throw new NotSupportedException("MessageBase cannot serialize " + t);
         }
 
-        private static object Read(NetworkReader r, Type t)
+        public static object Read(NetworkReader r, Type t)
         {
             if (t.IsEnum) return Enum.ToObject(t, r.ReadPackedUInt64());
             if (t == typeof(int)) return r.ReadInt32();

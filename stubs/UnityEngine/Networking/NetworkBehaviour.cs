@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): base of networked scripts, with the weaver's SyncVar helpers.
 using System.Collections.Generic;
+using System.Reflection;
 
 namespace UnityEngine.Networking
 {
@@ -48,6 +49,35 @@ namespace UnityEngine.Networking
         public virtual void OnDeserialize(NetworkReader reader, bool initialState)
         {
             if (!initialState) reader.ReadPackedUInt32();
+        }
+
+        /// <summary>
+        /// Weaver-style ClientRpc call: the host's local client runs the method here; remote ready clients get the
+        /// behaviour, the method's name and the arguments, written as MessageBase writes fields.
+        /// </summary>
+        public void CallRpc(string methodName, params object[] args)
+        {
+            MethodInfo method = GetType().GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            if (NetworkServer.localClientActive) method.Invoke(this, args);
+            NetworkWriter writer = new NetworkWriter();
+            writer.Write(netId);
+            writer.Write((byte) System.Array.IndexOf(Identity.Behaviours, this));
+            writer.Write(methodName);
+            ParameterInfo[] parameters = method.GetParameters();
+            for (int i = 0; i < parameters.Length; i++) MessageBase.Write(writer, parameters[i].ParameterType, args[i]);
+            NetworkServer.SendToRemoteReady(MsgType.Rpc, writer);
+        }
+
+        internal static void InvokeRpc(NetworkReader reader)
+        {
+            NetworkIdentity identity;
+            if (!ClientScene.objects.TryGetValue(reader.ReadNetworkId(), out identity) || identity == null) return;
+            NetworkBehaviour behaviour = identity.Behaviours[reader.ReadByte()];
+            MethodInfo method = behaviour.GetType().GetMethod(reader.ReadString(), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+            ParameterInfo[] parameters = method.GetParameters();
+            object[] args = new object[parameters.Length];
+            for (int i = 0; i < args.Length; i++) args[i] = MessageBase.Read(reader, parameters[i].ParameterType);
+            method.Invoke(behaviour, args);
         }
 
         public virtual void OnStartServer() { }

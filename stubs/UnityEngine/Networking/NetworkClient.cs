@@ -23,9 +23,16 @@ namespace UnityEngine.Networking
 
         public bool isConnected => connection != null && connection.isConnected;
 
-        public void Connect(string serverIp, int serverPort) { throw new NotImplementedException("online play"); }
+        /// <summary>Connects over TCP; the Connect handler (or Disconnect, when it fails) runs on a later frame.</summary>
+        public void Connect(string serverIp, int serverPort)
+        {
+            this.serverIp = serverIp;
+            this.serverPort = serverPort;
+            connection = Transport.Connect(serverIp, serverPort, handlers);
+            active = true;
+        }
 
-        public void Connect(MatchInfo matchInfo) { throw new NotImplementedException("online play"); }
+        public void Connect(MatchInfo matchInfo) { Connect(matchInfo.address, matchInfo.port); }
 
         public bool Send(short msgType, MessageBase msg) => connection != null && connection.Send(msgType, msg);
 
@@ -42,11 +49,8 @@ namespace UnityEngine.Networking
         public void Shutdown()
         {
             Disconnect();
-            if (connection != null && connection.peer != null)
-            {
-                NetworkServer.localClientActive = false;
-                ClientScene.Clear();
-            }
+            if (connection != null && connection.peer != null) NetworkServer.localClientActive = false;
+            if (connection != null) ClientScene.Clear();
             connection = null;
             clients.Remove(this);
             active = clients.Count > 0;
@@ -87,12 +91,79 @@ namespace UnityEngine.Networking
         public static bool Ready(NetworkConnection conn)
         {
             if (ready) return false;
-            if (conn.peer == null) throw new NotImplementedException("online play");
             ready = true;
             readyConnection = conn;
             conn.isReady = true;
-            NetworkServer.SetClientReady(conn.peer);
+            if (conn.peer != null) NetworkServer.SetClientReady(conn.peer);
+            else conn.Send(MsgType.Ready, new RawMessage(new NetworkWriter()));
             return true;
+        }
+
+        internal static void SetNotReady() { ready = false; }
+
+        /// <summary>A remote client's share of the server's messages: spawn, destroy, state updates, RPCs, not-ready.</summary>
+        internal static bool Handle(NetworkConnection conn, short msgType, NetworkReader reader)
+        {
+            switch (msgType)
+            {
+                case MsgType.ObjectSpawn: Spawn(conn, reader); return true;
+                case MsgType.ObjectDestroy:
+                    GameObject go = FindLocalObject(reader.ReadNetworkId());
+                    if (go != null) Object.Destroy(go);
+                    return true;
+                case MsgType.UpdateVars:
+                    NetworkIdentity identity;
+                    if (objects.TryGetValue(reader.ReadNetworkId(), out identity) && identity != null) ReadBehaviours(reader, identity, false);
+                    return true;
+                case MsgType.Rpc:
+                    NetworkBehaviour.InvokeRpc(reader);
+                    return true;
+                case MsgType.NotReady: ready = false; return true;
+            }
+            return false;
+        }
+
+        private static void Spawn(NetworkConnection conn, NetworkReader reader)
+        {
+            string assetId = reader.ReadString();
+            NetworkInstanceId netId = reader.ReadNetworkId();
+            Vector3 position = reader.ReadVector3();
+            Quaternion rotation = reader.ReadQuaternion();
+            bool owned = reader.ReadBoolean();
+            short controllerId = reader.ReadInt16();
+            GameObject prefab;
+            if (!prefabs.TryGetValue(assetId, out prefab))
+            {
+                Debug.LogError("Failed to spawn server object, did you forget to add it to the NetworkManager? assetId=" + assetId + " netId=" + netId);
+                return;
+            }
+            GameObject go = Object.Instantiate(prefab, position, rotation);
+            go.name = prefab.name;
+            NetworkIdentity identity = go.GetComponent<NetworkIdentity>();
+            identity.netId = netId;
+            identity.connectionToServer = conn;
+            if (owned)
+            {
+                identity.isLocalPlayer = identity.hasAuthority = true;
+                identity.playerControllerId = controllerId;
+            }
+            ReadBehaviours(reader, identity, true);
+            StartLocalObject(identity);
+            if (!owned) return;
+            PlayerController controller = new PlayerController(go, controllerId);
+            localPlayers.Add(controller);
+            conn.playerControllers.Add(controller);
+            foreach (NetworkBehaviour b in identity.Behaviours) b.OnStartLocalPlayer();
+        }
+
+        private static void ReadBehaviours(NetworkReader reader, NetworkIdentity identity, bool initialState)
+        {
+            NetworkBehaviour[] behaviours = identity.Behaviours;
+            for (byte i = reader.ReadByte(); i != byte.MaxValue; i = reader.ReadByte())
+            {
+                byte[] data = reader.ReadBytesAndSize();
+                if (i < behaviours.Length) behaviours[i].OnDeserialize(new NetworkReader(data), initialState);
+            }
         }
 
         public static bool AddPlayer(short playerControllerId) => AddPlayer(readyConnection, playerControllerId, null);
@@ -114,7 +185,13 @@ namespace UnityEngine.Networking
             return readyConn.Send(MsgType.AddPlayer, msg);
         }
 
-        public static void RegisterPrefab(GameObject prefab) { prefabs[prefab.name] = prefab; }
+        /// <summary>Clients instantiate the prefab for objects the server spawned from it (its name is the asset id).</summary>
+        public static void RegisterPrefab(GameObject prefab)
+        {
+            prefabs[prefab.name] = prefab;
+            NetworkIdentity identity = prefab.GetComponent<NetworkIdentity>();
+            if (identity != null) identity.assetId = prefab.name;
+        }
 
         public static void UnregisterPrefab(GameObject prefab) { prefabs.Remove(prefab.name); }
 

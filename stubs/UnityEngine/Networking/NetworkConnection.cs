@@ -18,15 +18,19 @@ namespace UnityEngine.Networking
         /// <summary>The handlers of the side owning this end (NetworkServer's or a NetworkClient's).</summary>
         internal Dictionary<short, NetworkMessageDelegate> handlers;
         internal bool connected = true;
+        /// <summary>The socket of a remote link (TCP on the loopback address), what it received, and whether it is the server's end.</summary>
+        internal System.Net.Sockets.TcpClient tcp;
+        internal readonly System.Collections.Concurrent.ConcurrentQueue<(short type, byte[] data)> inbox = new System.Collections.Concurrent.ConcurrentQueue<(short, byte[])>();
+        internal bool serverSide;
 
         public bool isConnected => connected;
 
         public virtual bool Send(short msgType, MessageBase msg)
         {
             if (!connected) return false;
-            if (peer == null) throw new NotImplementedException("online play");
             NetworkWriter writer = new NetworkWriter();
             msg.Serialize(writer);
+            if (peer == null) return tcp != null && Transport.Send(this, msgType, writer.ToArray());
             return peer.InvokeHandler(msgType, new NetworkReader(writer), 0);
         }
 
@@ -56,6 +60,7 @@ namespace UnityEngine.Networking
             connected = false;
             isReady = false;
             NetworkServer.RemoveConnection(this);
+            if (tcp != null) Transport.Close(this);
             if (peer == null || !peer.connected) return;
             peer.connected = false;
             peer.isReady = false;

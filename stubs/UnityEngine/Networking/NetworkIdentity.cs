@@ -5,9 +5,12 @@ namespace UnityEngine.Networking
     {
         [SerializeField] private bool m_ServerOnly;
         [SerializeField] private bool m_LocalPlayerAuthority;
+        [SerializeField] private string m_AssetId;
 
         public bool serverOnly { get => m_ServerOnly; set => m_ServerOnly = value; }
         public bool localPlayerAuthority { get => m_LocalPlayerAuthority; set => m_LocalPlayerAuthority = value; }
+        /// <summary>The registered prefab clients instantiate for this object (its name).</summary>
+        public string assetId { get => m_AssetId; internal set => m_AssetId = value; }
         public NetworkInstanceId netId { get; internal set; }
         public bool isServer { get; internal set; }
         public bool isClient { get; internal set; }
@@ -30,7 +33,9 @@ namespace UnityEngine.Networking
         private void OnDestroy()
         {
             if (netId.IsEmpty()) return;
-            if (NetworkServer.objects.Remove(netId) | ClientScene.objects.Remove(netId))
+            bool onServer = NetworkServer.objects.Remove(netId);
+            if (onServer) NetworkServer.SendDestroy(netId);
+            if (onServer | ClientScene.objects.Remove(netId))
                 foreach (NetworkBehaviour b in Behaviours) b.OnNetworkDestroy();
         }
     }

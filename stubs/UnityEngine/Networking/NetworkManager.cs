@@ -7,8 +7,9 @@ namespace UnityEngine.Networking
     {
         private static NetworkManager instance;
 
-        public string networkAddress = "localhost";
-        public int networkPort = 7777;
+        /// <summary>Where remote clients reach this host: settings DERBY_ADDRESS (default localhost) and DERBY_PORT (default 7777).</summary>
+        public string networkAddress = System.Environment.GetEnvironmentVariable("DERBY_ADDRESS") ?? "localhost";
+        public int networkPort = int.TryParse(System.Environment.GetEnvironmentVariable("DERBY_PORT"), out int port) ? port : 7777;
         public MatchInfo matchInfo;
         public NetworkMatch matchMaker;
 

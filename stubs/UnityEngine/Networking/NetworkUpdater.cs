@@ -13,15 +13,23 @@ namespace UnityEngine.Networking
         public static void Post(Action action)
         {
             pending.Enqueue(action);
+            Ensure();
+        }
+
+        internal static void Ensure()
+        {
             if (instance != null) return;
             GameObject go = new GameObject("UNetUpdater");
             DontDestroyOnLoad(go);
             instance = go.AddComponent<NetworkUpdater>();
         }
 
+        /// <summary>Remote messages in, posted actions, then the dirty objects' updates out.</summary>
         private void Update()
         {
+            Transport.Poll();
             for (int n = pending.Count; n > 0; n--) pending.Dequeue()();
+            NetworkServer.SendDirtyObjects();
         }
     }
 }

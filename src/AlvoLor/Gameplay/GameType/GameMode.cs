@@ -73,6 +73,10 @@ namespace AlvoLor.Gameplay.GameType
             {
                 ClientScene.RegisterPrefab(GameStatePrefab.gameObject);
             }
+            if (PlayerStatePrefab != null)
+            {
+                ClientScene.RegisterPrefab(PlayerStatePrefab.gameObject);
+            }
         }
 
         /// <summary>Adds a bot player with its state and controller at once.</summary>
@@ -81,6 +85,12 @@ namespace AlvoLor.Gameplay.GameType
             var info = new PlayerInfo { Name = name, IsBot = true, ControllerId = -1 };
             Server.PlayerInfos.Add(info);
             Server.BotPlayerInfos.Add(info);
+            return AddBot(info);
+        }
+
+        /// <summary>A known bot (kept across a settings change) joins this game mode.</summary>
+        internal PlayerState AddBot(PlayerInfo info)
+        {
             PlayerState state = CreatePlayerState(info);
             NetworkServer.Spawn(state.gameObject);
             state.DeserializeBotPlayerProfile();
@@ -94,6 +104,23 @@ namespace AlvoLor.Gameplay.GameType
             PlayerState state = CreatePlayerState(info);
             state.IsHost = info.Connection.connectionId == 0;
             NetworkServer.AddPlayerForConnection(info.Connection, state.gameObject, info.ControllerId);
+        }
+
+        /// <summary>A player left the server: the game mode hears of it, then its pawn and state go.</summary>
+        internal void RemovePlayer(PlayerInfo info)
+        {
+            OnPlayerLeft(info);
+            PlayerState state = info.PlayerState;
+            if (state == null)
+            {
+                return;
+            }
+            Pawn pawn = state.Controller != null ? state.Controller.Pawn : null;
+            if (pawn != null)
+            {
+                NetworkServer.Destroy(pawn.gameObject);
+            }
+            NetworkServer.Destroy(state.gameObject);
         }
 
         internal void ReceivePlayerProfile(PlayerInfo info, NetworkReader reader)

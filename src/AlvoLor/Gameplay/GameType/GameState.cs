@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using AlvoLor.Networking;
 using AlvoLor.Networking.Messages;
 using AlvoLor.World.Actors.Pawns;
@@ -57,6 +59,63 @@ namespace AlvoLor.Gameplay.GameType
             }
             field = value;
             SetDirtyBit(dirtyBit);
+        }
+
+        /// <summary>
+        /// Weaver-style state sync of the [SyncVar] fields, base class first in declaration order; the n-th field has
+        /// dirty bit 1 &lt;&lt; n, as the Network… setters use. Remote clients run a field's hook for an update, not for
+        /// the initial state.
+        /// </summary>
+        public override bool OnSerialize(NetworkWriter writer, bool initialState)
+        {
+            FieldInfo[] fields = SyncVarFields(GetType());
+            uint dirty = initialState ? uint.MaxValue : syncVarDirtyBits;
+            if (!initialState)
+            {
+                writer.WritePackedUInt32(dirty);
+            }
+            for (int i = 0; i < fields.Length; i++)
+            {
+                if ((dirty & (1u << i)) != 0)
+                {
+                    MessageBase.Write(writer, fields[i].FieldType, fields[i].GetValue(this));
+                }
+            }
+            return true;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            FieldInfo[] fields = SyncVarFields(GetType());
+            uint dirty = initialState ? uint.MaxValue : reader.ReadPackedUInt32();
+            for (int i = 0; i < fields.Length; i++)
+            {
+                if ((dirty & (1u << i)) == 0)
+                {
+                    continue;
+                }
+                object value = MessageBase.Read(reader, fields[i].FieldType);
+                string hook = fields[i].GetCustomAttribute<SyncVarAttribute>().hook;
+                if (initialState || hook == null)
+                {
+                    fields[i].SetValue(this, value);
+                }
+                else
+                {
+                    fields[i].DeclaringType.GetMethod(hook, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new[] { fields[i].FieldType }, null).Invoke(this, new[] { value });
+                }
+            }
+        }
+
+        private static FieldInfo[] SyncVarFields(Type type)
+        {
+            var fields = new List<FieldInfo>();
+            for (Type t = type; t != typeof(GameState); t = t.BaseType)
+            {
+                fields.InsertRange(0, t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+                    .Where(f => f.IsDefined(typeof(SyncVarAttribute), false)).OrderBy(f => f.MetadataToken));
+            }
+            return fields.ToArray();
         }
 
         protected virtual void Awake()

@@ -10,6 +10,12 @@ namespace AlvoLor.Gameplay.GameType
 
         private static List<GameMode> gameModes;
 
+        /// <summary>The prefab of this name (a client finds the server's game mode by it).</summary>
+        public static GameMode GetGameMode(string name)
+        {
+            return GetGameMode<GameMode>() != null ? gameModes.Find(g => g.name == name) : null;
+        }
+
         public static T GetGameMode<T>() where T : GameMode
         {
             if (gameModes == null)

@@ -17,7 +17,22 @@ namespace AlvoLor.Networking.Matchmaking
 
         protected override void Execute()
         {
-            throw new NotImplementedException("online play");
+            MatchMaker.CreateMatch(settings.Name, (uint)settings.MaxPlayers, !settings.IsPrivate, settings.Password ?? string.Empty,
+                string.Empty, string.Empty, 0, 0, (success, info, match) =>
+                {
+                    if (!Finish())
+                    {
+                        return;
+                    }
+                    if (!success)
+                    {
+                        OnMatchCreationFailed?.Invoke(info);
+                        return;
+                    }
+                    ServerSettings created = settings;
+                    created.MatchInfo = match;
+                    OnMatchCreationSuccessful?.Invoke(created);
+                });
         }
     }
 }

@@ -25,7 +25,21 @@ namespace AlvoLor.Networking.Matchmaking
 
         protected override void Execute()
         {
-            throw new NotImplementedException("online play");
+            MatchMaker.JoinMatch(networkId, password ?? string.Empty, string.Empty, string.Empty, 0, 0, (success, info, match) =>
+            {
+                if (!Finish())
+                {
+                    return;
+                }
+                if (success)
+                {
+                    OnJoinSuccessful?.Invoke(match);
+                }
+                else
+                {
+                    OnJoinFailed?.Invoke(networkId, info);
+                }
+            });
         }
     }
 }

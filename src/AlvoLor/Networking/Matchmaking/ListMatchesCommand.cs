@@ -30,7 +30,20 @@ namespace AlvoLor.Networking.Matchmaking
 
         protected override void Execute()
         {
-            throw new NotImplementedException("online play");
+            MatchMaker.ListMatches(0, MaxMatchesPerPage, nameFilter ?? string.Empty, !includePrivate, 0, 0, (success, info, matches) =>
+            {
+                if (!Finish())
+                {
+                    return;
+                }
+                if (!success)
+                {
+                    OnListingFailed?.Invoke();
+                    return;
+                }
+                OnListingReceived?.Invoke(matches.FindAll(m => (ignoredMatches == null || !ignoredMatches.Contains(m.networkId))
+                    && (includeFull || m.currentSize < m.maxSize) && (includeEmpty || m.currentSize > 0)));
+            });
         }
     }
 }

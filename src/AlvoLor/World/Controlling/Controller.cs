@@ -22,7 +22,8 @@ namespace AlvoLor.World.Controlling
 
         public ControllerInput ControllerInput { get; private set; } = new ControllerInput();
 
-        public bool InputEnabled { get; set; }
+        /// <summary>On from the start, so a bot added mid-round drives (DerbyGameMode spawns it at once); rounds switch it off and on.</summary>
+        public bool InputEnabled { get; set; } = true;
 
         public PlayerCameraManager PlayerCameraManager
         {

@@ -5,11 +5,11 @@ namespace Derby.Gameplay.GameModes.Derby
     /// <summary>Weaver-style RPC sender for DerbyGameState (the class isn't partial).</summary>
     public static class DerbyGameStateRpc
     {
-        /// <summary>Runs RpcOnPlayerKilled on every client; the host's local client runs it here.</summary>
+        /// <summary>Runs RpcOnPlayerKilled on every client; the host's local client runs it here, remote clients get a message.</summary>
         public static void CallRpcOnPlayerKilled(this DerbyGameState gameState, NetworkInstanceId receiverId,
             NetworkInstanceId instigatorId, byte deathFlags)
         {
-            gameState.RpcOnPlayerKilled(receiverId, instigatorId, deathFlags);
+            gameState.CallRpc(nameof(DerbyGameState.RpcOnPlayerKilled), receiverId, instigatorId, deathFlags);
         }
     }
 }

@@ -19,7 +19,8 @@ namespace UnityEngine.Networking.Match
 
         public delegate void DataResponseDelegate<T>(bool success, string extendedInfo, T responseData);
 
-        public static string storePath = Path.Combine(Path.GetTempPath(), "derby-matches.txt");
+        /// <summary>The shared store: setting DERBY_MATCHES, by default a file in the temp folder.</summary>
+        public static string storePath = Environment.GetEnvironmentVariable("DERBY_MATCHES") ?? Path.Combine(Path.GetTempPath(), "derby-matches.txt");
 
         private static readonly System.Random random = new System.Random();
 
@@ -28,15 +29,16 @@ namespace UnityEngine.Networking.Match
             DataResponseDelegate<MatchInfo> callback)
         {
             int port = NetworkManager.singleton.networkPort;
+            string address = NetworkManager.singleton.networkAddress;
             NetworkID id = NetworkID.Invalid;
             Edit(list =>
             {
                 do id = (NetworkID) (ulong) random.NextInt64(1000000000000000L, 10000000000000000L);
                 while (list.Any(e => e[0] == Id(id)));
                 list.Add(new[] { Id(id), Clean(matchName), "1", matchSize.ToString(), matchAdvertise ? "1" : "0",
-                    Clean(matchPassword), "127.0.0.1", port.ToString(), Environment.ProcessId.ToString() });
+                    Clean(matchPassword), address, port.ToString(), Environment.ProcessId.ToString() });
             });
-            Reply(() => callback?.Invoke(true, null, new MatchInfo { networkId = id, address = "127.0.0.1", port = port, nodeId = (NodeID) 1 }));
+            Reply(() => callback?.Invoke(true, null, new MatchInfo { networkId = id, address = address, port = port, nodeId = (NodeID) 1 }));
         }
 
         public void ListMatches(int startPageNumber, int resultPageSize, string matchNameFilter,

@@ -1,0 +1,129 @@
+// Stand-in for the Unity engine (UnityEngine.Networking): remote links over TCP on the loopback address. A message is
+// an int length, a short type and its bytes; a reader thread queues them and the frame loop handles them.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+
+namespace UnityEngine.Networking
+{
+    internal static class Transport
+    {
+        private const short Opened = -1, Closed = -2;
+        private static TcpListener listener;
+        private static int nextConnectionId = 1;
+        private static readonly List<NetworkConnection> links = new List<NetworkConnection>();
+
+        internal static void Listen(int port)
+        {
+            var started = new TcpListener(IPAddress.Loopback, port);
+            started.Start();
+            listener = started;
+            NetworkUpdater.Ensure();
+        }
+
+        internal static void StopListening()
+        {
+            listener?.Stop();
+            listener = null;
+        }
+
+        /// <summary>A client's link to a server; its Connect (or Disconnect, on failure) handler runs on a later frame.</summary>
+        internal static NetworkConnection Connect(string host, int port, Dictionary<short, NetworkMessageDelegate> handlers)
+        {
+            var conn = new NetworkConnection { connectionId = 0, address = host + ":" + port, handlers = handlers, tcp = new TcpClient() };
+            links.Add(conn);
+            NetworkUpdater.Ensure();
+            new Thread(() =>
+            {
+                try { conn.tcp.Connect(host, port); }
+                catch (Exception) { conn.inbox.Enqueue((Closed, null)); return; }
+                conn.inbox.Enqueue((Opened, null));
+                Read(conn);
+            }) { IsBackground = true }.Start();
+            return conn;
+        }
+
+        private static void Start(NetworkConnection conn)
+        {
+            links.Add(conn);
+            new Thread(() => Read(conn)) { IsBackground = true }.Start();
+        }
+
+        private static void Read(NetworkConnection conn)
+        {
+            try
+            {
+                var reader = new BinaryReader(conn.tcp.GetStream());
+                while (true)
+                {
+                    int length = reader.ReadInt32();
+                    short type = reader.ReadInt16();
+                    conn.inbox.Enqueue((type, reader.ReadBytes(length)));
+                }
+            }
+            catch (Exception) { conn.inbox.Enqueue((Closed, null)); }
+        }
+
+        internal static bool Send(NetworkConnection conn, short msgType, byte[] data)
+        {
+            try
+            {
+                var frame = new byte[6 + data.Length];
+                BitConverter.GetBytes(data.Length).CopyTo(frame, 0);
+                BitConverter.GetBytes(msgType).CopyTo(frame, 4);
+                data.CopyTo(frame, 6);
+                conn.tcp.GetStream().Write(frame, 0, frame.Length);
+                return true;
+            }
+            catch (Exception) { return false; }
+        }
+
+        internal static void Close(NetworkConnection conn)
+        {
+            links.Remove(conn);
+            try { conn.tcp.Close(); } catch (Exception) { }
+        }
+
+        /// <summary>Accepts new clients and handles what arrived, each link's messages in order.</summary>
+        internal static void Poll()
+        {
+            while (listener != null && listener.Pending())
+            {
+                var conn = new NetworkConnection { connectionId = nextConnectionId++, handlers = NetworkServer.handlers, tcp = listener.AcceptTcpClient(), serverSide = true };
+                conn.address = conn.tcp.Client.RemoteEndPoint.ToString();
+                Start(conn);
+                NetworkServer.AddConnection(conn);
+            }
+            foreach (NetworkConnection conn in links.ToArray())
+                while (links.Contains(conn) && conn.inbox.TryDequeue(out var msg))
+                {
+                    if (msg.type == Opened) conn.InvokeHandlerNoData(MsgType.Connect);
+                    else if (msg.type == Closed)
+                    {
+                        bool wasOpen = conn.connected;
+                        conn.connected = conn.isReady = false;
+                        Close(conn);
+                        NetworkServer.RemoveConnection(conn);
+                        if (wasOpen) conn.InvokeHandlerNoData(MsgType.Disconnect);
+                    }
+                    else if (conn.serverSide && msg.type == MsgType.Ready) NetworkServer.SetClientReady(conn);
+                    else if (conn.serverSide || !ClientScene.Handle(conn, msg.type, new NetworkReader(msg.data)))
+                        conn.InvokeHandler(msg.type, new NetworkReader(msg.data), 0);
+                }
+        }
+    }
+
+    /// <summary>A message of bytes already written.</summary>
+    internal class RawMessage : MessageBase
+    {
+        public byte[] data;
+
+        public RawMessage(NetworkWriter writer) { data = writer.ToArray(); }
+
+        public override void Serialize(NetworkWriter writer) { writer.Write(data, data.Length); }
+    }
+}

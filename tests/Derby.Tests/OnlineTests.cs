@@ -1,0 +1,156 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using AlvoLor.Networking;
+using AlvoLor.Networking.Matchmaking;
+using Derby.UI.Menus;
+using UnityEngine.Networking.Match;
+using Xunit;
+
+namespace Derby.Tests
+{
+    /// <summary>Online play: two host programs on one matchmaker store and port; the commands and join errors in-process.</summary>
+    [Collection("Game")]
+    public class OnlineTests
+    {
+        private readonly Game game;
+
+        public OnlineTests(Game game)
+        {
+            this.game = game;
+        }
+
+        /// <summary>A host program fed lines while its output is read live.</summary>
+        private sealed class Player : IDisposable
+        {
+            private readonly Process process;
+            private readonly StringBuilder output = new StringBuilder();
+
+            public Player(string name, string matches, int port)
+            {
+                var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Derby.Example.dll"))
+                {
+                    RedirectStandardInput = true, RedirectStandardOutput = true, WorkingDirectory = AppContext.BaseDirectory
+                };
+                start.Environment["DERBY_DATA"] = Directory.CreateTempSubdirectory("derby-online").FullName;
+                start.Environment["DERBY_MATCHES"] = matches;
+                start.Environment["DERBY_PORT"] = port.ToString();
+                process = Process.Start(start);
+                process.OutputDataReceived += (s, e) => { lock (output) output.AppendLine(e.Data); };
+                process.BeginOutputReadLine();
+                Send("click StartButton", "type NameInputField " + name, "click ConfirmButton", "click No", "wait 1");
+            }
+
+            public void Send(params string[] lines)
+            {
+                foreach (var line in lines)
+                    process.StandardInput.WriteLine(line);
+            }
+
+            public Match WaitFor(string pattern, int seconds = 60)
+            {
+                for (var end = DateTime.Now.AddSeconds(seconds); DateTime.Now < end; Thread.Sleep(50))
+                {
+                    Match match;
+                    lock (output) match = Regex.Match(output.ToString(), pattern);
+                    if (match.Success)
+                        return match;
+                }
+                lock (output) Assert.Fail("No \"" + pattern + "\" in:\n" + output);
+                return null;
+            }
+
+            public void Dispose()
+            {
+                Send("quit");
+                if (!process.WaitForExit(20000))
+                    process.Kill();
+                Assert.Equal("", Regex.Match(output.ToString(), @"Exception.*(\n.*){4}").Value);
+            }
+        }
+
+        private static (string, int) Setting()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            return (Path.Combine(Directory.CreateTempSubdirectory("derby-matches").FullName, "matches.txt"), port);
+        }
+
+        [Fact]
+        public void FriendJoinsByCodePlaysTheRoundAndBothReturnToTheLobbyForTheNextLevel()
+        {
+            var (matches, port) = Setting();
+            using var host = new Player("Alice", matches, port);
+            host.Send("click HostFriendMatchButton", "click Parking Lot (Day)");
+            string code = host.WaitFor(@"\d{4}-\d{4}-\d{4}-\d{4}").Value;
+            using var friend = new Player("Bob", matches, port);
+            friend.Send("click JoinFriendMatchButton", "type NetworkIdInputField " + code, "click JoinButton");
+            friend.WaitFor(@"Alice\s+Host\s+Bob\s+You");
+            host.WaitFor(@"Alice\s+Host\s+Bob\s+Player");
+            host.Send("click YesButton", "wait 1", "click StartButton");
+            friend.WaitFor(@"Round started[\s\S]*Round ended[\s\S]*Alice\s+\d+\s+\d+\s+\d+[\s\S]*Bob");
+            friend.WaitFor(@"Returning to lobby[\s\S]*== MessageBox ==\s+Lobby");
+            host.WaitFor(@"Round ended[\s\S]*DerbyLobbyGameMode on MainMenu");
+            host.Send("click YesButton", "wait 1", "click StartButton");
+            host.WaitFor("DeathmatchGameMode on ParkingLot1-Night");
+            friend.WaitFor(@"Round ended[\s\S]*Round started");
+        }
+
+        [Fact]
+        public void QuickMatchHostsAPublicLobbyWhenNoneIsListedAndTheNextPlayerJoinsIt()
+        {
+            var (matches, port) = Setting();
+            var host = new Player("Alice", matches, port);
+            host.Send("click OnlineMatchButton");
+            host.WaitFor("DerbyLobbyGameMode on MainMenu");
+            using var other = new Player("Bob", matches, port);
+            other.Send("click OnlineMatchButton");
+            other.WaitFor(@"Found 1 match[\s\S]*Round started");
+            host.Dispose();
+            other.WaitFor("The host disconnected.");
+        }
+
+        [Fact]
+        public void MatchmakerIssues16DigitIdsKeepsPrivateMatchesUnlistedAndJoinErrorsShowABox()
+        {
+            string store = NetworkMatch.storePath;
+            NetworkMatch.storePath = Path.Combine(Directory.CreateTempSubdirectory("derby-matches").FullName, "m.txt");
+            try
+            {
+                ServerSettings created = default;
+                var settings = ServerSettings.GetDefault();
+                settings.IsPrivate = true;
+                var create = new CreateMatchCommand(settings);
+                create.OnMatchCreationSuccessful += s => created = s;
+                create.Start();
+                game.Run(0.1f);
+                Assert.Equal(16, ((ulong) created.MatchInfo.networkId).ToString().Length);
+                var listed = -1;
+                var list = new ListMatchesCommand(false, false, false, false, null, "");
+                list.OnListingReceived += l => listed = l.Count;
+                list.Start();
+                game.Run(0.1f);
+                Assert.Equal(0, listed);
+
+                game.Show<MainMenu>();
+                game.Click("JoinFriendMatchButton");
+                game.Type("NetworkIdInputField", "1234-5678-9012-3456");
+                game.Click("JoinButton");
+                game.Run(0.5f);
+                Assert.Contains("Unable to find lobby.", ((AlvoLor.UI.Menus.MessageBox) game.ActiveMenu).Text);
+                game.Show<MainMenu>();
+            }
+            finally
+            {
+                NetworkMatch.storePath = store;
+            }
+        }
+    }
+}
