@@ -24,9 +24,9 @@ namespace AlvoLor.World.Actors
             get { return networkIdentity != null ? networkIdentity : (networkIdentity = GetComponent<NetworkIdentity>()); }
         }
 
-        public int MaxHealth { get { return maxHealth; } set { maxHealth = value; } }
+        public int MaxHealth { get { return maxHealth; } set { maxHealth = value; SetDirtyBit(1u); } }
 
-        public int Health { get { return health < 0 ? maxHealth : health; } protected set { health = value; } }
+        public int Health { get { return health < 0 ? maxHealth : health; } protected set { health = value; SetDirtyBit(1u); } }
 
         public bool IsAlive { get { return !isDead; } }
 
@@ -34,6 +34,21 @@ namespace AlvoLor.World.Actors
         {
             health = maxHealth;
             isDead = false;
+            SetDirtyBit(1u);
+        }
+
+        /// <summary>Clients get the server's health, for their HUD.</summary>
+        public override bool OnSerialize(NetworkWriter writer, bool initialState)
+        {
+            writer.Write(maxHealth);
+            writer.Write(Health);
+            return true;
+        }
+
+        public override void OnDeserialize(NetworkReader reader, bool initialState)
+        {
+            maxHealth = reader.ReadInt32();
+            health = reader.ReadInt32();
         }
 
         /// <summary>Applies the damage (simulated damage only raises OnDamaged); dies at 0 HP.</summary>
