@@ -52,6 +52,13 @@ namespace Derby.Tests
             game.Run(1);
         }
 
+        private void AssertBackAtTheMainMenu()
+        {
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            Assert.False(NetworkServer.active || NetworkClient.active);
+            Assert.IsType<MainMenu>(game.ActiveMenu);
+        }
+
         private void RunUntil(System.Func<bool> done, float seconds)
         {
             for (float end = Time.time + seconds; !done() && Time.time < end;)
@@ -92,9 +99,7 @@ namespace Derby.Tests
             {
                 if (Server.Instance != null) Leave();
             }
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-            Assert.False(NetworkServer.active || NetworkClient.active);
-            Assert.IsType<MainMenu>(game.ActiveMenu);
+            AssertBackAtTheMainMenu();
         }
 
         [Fact]
@@ -183,9 +188,7 @@ namespace Derby.Tests
             {
                 if (Server.Instance != null) Leave();
             }
-            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
-            Assert.False(NetworkServer.active || NetworkClient.active);
-            Assert.IsType<MainMenu>(game.ActiveMenu);
+            AssertBackAtTheMainMenu();
         }
 
         [Fact]
