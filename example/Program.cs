@@ -1,7 +1,8 @@
 // The host program: it does the engine's part and no more. It points the engine stand-in at the game's data, calls the
 // start, runs the frame loop in real time and feeds typed input: `click <name>`, `type <name> <text>`, `key <KeyCode>`,
-// `wait <seconds>`, `quit`; any other line goes to the game's console. It prints the screen as text when it changes: the
-// active menu, its visible texts and its buttons. With piped input, time is simulated and frames pass without sleeping.
+// `wait <seconds>`, `pause`, `quit`; any other line goes to the game's console. It prints the screen as text when it
+// changes: the active menu, its visible texts and its buttons. With piped input, time is simulated and frames pass without
+// sleeping.
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
@@ -99,6 +100,10 @@ public static class Program
             case "wait":
                 for (var end = Time.time + float.Parse(parts[1]); Time.time < end;)
                     Frame();
+                return true;
+            case "pause": // the app goes to the background and comes back
+                EngineHost.Pause(true);
+                EngineHost.Pause(false);
                 return true;
             case "key":
                 EngineHost.PressKey(Enum.Parse<KeyCode>(parts[1], true));

@@ -46,8 +46,8 @@ namespace UnityEngine
             for (float end = Time.unscaledTime + seconds - 1e-5f; Time.unscaledTime < end;) Step();
         }
 
-        /// <summary>One frame: scene load, FixedUpdate + physics, Start, Update, coroutines and Invokes, LateUpdate,
-        /// end-of-frame coroutines, destroys; then time advances.</summary>
+        /// <summary>One frame: scene load, FixedUpdate + physics, Update, coroutines and Invokes, LateUpdate, end-of-frame
+        /// coroutines, destroys; then time advances. A new object's Start runs before its first physics step or Update.</summary>
         public static void Step()
         {
             inStep = true;
@@ -64,6 +64,7 @@ namespace UnityEngine
 
             for (int n = 0; Time.timeScale > 0f && Time.ft + Time.fixedDeltaTime <= Time.t + 1e-5f && n < 20; n++)
             {
+                StartNew();
                 Time.ft += Time.fixedDeltaTime;
                 Time.inFixed = true;
                 try
@@ -75,8 +76,7 @@ namespace UnityEngine
             }
             if (Time.timeScale > 0f && Time.ft + Time.fixedDeltaTime <= Time.t) Time.ft = Time.t;
 
-            foreach (var b in behaviours.ToArray())
-                if (b.on && !b.started && !b.destroyed) { b.started = true; b.Send("Start"); }
+            StartNew();
             Each(b => b.started, "Update");
             Tick(false);
             RunInvokes();
@@ -92,6 +92,12 @@ namespace UnityEngine
             Time.ut += Time.udt;
             Time.real += Time.udt;
             Time.frames++;
+        }
+
+        static void StartNew()
+        {
+            foreach (var b in behaviours.ToArray())
+                if (b.on && !b.started && !b.destroyed) { b.started = true; b.Send("Start"); }
         }
 
         static void Each(Func<MonoBehaviour, bool> when, string message)

@@ -3,9 +3,12 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using AlvoLor.Networking;
 using AlvoLor.UI;
 using AlvoLor.UI.Menus;
 using Derby.App;
+using Derby.Gameplay.GameModes.Derby;
+using Derby.UI.Menus;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -73,6 +76,35 @@ namespace Derby.Tests
             var menu = MenuManager.ActivateMenu<T>();
             EngineHost.Step();
             return menu;
+        }
+
+        /// <summary>
+        /// Main menu, Practice, the first level: the host starts, loads it and the round begins.
+        /// </summary>
+        public DerbyGameState StartPractice()
+        {
+            Show<MainMenu>();
+            Click("PracticeButton");
+            Click("Parking Lot (Day)");
+            return DerbyGameState.Instance;
+        }
+
+        /// <summary>
+        /// Leaves the match, if one runs, for the main menu.
+        /// </summary>
+        public void Leave()
+        {
+            if (Server.Instance == null && Client.Instance == null)
+                return;
+            NetplayManager.Disconnect();
+            Run(1);
+        }
+
+        public void RunUntil(Func<bool> done, float seconds)
+        {
+            for (float end = Time.time + seconds; !done() && Time.time < end;)
+                EngineHost.Step();
+            Assert.True(done());
         }
 
         public static T Find<T>(string name) where T : Component

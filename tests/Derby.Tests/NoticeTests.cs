@@ -1,4 +1,5 @@
-using System.Linq;
+using System;
+using System.IO;
 using AlvoLor.Networking;
 using AlvoLor.UI.Menus;
 using Derby.UI;
@@ -34,7 +35,7 @@ namespace Derby.Tests
             Client.DisconnectReason = DisconnectReason.Host;
             ReturnToMainMenu();
 
-            Assert.Empty(Object.FindObjectsOfType<TitleScreenMenu>());
+            Assert.Empty(UnityEngine.Object.FindObjectsOfType<TitleScreenMenu>());
             Assert.Contains(game.Log, l => l.StartsWith("Could not show ad: No ad network"));
             var box = Assert.IsType<MessageBox>(game.ActiveMenu);
             Assert.Equal(("Disconnected", "The host disconnected."), (box.Title, box.Text));
@@ -46,26 +47,39 @@ namespace Derby.Tests
         }
 
         [Fact]
-        public void UpdatePromptYesOpensTheStore()
+        public void MandatoryUpdateFromTheRemoteSettingsFileShowsThePromptAndBlocksOnlinePlay()
         {
-            game.Show<MainMenu>();
+            var data = Directory.CreateTempSubdirectory("derby-update").FullName;
+            var file = Path.Combine(data, "remote.json");
+            File.WriteAllText(file, "{\"update_available\": true, \"update_mandatory\": true, \"update_version\": \"1.1\"}");
+            Environment.SetEnvironmentVariable("DERBY_REMOTE_SETTINGS", file);
             try
             {
-                RemoteSettings.Set("update_available", "true");
-                RemoteSettings.Set("update_version", "1.1");
-                RemoteSettings.Set("update_url", "https://store.example/derby");
-                ReturnToMainMenu();
+                var output = Host.Run(data, "click StartButton", "type NameInputField Tester", "click ConfirmButton", "wait 1",
+                    "click No", "click No", "click OnlineMatchButton", "wait 1");
 
-                var box = Assert.IsType<MessageBox>(game.ActiveMenu);
-                Assert.Equal("Update available", box.Title);
-                Assert.Contains("1.1", box.Text);
-                game.Click("Yes");
-                Assert.Equal("https://store.example/derby", EngineHost.OpenedUrls.Last());
+                Assert.Contains("Update 1.1 is available! New features:", output);
+                Assert.Contains("You must update to continue playing online.", output);
+                Assert.DoesNotContain("OnlineMatchMenu", output);
             }
             finally
             {
-                RemoteSettings.Set("update_available", null);
+                Environment.SetEnvironmentVariable("DERBY_REMOTE_SETTINGS", null);
             }
+        }
+
+        [Fact]
+        public void PausingTheAppDuringAMatchLeavesForTheMainMenuWithItsNotice()
+        {
+            game.StartPractice();
+            EngineHost.Pause(true);
+            EngineHost.Pause(false);
+            game.Run(1);
+
+            Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
+            var box = Assert.IsType<MessageBox>(game.ActiveMenu);
+            Assert.Equal("You paused the game during gameplay.", box.Text);
+            game.Click("OK");
         }
 
         [Fact]

@@ -8,7 +8,13 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using AlvoLor.Networking;
 using AlvoLor.Networking.Matchmaking;
+using Derby.Actors.Cars.Derby;
+using Derby.Gameplay.GameModes.Derby;
+using Derby.Gameplay.GameModes.Lobby;
 using Derby.UI.Menus;
+using Derby.UI.Menus.Multiplayer.Lobby;
+using UnityEngine;
+using UnityEngine.Networking;
 using UnityEngine.Networking.Match;
 using Xunit;
 
@@ -81,6 +87,76 @@ namespace Derby.Tests
             int port = ((IPEndPoint) listener.LocalEndpoint).Port;
             listener.Stop();
             return (Path.Combine(Directory.CreateTempSubdirectory("derby-matches").FullName, "matches.txt"), port);
+        }
+
+        /// <summary>
+        /// This process hosts on a port and store of its own, as the host program does, until the body ends.
+        /// </summary>
+        private void HostHere(string button, System.Action<string, int> body)
+        {
+            var (matches, port) = Setting();
+            string store = NetworkMatch.storePath;
+            int oldPort = NetworkManager.singleton.networkPort;
+            (NetworkMatch.storePath, NetworkManager.singleton.networkPort) = (matches, port);
+            try
+            {
+                game.Show<MainMenu>();
+                game.Click(button);
+                body(matches, port);
+            }
+            finally
+            {
+                game.Leave();
+                (NetworkMatch.storePath, NetworkManager.singleton.networkPort) = (store, oldPort);
+            }
+        }
+
+        /// <summary>
+        /// Runs this process's frames in real time, so that the other program keeps pace, until done.
+        /// </summary>
+        private static void RunUntil(System.Func<bool> done, int seconds = 60)
+        {
+            for (var end = DateTime.Now.AddSeconds(seconds); !done() && DateTime.Now < end; Thread.Sleep(10))
+                EngineHost.Step();
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void PlayerComingFromTheLobbyIntoTheMatchGetsOneCar()
+        {
+            HostHere("HostFriendMatchButton", (matches, port) =>
+            {
+                game.Click("Parking Lot (Day)");
+                RunUntil(() => UnityEngine.Object.FindObjectOfType<DerbyLobbyMenu>() != null);
+                string code = UnityEngine.Object.FindObjectOfType<DerbyLobbyMenu>().LobbyIdText.text;
+                using var friend = new Player("Bob", matches, port);
+                friend.Send("click JoinFriendMatchButton", "type NetworkIdInputField " + code, "click JoinButton");
+                RunUntil(() => DerbyLobbyGameMode.Instance.HumanPlayers.Count == 2);
+                DerbyLobbyGameMode.Instance.StartMatchCountdown(0f);
+                RunUntil(() => DerbyGameState.Instance != null && DerbyGameState.Instance.HasCountdownEnded);
+                Thread.Sleep(2000);
+                game.Run(1);
+
+                var cars = UnityEngine.Object.FindObjectsOfType<DerbyCar>();
+                Assert.Equal(2, cars.Length);
+                Assert.All(cars, car => Assert.NotNull(car.Controller));
+            });
+        }
+
+        [Fact]
+        public void PlayerJoiningAPublicLobbyThatBotsFilledTakesABotsPlace()
+        {
+            HostHere("OnlineMatchButton", (matches, port) =>
+            {
+                RunUntil(() => Server.Instance != null && Server.Instance.PlayerInfos.Count == 6);
+                using var other = new Player("Bob", matches, port);
+                other.Send("click OnlineMatchButton");
+                RunUntil(() => Server.Instance.ClientInfos.Count == 2 && DerbyLobbyGameMode.Instance.HumanPlayers.Count == 2);
+                game.Run(1);
+
+                Assert.Equal(6, Server.Instance.PlayerInfos.Count);
+                Assert.Equal((6, 4), (DerbyLobbyGameMode.Instance.Players.Count, DerbyLobbyGameMode.Instance.BotPlayers.Count));
+            });
         }
 
         [Fact]

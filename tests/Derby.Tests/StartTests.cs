@@ -59,9 +59,23 @@ namespace Derby.Tests
         }
 
         [Fact]
-        public void CheatCommandNeedsCheatsOn()
+        public void CheatCommandsRunOnlyWithCheatsOnWhichAMatchTurnsOff()
         {
-            Assert.Contains("sv_cheats", game.Console("startround"));
+            Assert.Contains("listchallenges is a cheat command: set sv_cheats 1 first.", game.Console("listchallenges"));
+            game.Console("sv_cheats 1");
+            try
+            {
+                Assert.Contains(ChallengeManager.Challenges[0].Name, game.Console("listchallenges"));
+                var state = game.StartPractice();
+                game.RunUntil(() => state.HasCountdownEnded, 5);
+                Assert.Contains("endround is a cheat command: set sv_cheats 1 first.", game.Console("endround"));
+                Assert.False(state.HasRoundEnded);
+            }
+            finally
+            {
+                game.Console("sv_cheats 0");
+                game.Leave();
+            }
         }
     }
 }

@@ -73,15 +73,16 @@ namespace AlvoLor.Networking
             networkClient.Connect(matchInfo);
         }
 
+        /// <summary>Ends the session (the game state saves what it must), then loads the main menu.</summary>
         public static void Disconnect()
         {
-            DisconnectImmediate();
+            Leave(DisconnectReason.None);
         }
 
-        /// <summary>Ends the session (the game state saves what it must), then loads the main menu.</summary>
+        /// <summary>Ends the session as pausing the app during gameplay does: the main menu tells why.</summary>
         public static void DisconnectImmediate()
         {
-            Leave(DisconnectReason.None);
+            Leave(DisconnectReason.PausedDuringGameplay);
         }
 
         /// <summary>The remote client lost its server: the host left (or could not be reached).</summary>

@@ -147,6 +147,14 @@ namespace AlvoLor.Networking
             PlayerInfo info = FindPlayer(netMsg.conn, msg.playerControllerId);
             if (info == null)
             {
+                // A human who joins a server that bots have filled takes the last bot's place.
+                if (PlayerInfos.Count >= MaxPlayers && BotPlayerInfos.Count > 0)
+                {
+                    PlayerInfo bot = BotPlayerInfos[BotPlayerInfos.Count - 1];
+                    PlayerInfos.Remove(bot);
+                    BotPlayerInfos.Remove(bot);
+                    gameMode.RemovePlayer(bot);
+                }
                 info = new PlayerInfo { Name = join.Name, ControllerId = msg.playerControllerId, Connection = netMsg.conn };
                 PlayerInfos.Add(info);
                 client.Players.Add(info);

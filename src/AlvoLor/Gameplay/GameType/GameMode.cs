@@ -40,6 +40,11 @@ namespace AlvoLor.Gameplay.GameType
         protected virtual void Awake()
         {
             Instance = this;
+            // Cheats stay off while a game mode runs in a non-development build, however they were set before.
+            if (!Application.isEditor)
+            {
+                ConVarCheats.SetValue(value: false, notify: false);
+            }
             if (GameStatePrefab == null)
             {
                 return;
@@ -243,7 +248,12 @@ namespace AlvoLor.Gameplay.GameType
 
         protected virtual void OnPlayerRequestedSpawn(PlayerInfo playerInfo)
         {
-            SpawnPlayerPawn(playerInfo);
+            // A player whose controller already has a live pawn gets no second one.
+            Pawn pawn = playerInfo.PlayerState.Controller.Pawn;
+            if (pawn == null || !pawn.IsAlive)
+            {
+                SpawnPlayerPawn(playerInfo);
+            }
         }
 
         protected virtual void OnPlayerFinishedJoining(PlayerInfo playerInfo)

@@ -30,7 +30,7 @@ namespace AlvoLor.Networking.Lobby.UI
             GameMode = NetworkServer.active && LobbyGameMode.Instance != null ? LobbyGameMode.Instance : null;
             StartButton.gameObject.SetActive(GameMode != null);
             StartButton.onClick.AddListener(StartMatch);
-            CountdownText.gameObject.SetActive(false);
+            CountdownText.gameObject.SetActive(GameState != null && GameState.IsMatchStarting);
             if (GameState == null)
                 return;
             GameState.OnPlayerJoined += OnPlayerJoined;
