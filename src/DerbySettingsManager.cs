@@ -1,6 +1,8 @@
 namespace Derby
 {
-    /// <summary>Update notice settings read from the remote settings service.</summary>
+    /// <summary>
+    /// Update notice settings read from the remote settings service.
+    /// </summary>
     public static class DerbySettingsManager
     {
         public static bool IsUpdateAvailable

@@ -1,9 +1,13 @@
 using UnityEngine;
 
-/// <summary>Component and transform helpers, in the global namespace so every script sees them.</summary>
+/// <summary>
+/// Component and transform helpers, in the global namespace so every script sees them.
+/// </summary>
 public static class TransformExtensions
 {
-    /// <summary>Returns the component of type T on the same GameObject, adding one if there is none.</summary>
+    /// <summary>
+    /// Returns the component of type T on the same GameObject, adding one if there is none.
+    /// </summary>
     public static T TryAddComponent<T>(this Component component) where T : Component
     {
         var existing = component.GetComponent<T>();
@@ -16,7 +20,9 @@ public static class TransformExtensions
             Object.Destroy(transform.GetChild(i).gameObject);
     }
 
-    /// <summary>Makes the rect fill its parent: anchors 0..1 and zero offsets.</summary>
+    /// <summary>
+    /// Makes the rect fill its parent: anchors 0..1 and zero offsets.
+    /// </summary>
     public static void FullStretch(this RectTransform rectTransform)
     {
         rectTransform.anchorMin = Vector2.zero;

@@ -16,15 +16,16 @@ using Object = UnityEngine.Object;
 namespace Derby.App
 {
     /// <summary>
-    /// The start, as the boot scene does it: creates the persistent managers in the order their callers need,
-    /// builds each scene's objects when it loads, then loads the main menu.
+    /// The start, as the boot scene does it: creates the persistent managers in the order their
+    /// callers need, builds each scene's objects when it loads, then loads the main menu.
     /// </summary>
     public static class Boot
     {
         public const string MainMenuScene = "MainMenu";
 
         /// <summary>
-        /// Persistent managers in start-up order: cars and challenges before the profile, the profile before input.
+        /// Persistent managers in start-up order: cars and challenges before the profile, the
+        /// profile before input.
         /// </summary>
         private static readonly Type[] Managers =
         {
@@ -44,7 +45,8 @@ namespace Derby.App
         }
 
         /// <summary>
-        /// Scenes are not files: a scene's objects are the prefab Resources/SceneObjects/&lt;scene name&gt;.
+        /// Scenes are not files: a scene's objects are the prefab
+        /// Resources/SceneObjects/&lt;scene name&gt;.
         /// </summary>
         private static void OnSceneLoaded(Scene scene, LoadSceneMode mode)
         {
@@ -54,7 +56,8 @@ namespace Derby.App
         }
 
         /// <summary>
-        /// A manager comes from its prefab under Resources/Managers when it has inspector values, else it is added bare.
+        /// A manager comes from its prefab under Resources/Managers when it has inspector values,
+        /// else it is added bare.
         /// </summary>
         private static void CreateManager(Type type)
         {

@@ -13,12 +13,16 @@ namespace AlvoLor.Ads
         public string Name { get; private set; }
     }
 
-    /// <summary>Shows ads through the ad network; a subclass may suppress ads that are not forced.</summary>
+    /// <summary>
+    /// Shows ads through the ad network; a subclass may suppress ads that are not forced.
+    /// </summary>
     public class AdManager : Manager<AdManager>
     {
         public static event Action<AdPlacement> OnAdClosed;
 
-        /// <summary>Returns whether an ad is shown; force shows it even when ads are suppressed.</summary>
+        /// <summary>
+        /// Returns whether an ad is shown; force shows it even when ads are suppressed.
+        /// </summary>
         public static bool ShowAd(string placement, out string error, bool force)
         {
             if (!force && Instance != null && !Instance.CanShowAds())

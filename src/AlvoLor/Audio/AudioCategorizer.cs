@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.Audio
 {
-    /// <summary>Keeps the AudioSource on this object at its category's volume.</summary>
+    /// <summary>
+    /// Keeps the AudioSource on this object at its category's volume.
+    /// </summary>
     public class AudioCategorizer : MonoBehaviour
     {
         public AudioCategory Category;

@@ -10,7 +10,9 @@ namespace AlvoLor.Audio
         Effects
     }
 
-    /// <summary>Plays one-shot and looping clips and keeps the per-category volumes (saved in PlayerPrefs).</summary>
+    /// <summary>
+    /// Plays one-shot and looping clips and keeps the per-category volumes (saved in PlayerPrefs).
+    /// </summary>
     public class AudioManager : Manager<AudioManager>
     {
         public static event Action<AudioCategory, float, float> OnVolumeChanged;
@@ -32,7 +34,10 @@ namespace AlvoLor.Audio
                 OnVolumeChanged(category, previous, volume);
         }
 
-        /// <summary>Plays a clip without position on a new object in the current scene; a one-shot object destroys itself when done.</summary>
+        /// <summary>
+        /// Plays a clip without position on a new object in the current scene; a one-shot object
+        /// destroys itself when done.
+        /// </summary>
         public static AudioSource PlayClip2D(AudioClip clip, bool loop = false)
         {
             return Play(clip, Vector3.zero, loop);

@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace AlvoLor.Billing
 {
-    /// <summary>A store product, identified by its store id.</summary>
+    /// <summary>
+    /// A store product, identified by its store id.
+    /// </summary>
     public class Product : ScriptableObject
     {
         public string Id;
@@ -16,7 +18,9 @@ namespace AlvoLor.Billing
         PurchasingUnavailable
     }
 
-    /// <summary>Buys products from the app store and reports the results.</summary>
+    /// <summary>
+    /// Buys products from the app store and reports the results.
+    /// </summary>
     public static class BillingManager
     {
         private static readonly Dictionary<string, Product> products = new Dictionary<string, Product>();

@@ -2,7 +2,9 @@ namespace AlvoLor.Core
 {
     public static class AlvoLorCore
     {
-        /// <summary>True once the application has started quitting.</summary>
+        /// <summary>
+        /// True once the application has started quitting.
+        /// </summary>
         public static bool IsShuttingDown { get; set; }
     }
 }

@@ -49,7 +49,9 @@ namespace AlvoLor.Core
             Print(string.Format("Usage: {0} {1}", command.Name, usage), LogType.Warning);
         }
 
-        /// <summary>Runs one console line: "name [args...]" (arguments may be double-quoted).</summary>
+        /// <summary>
+        /// Runs one console line: "name [args...]" (arguments may be double-quoted).
+        /// </summary>
         public static void Execute(string line)
         {
             var tokens = Regex.Matches(line ?? string.Empty, "\"([^\"]*)\"|(\\S+)")
@@ -92,7 +94,9 @@ namespace AlvoLor.Core
                 PrintWarningFormatted("Invalid value for {0}: {1}", conVar.Name, string.Join(" ", args));
         }
 
-        /// <summary>Runs the static constructors of every type that declares a static command or variable.</summary>
+        /// <summary>
+        /// Runs the static constructors of every type that declares a static command or variable.
+        /// </summary>
         private static void EnsureInitialized()
         {
             if (isInitialized)

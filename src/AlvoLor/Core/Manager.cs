@@ -3,7 +3,8 @@ using UnityEngine;
 namespace AlvoLor.Core
 {
     /// <summary>
-    /// Singleton MonoBehaviour kept per generic argument; a subclass registers under its base's key.
+    /// Singleton MonoBehaviour kept per generic argument; a subclass registers under its base's
+    /// key.
     /// </summary>
     public abstract class Manager<T> : MonoBehaviour where T : Manager<T>
     {
@@ -53,7 +54,10 @@ namespace AlvoLor.Core
             return true;
         }
 
-        /// <summary>Instance stays set: a destroyed manager equals null, and ChallengeManager reads it after base.OnDestroy.</summary>
+        /// <summary>
+        /// Instance stays set: a destroyed manager equals null, and ChallengeManager reads it
+        /// after base.OnDestroy.
+        /// </summary>
         protected virtual void OnDestroy()
         {
         }

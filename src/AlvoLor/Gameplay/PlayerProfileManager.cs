@@ -95,7 +95,9 @@ namespace AlvoLor.Gameplay
             File.Move(temp, path, true);
         }
 
-        /// <summary>Deletes the slot's file and resets the profile to a fresh one in place.</summary>
+        /// <summary>
+        /// Deletes the slot's file and resets the profile to a fresh one in place.
+        /// </summary>
         public void DeleteProfile(PlayerProfile profile)
         {
             var path = GetProfilePath(profile.Index);

@@ -7,7 +7,9 @@ namespace AlvoLor.Graphics
     {
         private static int maxFps = 30;
 
-        /// <summary>The frame-rate limit, applied to Application.targetFrameRate.</summary>
+        /// <summary>
+        /// The frame-rate limit, applied to Application.targetFrameRate.
+        /// </summary>
         public static int MaxFps
         {
             get { return maxFps; }

@@ -10,16 +10,22 @@ namespace AlvoLor.Input
         public TouchInputProcessor TouchInputProcessor { get; private set; } = new TouchInputProcessor();
     }
 
-    /// <summary>Tilt steering settings.</summary>
+    /// <summary>
+    /// Tilt steering settings.
+    /// </summary>
     public class MotionInputProcessor
     {
         public bool IsAccelerometerEnabled { get; set; }
 
-        /// <summary>The tilt angle in degrees that gives full steering.</summary>
+        /// <summary>
+        /// The tilt angle in degrees that gives full steering.
+        /// </summary>
         public float AccelerometerMaxAngleX { get; set; } = 50f;
     }
 
-    /// <summary>The UI elements that act as touch controls.</summary>
+    /// <summary>
+    /// The UI elements that act as touch controls.
+    /// </summary>
     public class TouchInputProcessor
     {
         public List<UIBehaviour> UiBehaviours { get; } = new List<UIBehaviour>();

@@ -10,14 +10,18 @@ namespace AlvoLor.Networking
     {
         public static Client Instance { get; internal set; }
 
-        /// <summary>Why the last session ended; read by the main menu.</summary>
+        /// <summary>
+        /// Why the last session ended; read by the main menu.
+        /// </summary>
         public static DisconnectReason DisconnectReason { get; set; }
 
         public NetworkClient NetworkClient { get; internal set; }
         public NetworkConnection Connection => NetworkClient != null ? NetworkClient.connection : null;
         public ServerInfo ServerInfo { get; internal set; }
 
-        /// <summary>A remote client's scene being loaded at the server's word.</summary>
+        /// <summary>
+        /// A remote client's scene being loaded at the server's word.
+        /// </summary>
         internal string PendingScene { get; set; }
 
         public event Action<DisconnectReason> OnStopping;
@@ -47,7 +51,10 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>A remote client: losing the server, the server's settings (load its scene) and its clock.</summary>
+        /// <summary>
+        /// A remote client: losing the server, the server's settings (load its scene) and its
+        /// clock.
+        /// </summary>
         internal void RegisterHandlers()
         {
             NetworkClient.RegisterHandler(MsgType.Disconnect, m => NetplayManager.OnServerLost());
@@ -66,7 +73,9 @@ namespace AlvoLor.Networking
             UnityEngine.SceneManagement.SceneManager.LoadScene(msg.Scene);
         }
 
-        /// <summary>The level has loaded here: the client is ready and asks for its player.</summary>
+        /// <summary>
+        /// The level has loaded here: the client is ready and asks for its player.
+        /// </summary>
         internal void OnSceneLoaded()
         {
             if (!ClientScene.ready)

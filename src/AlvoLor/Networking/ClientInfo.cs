@@ -3,7 +3,9 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>Server-side record of a connected client; IsReady once it has loaded the scene.</summary>
+    /// <summary>
+    /// Server-side record of a connected client; IsReady once it has loaded the scene.
+    /// </summary>
     public class ClientInfo
     {
         public bool IsReady;

@@ -6,7 +6,10 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>The lobby's game state: opens the lobby menu on each client and tells it of the match countdown.</summary>
+    /// <summary>
+    /// The lobby's game state: opens the lobby menu on each client and tells it of the match
+    /// countdown.
+    /// </summary>
     public class LobbyGameState : GameState
     {
         [SyncVar] private float matchStartTime;
@@ -17,7 +20,10 @@ namespace AlvoLor.Networking
 
         public event Action<bool, float> OnMatchStartingChanged;
 
-        /// <summary>The lobby menu opens on each client once the lobby has started (on a host, after the game mode's Awake).</summary>
+        /// <summary>
+        /// The lobby menu opens on each client once the lobby has started (on a host, after the
+        /// game mode's Awake).
+        /// </summary>
         private void Start()
         {
             if (isClient)
@@ -31,7 +37,9 @@ namespace AlvoLor.Networking
             return MenuManager.ActivateMenu<LobbyMenu>();
         }
 
-        /// <summary>Server: the countdown starts or stops (both fields replicate, bits 1 and 2).</summary>
+        /// <summary>
+        /// Server: the countdown starts or stops (both fields replicate, bits 1 and 2).
+        /// </summary>
         internal void SetMatchStarting(bool isStarting, float startTime)
         {
             matchStartTime = startTime;

@@ -9,10 +9,15 @@ using SceneManager = AlvoLor.World.SceneManager;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>Starts and stops the host or client; its Time is the one clock of server and clients.</summary>
+    /// <summary>
+    /// Starts and stops the host or client; its Time is the one clock of server and clients.
+    /// </summary>
     public class NetplayManager : Manager<NetplayManager>
     {
-        /// <summary>The server's clock minus this process's (0 on a host); remote clients follow the server's time messages.</summary>
+        /// <summary>
+        /// The server's clock minus this process's (0 on a host); remote clients follow the
+        /// server's time messages.
+        /// </summary>
         private static float clockOffset;
 
         public static float Time => UnityEngine.Time.time + clockOffset;
@@ -29,7 +34,9 @@ namespace AlvoLor.Networking
             UnityEngine.SceneManagement.SceneManager.sceneLoaded -= OnSceneLoaded;
         }
 
-        /// <summary>A server with remote clients tells them its clock every frame.</summary>
+        /// <summary>
+        /// A server with remote clients tells them its clock every frame.
+        /// </summary>
         private void Update()
         {
             if (Server.Instance == null)
@@ -45,7 +52,10 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>Server and its local client in this process; the level loads next, then the game mode starts and the player joins.</summary>
+        /// <summary>
+        /// Server and its local client in this process; the level loads next, then the game mode
+        /// starts and the player joins.
+        /// </summary>
         public static void StartHost(ServerSettings settings)
         {
             Shutdown(DisconnectReason.None);
@@ -62,7 +72,9 @@ namespace AlvoLor.Networking
             UnityEngine.SceneManagement.SceneManager.LoadScene(settings.Scene);
         }
 
-        /// <summary>Connects to the match's host; the host's settings message then loads its scene here.</summary>
+        /// <summary>
+        /// Connects to the match's host; the host's settings message then loads its scene here.
+        /// </summary>
         public static void StartClient(MatchInfo matchInfo)
         {
             Shutdown(DisconnectReason.None);
@@ -78,13 +90,17 @@ namespace AlvoLor.Networking
             DisconnectImmediate();
         }
 
-        /// <summary>Ends the session (the game state saves what it must), then loads the main menu.</summary>
+        /// <summary>
+        /// Ends the session (the game state saves what it must), then loads the main menu.
+        /// </summary>
         public static void DisconnectImmediate()
         {
             Leave(DisconnectReason.None);
         }
 
-        /// <summary>The remote client lost its server: the host left (or could not be reached).</summary>
+        /// <summary>
+        /// The remote client lost its server: the host left (or could not be reached).
+        /// </summary>
         internal static void OnServerLost()
         {
             Leave(DisconnectReason.Host);

@@ -4,7 +4,9 @@ namespace AlvoLor.Networking
 {
     public static class NetworkConnectionExtensions
     {
-        /// <summary>Round-trip time in ms; the host's local connection has none.</summary>
+        /// <summary>
+        /// Round-trip time in ms; the host's local connection has none.
+        /// </summary>
         public static int GetPingMs(this NetworkConnection connection)
         {
             return 0;

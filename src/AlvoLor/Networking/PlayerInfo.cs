@@ -2,7 +2,9 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>Server-side record of a player; Connection is null for bots.</summary>
+    /// <summary>
+    /// Server-side record of a player; Connection is null for bots.
+    /// </summary>
     public class PlayerInfo
     {
         public string Name;

@@ -7,7 +7,10 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>A player's networked state, on the server and every client. Subclasses own SyncVar bits 0x01-0x20.</summary>
+    /// <summary>
+    /// A player's networked state, on the server and every client. Subclasses own SyncVar bits
+    /// 0x01-0x20.
+    /// </summary>
     public class PlayerState : NetworkBehaviour
     {
         public string Name { get; set; }
@@ -21,14 +24,20 @@ namespace AlvoLor.Networking
 
         public event Action<PlayerState, Pawn, Pawn> OnPawnChanged;
 
-        /// <summary>Bits of this class's state: finished joining (0x40), the possessed pawn (0x80).</summary>
+        /// <summary>
+        /// Bits of this class's state: finished joining (0x40), the possessed pawn (0x80).
+        /// </summary>
         private const uint JoinedBit = 0x40u, PawnBit = 0x80u;
 
-        /// <summary>On a remote client: the pawn the server gave this player, until it has spawned here.</summary>
+        /// <summary>
+        /// On a remote client: the pawn the server gave this player, until it has spawned here.
+        /// </summary>
         private NetworkInstanceId pendingPawnId;
         private InputMessage sentInput = new InputMessage();
 
-        /// <summary>Weaver-style SyncVar setter (bit 0x40): on a host every server write runs the hook.</summary>
+        /// <summary>
+        /// Weaver-style SyncVar setter (bit 0x40): on a host every server write runs the hook.
+        /// </summary>
         internal bool NetworkHasFinishedJoining
         {
             set
@@ -53,7 +62,9 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>Weaver-style: the whole state first (name, kind, ids), then only the changed bits.</summary>
+        /// <summary>
+        /// Weaver-style: the whole state first (name, kind, ids), then only the changed bits.
+        /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool initialState)
         {
             uint dirty = initialState ? JoinedBit | PawnBit : syncVarDirtyBits & (JoinedBit | PawnBit);
@@ -129,7 +140,10 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>A remote client's local player: resolves its pawn once spawned, and sends its input when it changes.</summary>
+        /// <summary>
+        /// A remote client's local player: resolves its pawn once spawned, and sends its input
+        /// when it changes.
+        /// </summary>
         protected virtual void Update()
         {
             if (isServer || !isClient || Controller == null)
@@ -183,7 +197,9 @@ namespace AlvoLor.Networking
             if (GameState.Instance != null) GameState.Instance.AddPlayerState(this);
         }
 
-        /// <summary>The local player sends its profile; the server then finishes its joining.</summary>
+        /// <summary>
+        /// The local player sends its profile; the server then finishes its joining.
+        /// </summary>
         public override void OnStartLocalPlayer()
         {
             base.OnStartLocalPlayer();
@@ -199,7 +215,9 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>Raised by the controller's Possess (which also tells the game state).</summary>
+        /// <summary>
+        /// Raised by the controller's Possess (which also tells the game state).
+        /// </summary>
         internal void RaisePawnChanged(Pawn newPawn, Pawn oldPawn)
         {
             if (isServer)

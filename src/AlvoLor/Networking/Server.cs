@@ -9,7 +9,10 @@ using SceneManager = UnityEngine.SceneManagement.SceneManager;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>The running server: its settings, clients and players; creates the game mode when the level has loaded.</summary>
+    /// <summary>
+    /// The running server: its settings, clients and players; creates the game mode when the level
+    /// has loaded.
+    /// </summary>
     public class Server
     {
         public static Server Instance { get; internal set; }
@@ -22,7 +25,10 @@ namespace AlvoLor.Networking
 
         private GameMode gameMode;
 
-        /// <summary>Switches game mode and scene for everyone, keeping players and bots (they join the new game mode).</summary>
+        /// <summary>
+        /// Switches game mode and scene for everyone, keeping players and bots (they join the new
+        /// game mode).
+        /// </summary>
         public void ChangeSettings(ServerSettings settings)
         {
             Settings = settings;
@@ -58,7 +64,10 @@ namespace AlvoLor.Networking
             NetworkServer.RegisterHandler(NetplayMsgType.Input, OnInput);
         }
 
-        /// <summary>The level has loaded: the game mode of the settings starts (and spawns the game state); kept bots join it.</summary>
+        /// <summary>
+        /// The level has loaded: the game mode of the settings starts (and spawns the game state);
+        /// kept bots join it.
+        /// </summary>
         internal void LoadGameMode()
         {
             Settings.GameMode.RegisterSpawnablePrefabs();
@@ -71,7 +80,10 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>A remote client hears which scene and game mode to load; the host's own client loads with the server.</summary>
+        /// <summary>
+        /// A remote client hears which scene and game mode to load; the host's own client loads
+        /// with the server.
+        /// </summary>
         private void SendSettings(NetworkConnection conn)
         {
             if (conn.connectionId == 0)
@@ -90,7 +102,9 @@ namespace AlvoLor.Networking
             SendSettings(netMsg.conn);
         }
 
-        /// <summary>A remote client left: its players leave the game mode and their objects go.</summary>
+        /// <summary>
+        /// A remote client left: its players leave the game mode and their objects go.
+        /// </summary>
         private void OnDisconnect(NetworkMessage netMsg)
         {
             ClientInfo client = ClientInfos.Find(c => c.Connection == netMsg.conn);
@@ -132,7 +146,10 @@ namespace AlvoLor.Networking
             }
         }
 
-        /// <summary>A client that loaded the level asks for its player: it is ready, and its player joins the game mode.</summary>
+        /// <summary>
+        /// A client that loaded the level asks for its player: it is ready, and its player joins
+        /// the game mode.
+        /// </summary>
         private void OnAddPlayer(NetworkMessage netMsg)
         {
             var msg = netMsg.ReadMessage<AddPlayerMessage>();

@@ -3,7 +3,9 @@ using UnityEngine.Networking.Match;
 
 namespace AlvoLor.Networking
 {
-    /// <summary>A value type: copies are edited apart (the return to lobby relies on it).</summary>
+    /// <summary>
+    /// A value type: copies are edited apart (the return to lobby relies on it).
+    /// </summary>
     public struct ServerSettings
     {
         public string Name;
@@ -14,7 +16,9 @@ namespace AlvoLor.Networking
         public bool IsPrivate;
         public MatchInfo MatchInfo;
 
-        /// <summary>A game without a matchmaking match (practice, tutorial).</summary>
+        /// <summary>
+        /// A game without a matchmaking match (practice, tutorial).
+        /// </summary>
         public bool IsLanGame => MatchInfo == null;
 
         public static ServerSettings GetDefault()

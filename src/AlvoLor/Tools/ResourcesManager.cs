@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.Tools
 {
-    /// <summary>Loads assets from the Resources folders.</summary>
+    /// <summary>
+    /// Loads assets from the Resources folders.
+    /// </summary>
     public static class ResourcesManager
     {
         public static T Load<T>(string path) where T : Object

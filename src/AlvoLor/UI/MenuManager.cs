@@ -7,8 +7,9 @@ using UnityEngine;
 namespace AlvoLor.UI
 {
     /// <summary>
-    /// Keeps the main window's stack of menus. Menu prefabs are loaded from Resources at "Menus/&lt;TypeName&gt;"
-    /// (the message box at "Menus/MessageBox" unless MessageBoxPrefab is set). The window belongs to the current scene.
+    /// Keeps the main window's stack of menus. Menu prefabs are loaded from Resources at
+    /// "Menus/&lt;TypeName&gt;" (the message box at "Menus/MessageBox" unless MessageBoxPrefab is
+    /// set). The window belongs to the current scene.
     /// </summary>
     public class MenuManager : Manager<MenuManager>
     {
@@ -26,7 +27,10 @@ namespace AlvoLor.UI
             get { return mainWindow != null ? mainWindow : null; }
         }
 
-        /// <summary>Whether back/Escape closes menus; false for the rest of a frame in which it already closed one.</summary>
+        /// <summary>
+        /// Whether back/Escape closes menus; false for the rest of a frame in which it already
+        /// closed one.
+        /// </summary>
         public static bool UseBackButtonToClose
         {
             get { return useBackButtonToClose && backFrame != Time.frameCount; }
@@ -90,7 +94,10 @@ namespace AlvoLor.UI
             return (T) ActivateMenu(Instantiate(prefab, mainWindow.View.transform));
         }
 
-        /// <summary>Stacks a menu instance on the main window; the menu below loses focus and is hidden if the new one hides it.</summary>
+        /// <summary>
+        /// Stacks a menu instance on the main window; the menu below loses focus and is hidden if
+        /// the new one hides it.
+        /// </summary>
         public static Menu ActivateMenu(Menu menu)
         {
             EnsureMainWindowExists();
@@ -134,7 +141,9 @@ namespace AlvoLor.UI
             return ActivateMessageBox(string.Empty, text, options);
         }
 
-        /// <summary>Pops and destroys every menu without raising OnClosed.</summary>
+        /// <summary>
+        /// Pops and destroys every menu without raising OnClosed.
+        /// </summary>
         public static void DeactivateMenus()
         {
             if (MainWindow == null)

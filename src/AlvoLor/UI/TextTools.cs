@@ -4,7 +4,9 @@ namespace AlvoLor.UI
 {
     public static class TextTools
     {
-        /// <summary>Turns <c>^colour^</c> tokens (a name or #hex) into rich-text colour tags.</summary>
+        /// <summary>
+        /// Turns <c>^colour^</c> tokens (a name or #hex) into rich-text colour tags.
+        /// </summary>
         public static string ToRichText(this string text)
         {
             if (string.IsNullOrEmpty(text) || text.IndexOf('^') < 0)

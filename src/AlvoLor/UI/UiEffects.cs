@@ -5,7 +5,10 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI
 {
-    /// <summary>UI tweens. Graphic overloads run themselves through UiManager keyed to the graphic's GameObject; the others return the coroutine.</summary>
+    /// <summary>
+    /// UI tweens. Graphic overloads run themselves through UiManager keyed to the graphic's
+    /// GameObject; the others return the coroutine.
+    /// </summary>
     public static class UiEffects
     {
         public static void Pulsate(Graphic graphic, float period, float duration, Vector3 peakScale)

@@ -5,7 +5,10 @@ using UnityEngine;
 
 namespace AlvoLor.UI
 {
-    /// <summary>Runs UI coroutines on this persistent manager, keyed by an owner object so they can be stopped per owner.</summary>
+    /// <summary>
+    /// Runs UI coroutines on this persistent manager, keyed by an owner object so they can be
+    /// stopped per owner.
+    /// </summary>
     public class UiManager : Manager<UiManager>
     {
         public Camera UiCamera;

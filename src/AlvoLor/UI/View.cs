@@ -4,14 +4,18 @@ using UnityEngine;
 
 namespace AlvoLor.UI
 {
-    /// <summary>The area of a window that menus and other UI components are placed in.</summary>
+    /// <summary>
+    /// The area of a window that menus and other UI components are placed in.
+    /// </summary>
     public class View : MonoBehaviour
     {
         public RectTransform RectTransform { get { return GetComponent<RectTransform>(); } }
 
         public event Action<Menu> OnMenuStacked;
 
-        /// <summary>Instantiates a non-menu UI component into this view.</summary>
+        /// <summary>
+        /// Instantiates a non-menu UI component into this view.
+        /// </summary>
         public T ActivateComponent<T>(T prefab) where T : Component
         {
             return Instantiate(prefab, transform);

@@ -4,7 +4,9 @@ using UnityEngine;
 
 namespace AlvoLor.UI
 {
-    /// <summary>A window holding a stack of menus inside its View.</summary>
+    /// <summary>
+    /// A window holding a stack of menus inside its View.
+    /// </summary>
     public class Window : MonoBehaviour
     {
         public View View;

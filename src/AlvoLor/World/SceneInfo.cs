@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.World
 {
-    /// <summary>A level's scene file name, its display name and preview image.</summary>
+    /// <summary>
+    /// A level's scene file name, its display name and preview image.
+    /// </summary>
     public class SceneInfo : ScriptableObject
     {
         public string FileName;

@@ -4,7 +4,9 @@ using UnityEngine.SceneManagement;
 
 namespace AlvoLor.World
 {
-    /// <summary>Knows the scenes: SceneInfo assets from Resources "Scenes" and the active scene.</summary>
+    /// <summary>
+    /// Knows the scenes: SceneInfo assets from Resources "Scenes" and the active scene.
+    /// </summary>
     public class SceneManager : Manager<SceneManager>
     {
         private const string SceneInfoPath = "Scenes";
@@ -19,7 +21,9 @@ namespace AlvoLor.World
             get { return UnityEngine.SceneManagement.SceneManager.GetActiveScene(); }
         }
 
-        /// <summary>The main-menu (lobby) scene; by default the SceneInfo with file name "MainMenu".</summary>
+        /// <summary>
+        /// The main-menu (lobby) scene; by default the SceneInfo with file name "MainMenu".
+        /// </summary>
         public SceneInfo MainMenuScene
         {
             get

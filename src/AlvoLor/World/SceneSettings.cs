@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.World
 {
-    /// <summary>Per-scene gameplay settings: the spawn points of the level.</summary>
+    /// <summary>
+    /// Per-scene gameplay settings: the spawn points of the level.
+    /// </summary>
     public class SceneSettings : MonoBehaviour
     {
         public static SceneSettings Instance { get; private set; }

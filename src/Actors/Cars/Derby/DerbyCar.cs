@@ -9,7 +9,10 @@ using UnityEngine.Networking;
 
 namespace Derby.Actors.Cars.Derby
 {
-    /// <summary>The derby car: identity for the garage, tuning values, nitro, impact damage and who hit it last.</summary>
+    /// <summary>
+    /// The derby car: identity for the garage, tuning values, nitro, impact damage and who hit it
+    /// last.
+    /// </summary>
     public class DerbyCar : Car
     {
         public delegate void HitOpponentHandler(DerbyCar self, DerbyCar receiver, DamageEvent damageEvent);
@@ -47,14 +50,18 @@ namespace Derby.Actors.Cars.Derby
             NitroTimeLeft = MaxNitroTime;
         }
 
-        /// <summary>The last car that damaged this one within RecentHitWindow seconds.</summary>
+        /// <summary>
+        /// The last car that damaged this one within RecentHitWindow seconds.
+        /// </summary>
         public bool TryGetRecentHitInstigator(out DerbyCar instigator)
         {
             instigator = Time.time - recentHitTime <= RecentHitWindow && recentHitInstigator != null ? recentHitInstigator : null;
             return instigator != null;
         }
 
-        /// <summary>Raises OnHitOpponent on this (attacking) car.</summary>
+        /// <summary>
+        /// Raises OnHitOpponent on this (attacking) car.
+        /// </summary>
         public void NotifyHitOpponent(DerbyCar receiver, DamageEvent damageEvent)
         {
             if (OnHitOpponent != null)
@@ -82,7 +89,10 @@ namespace Derby.Actors.Cars.Derby
             }
         }
 
-        /// <summary>On the server: the car that drove harder into the contact deals impact damage to this one.</summary>
+        /// <summary>
+        /// On the server: the car that drove harder into the contact deals impact damage to this
+        /// one.
+        /// </summary>
         private void OnHitByVehicle(Vehicle receiver, Vehicle inflicter, ActorCollision collision)
         {
             var attacker = inflicter as DerbyCar;

@@ -2,7 +2,9 @@ using System;
 
 namespace AlvoLor.Core.Commands
 {
-    /// <summary>A named console command; it registers itself with the console when created.</summary>
+    /// <summary>
+    /// A named console command; it registers itself with the console when created.
+    /// </summary>
     public class ConCommand
     {
         private readonly Action<string[]> action;

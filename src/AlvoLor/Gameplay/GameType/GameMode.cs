@@ -13,18 +13,24 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Gameplay.GameType
 {
-    /// <summary>Server-only rules of a match. Its Awake spawns the match's GameState from GameStatePrefab.</summary>
+    /// <summary>
+    /// Server-only rules of a match. Its Awake spawns the match's GameState from GameStatePrefab.
+    /// </summary>
     public class GameMode : MonoBehaviour
     {
         public static BoolConVar ConVarCheats = new BoolConVar("sv_cheats", false, "Allows cheat commands.", ConFlags.Replicate);
 
         public static GameMode Instance { get; private set; }
 
-        /// <summary>Pawns closer than this to a spawn point make it taken.</summary>
+        /// <summary>
+        /// Pawns closer than this to a spawn point make it taken.
+        /// </summary>
         private const float SpawnPointClearance = 4f;
 
         public GameState GameStatePrefab;
-        /// <summary>A networked player object: the PlayerState and the player's PlayerController.</summary>
+        /// <summary>
+        /// A networked player object: the PlayerState and the player's PlayerController.
+        /// </summary>
         public PlayerState PlayerStatePrefab;
         public List<SceneInfo> Scenes = new List<SceneInfo>();
 
@@ -66,7 +72,9 @@ namespace AlvoLor.Gameplay.GameType
             return Scenes;
         }
 
-        /// <summary>Registers the prefabs clients must be able to spawn; runs on clients too, on the prefab.</summary>
+        /// <summary>
+        /// Registers the prefabs clients must be able to spawn; runs on clients too, on the prefab.
+        /// </summary>
         public virtual void RegisterSpawnablePrefabs()
         {
             if (GameStatePrefab != null)
@@ -79,7 +87,9 @@ namespace AlvoLor.Gameplay.GameType
             }
         }
 
-        /// <summary>Adds a bot player with its state and controller at once.</summary>
+        /// <summary>
+        /// Adds a bot player with its state and controller at once.
+        /// </summary>
         public PlayerState AddBot(string name)
         {
             var info = new PlayerInfo { Name = name, IsBot = true, ControllerId = -1 };
@@ -88,7 +98,9 @@ namespace AlvoLor.Gameplay.GameType
             return AddBot(info);
         }
 
-        /// <summary>A known bot (kept across a settings change) joins this game mode.</summary>
+        /// <summary>
+        /// A known bot (kept across a settings change) joins this game mode.
+        /// </summary>
         internal PlayerState AddBot(PlayerInfo info)
         {
             PlayerState state = CreatePlayerState(info);
@@ -98,7 +110,10 @@ namespace AlvoLor.Gameplay.GameType
             return state;
         }
 
-        /// <summary>A client's player joins: its state becomes the connection's player; the profile it sends finishes the join.</summary>
+        /// <summary>
+        /// A client's player joins: its state becomes the connection's player; the profile it
+        /// sends finishes the join.
+        /// </summary>
         internal void AddPlayer(PlayerInfo info)
         {
             PlayerState state = CreatePlayerState(info);
@@ -106,7 +121,9 @@ namespace AlvoLor.Gameplay.GameType
             NetworkServer.AddPlayerForConnection(info.Connection, state.gameObject, info.ControllerId);
         }
 
-        /// <summary>A player left the server: the game mode hears of it, then its pawn and state go.</summary>
+        /// <summary>
+        /// A player left the server: the game mode hears of it, then its pawn and state go.
+        /// </summary>
         internal void RemovePlayer(PlayerInfo info)
         {
             OnPlayerLeft(info);
@@ -137,7 +154,9 @@ namespace AlvoLor.Gameplay.GameType
             OnPlayerRequestedSpawn(info);
         }
 
-        /// <summary>A state and controller linked both ways, with the lowest free 1-based NumId.</summary>
+        /// <summary>
+        /// A state and controller linked both ways, with the lowest free 1-based NumId.
+        /// </summary>
         private PlayerState CreatePlayerState(PlayerInfo info)
         {
             PlayerState state = Instantiate(PlayerStatePrefab);
@@ -165,7 +184,10 @@ namespace AlvoLor.Gameplay.GameType
             OnPlayerFinishedJoining(info);
         }
 
-        /// <summary>The next spawn point of the level (round robin) that no live pawn stands on; any one if all are taken.</summary>
+        /// <summary>
+        /// The next spawn point of the level (round robin) that no live pawn stands on; any one if
+        /// all are taken.
+        /// </summary>
         public Transform ClaimSpawnPoint()
         {
             SceneSettings scene = SceneSettings.Instance;
@@ -192,7 +214,10 @@ namespace AlvoLor.Gameplay.GameType
             return pawn != null && pawn.IsAlive && Vector3.Distance(pawn.Transform.position, point.position) < SpawnPointClearance;
         }
 
-        /// <summary>Spawns the pawn for every client at the spawn point and gives it to the player's controller.</summary>
+        /// <summary>
+        /// Spawns the pawn for every client at the spawn point and gives it to the player's
+        /// controller.
+        /// </summary>
         public Pawn SpawnPlayerPawn(PlayerInfo playerInfo, Pawn pawnPrefab, Transform spawnPoint)
         {
             Pawn pawn = spawnPoint != null ? Instantiate(pawnPrefab, spawnPoint.position, spawnPoint.rotation) : Instantiate(pawnPrefab);
@@ -207,7 +232,10 @@ namespace AlvoLor.Gameplay.GameType
             return pawn;
         }
 
-        /// <summary>The server simulates every vehicle, so a collision one reports (after its damage) is accepted as it comes.</summary>
+        /// <summary>
+        /// The server simulates every vehicle, so a collision one reports (after its damage) is
+        /// accepted as it comes.
+        /// </summary>
         private void AcceptVehicleCollision(Vehicle receiver, Vehicle instigator, ActorCollision collision)
         {
             OnVehicleCollisionAccepted(receiver, instigator, new VehicleCollisionMessage());
@@ -226,7 +254,9 @@ namespace AlvoLor.Gameplay.GameType
             }
         }
 
-        /// <summary>Replaces the player's pawn (if any) with a new one.</summary>
+        /// <summary>
+        /// Replaces the player's pawn (if any) with a new one.
+        /// </summary>
         public virtual void RespawnPlayer(PlayerState playerState)
         {
             Pawn old = playerState.Controller != null ? playerState.Controller.Pawn : null;

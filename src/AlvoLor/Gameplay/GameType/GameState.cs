@@ -10,19 +10,25 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Gameplay.GameType
 {
-    /// <summary>One per match, spawned by the GameMode; exists on the server and on every client.</summary>
+    /// <summary>
+    /// One per match, spawned by the GameMode; exists on the server and on every client.
+    /// </summary>
     public class GameState : NetworkBehaviour
     {
         internal static GameMode PendingGameModePrefab;
 
-        /// <summary>Hits between the same two vehicles closer together than this count as one collision.</summary>
+        /// <summary>
+        /// Hits between the same two vehicles closer together than this count as one collision.
+        /// </summary>
         private const float RecentVehicleCollisionTime = 1f;
 
         private readonly Dictionary<(Vehicle, Vehicle), float> vehicleCollisionTimes = new Dictionary<(Vehicle, Vehicle), float>();
 
         public static GameState Instance { get; private set; }
 
-        /// <summary>The prefab of the match's game mode (clients have only the prefab).</summary>
+        /// <summary>
+        /// The prefab of the match's game mode (clients have only the prefab).
+        /// </summary>
         public GameMode GameModePrefab { get; private set; }
 
         public List<PlayerState> Players { get; } = new List<PlayerState>();
@@ -46,8 +52,9 @@ namespace AlvoLor.Gameplay.GameType
         public event Action<PlayerState, Pawn, Pawn> OnPlayerPawnChangedEvent;
 
         /// <summary>
-        /// Weaver-style SyncVar write (the Network… setters): on a host every server write runs the hook first, even for
-        /// an unchanged value; the field is then set and marked dirty, so remote clients run the hook for it too.
+        /// Weaver-style SyncVar write (the Network… setters): on a host every server write runs
+        /// the hook first, even for an unchanged value; the field is then set and marked dirty, so
+        /// remote clients run the hook for it too.
         /// </summary>
         protected void SetSyncVarHooked<T>(T value, ref T field, uint dirtyBit, Action<T> hook)
         {
@@ -62,9 +69,9 @@ namespace AlvoLor.Gameplay.GameType
         }
 
         /// <summary>
-        /// Weaver-style state sync of the [SyncVar] fields, base class first in declaration order; the n-th field has
-        /// dirty bit 1 &lt;&lt; n, as the Network… setters use. Remote clients run a field's hook for an update, not for
-        /// the initial state.
+        /// Weaver-style state sync of the [SyncVar] fields, base class first in declaration order;
+        /// the n-th field has dirty bit 1 &lt;&lt; n, as the Network… setters use. Remote clients
+        /// run a field's hook for an update, not for the initial state.
         /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool initialState)
         {
@@ -166,7 +173,9 @@ namespace AlvoLor.Gameplay.GameType
         {
         }
 
-        /// <summary>The player with this NumId; null for the default (nobody) or an unknown id.</summary>
+        /// <summary>
+        /// The player with this NumId; null for the default (nobody) or an unknown id.
+        /// </summary>
         public PlayerState GetPlayerState(NetworkInstanceId numId)
         {
             for (int i = 0; i < Players.Count; i++)
@@ -192,7 +201,9 @@ namespace AlvoLor.Gameplay.GameType
             }
         }
 
-        /// <summary>Re-sends each local player's profile blob to the server.</summary>
+        /// <summary>
+        /// Re-sends each local player's profile blob to the server.
+        /// </summary>
         public void SendPlayerProfiles()
         {
             for (int i = 0; i < LocalPlayers.Count; i++)
@@ -212,7 +223,10 @@ namespace AlvoLor.Gameplay.GameType
             Client.Instance.Send(NetplayMsgType.PlayerProfile, new PlayerProfileMessage { ControllerId = player.ControllerId, Data = writer.ToArray() });
         }
 
-        /// <summary>True if the two vehicles already collided just before the current hit (which it records).</summary>
+        /// <summary>
+        /// True if the two vehicles already collided just before the current hit (which it
+        /// records).
+        /// </summary>
         public bool HasRecentVehicleCollision(Vehicle a, Vehicle b)
         {
             float now = NetplayManager.Time, last;
@@ -222,7 +236,9 @@ namespace AlvoLor.Gameplay.GameType
             return recent;
         }
 
-        /// <summary>The session ends (disconnect): the state saves what it must and stops listening.</summary>
+        /// <summary>
+        /// The session ends (disconnect): the state saves what it must and stops listening.
+        /// </summary>
         internal void StopMatch(DisconnectReason reason)
         {
             Stop(reason);

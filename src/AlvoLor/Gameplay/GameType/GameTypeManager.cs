@@ -3,14 +3,18 @@ using UnityEngine;
 
 namespace AlvoLor.Gameplay.GameType
 {
-    /// <summary>The registered game-mode prefabs: every GameMode prefab under Resources/GameModes.</summary>
+    /// <summary>
+    /// The registered game-mode prefabs: every GameMode prefab under Resources/GameModes.
+    /// </summary>
     public static class GameTypeManager
     {
         public const string ResourcesPath = "GameModes";
 
         private static List<GameMode> gameModes;
 
-        /// <summary>The prefab of this name (a client finds the server's game mode by it).</summary>
+        /// <summary>
+        /// The prefab of this name (a client finds the server's game mode by it).
+        /// </summary>
         public static GameMode GetGameMode(string name)
         {
             return GetGameMode<GameMode>() != null ? gameModes.Find(g => g.name == name) : null;

@@ -4,7 +4,10 @@ using AlvoLor.Networking.Tools;
 
 namespace AlvoLor.Networking.Lobby
 {
-    /// <summary>Server side of the lobby: counts ready players and, after a countdown, switches to PendingServerSettings.</summary>
+    /// <summary>
+    /// Server side of the lobby: counts ready players and, after a countdown, switches to
+    /// PendingServerSettings.
+    /// </summary>
     public class LobbyGameMode : GameMode
     {
         private const float DefaultCountdown = 5f;

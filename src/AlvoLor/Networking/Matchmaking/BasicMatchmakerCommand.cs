@@ -2,7 +2,9 @@ using System;
 
 namespace AlvoLor.Networking.Matchmaking
 {
-    /// <summary>One request to the matchmaker; Stop is harmless when it isn't running.</summary>
+    /// <summary>
+    /// One request to the matchmaker; Stop is harmless when it isn't running.
+    /// </summary>
     public abstract class BasicMatchmakerCommand
     {
         public bool IsRunning { get; private set; }
@@ -23,7 +25,9 @@ namespace AlvoLor.Networking.Matchmaking
 
         protected abstract void Execute();
 
-        /// <summary>The matchmaker stand-in (started on first use).</summary>
+        /// <summary>
+        /// The matchmaker stand-in (started on first use).
+        /// </summary>
         protected static UnityEngine.Networking.Match.NetworkMatch MatchMaker
         {
             get
@@ -37,7 +41,9 @@ namespace AlvoLor.Networking.Matchmaking
             }
         }
 
-        /// <summary>Runs a reply only while the command still runs (Stop drops it), and ends the command.</summary>
+        /// <summary>
+        /// Runs a reply only while the command still runs (Stop drops it), and ends the command.
+        /// </summary>
         protected bool Finish()
         {
             bool running = IsRunning;

@@ -2,7 +2,9 @@ using System;
 
 namespace AlvoLor.Networking.Matchmaking
 {
-    /// <summary>Creates a match; private ones are unadvertised. On success the settings carry the MatchInfo.</summary>
+    /// <summary>
+    /// Creates a match; private ones are unadvertised. On success the settings carry the MatchInfo.
+    /// </summary>
     public class CreateMatchCommand : BasicMatchmakerCommand
     {
         private readonly ServerSettings settings;

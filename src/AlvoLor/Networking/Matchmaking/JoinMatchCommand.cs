@@ -4,7 +4,9 @@ using UnityEngine.Networking.Types;
 
 namespace AlvoLor.Networking.Matchmaking
 {
-    /// <summary>Joins a listed match or one given by its id.</summary>
+    /// <summary>
+    /// Joins a listed match or one given by its id.
+    /// </summary>
     public class JoinMatchCommand : BasicMatchmakerCommand
     {
         private readonly NetworkID networkId;

@@ -5,7 +5,9 @@ using UnityEngine.Networking.Types;
 
 namespace AlvoLor.Networking.Matchmaking
 {
-    /// <summary>Lists joinable public matches, leaving out the ignored ones.</summary>
+    /// <summary>
+    /// Lists joinable public matches, leaving out the ignored ones.
+    /// </summary>
     public class ListMatchesCommand : BasicMatchmakerCommand
     {
         public int MaxMatchesPerPage = 10;

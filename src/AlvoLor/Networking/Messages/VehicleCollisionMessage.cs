@@ -2,7 +2,9 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Networking.Messages
 {
-    /// <summary>A client's report of a collision between two vehicles, checked by the server.</summary>
+    /// <summary>
+    /// A client's report of a collision between two vehicles, checked by the server.
+    /// </summary>
     public class VehicleCollisionMessage : MessageBase
     {
     }

@@ -3,7 +3,10 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.Networking.StateSyncing
 {
-    /// <summary>Keeps a networked object's transform and body in step on clients: the server sends them every frame.</summary>
+    /// <summary>
+    /// Keeps a networked object's transform and body in step on clients: the server sends them
+    /// every frame.
+    /// </summary>
     public class StateSynchronizer : NetworkBehaviour
     {
         private Rigidbody body;

@@ -12,7 +12,10 @@ namespace AlvoLor.Tools.Pooling
             get { return instance; }
         }
 
-        /// <summary>Creates a pool of up to <paramref name="size"/> copies of the prefab at the Resources path.</summary>
+        /// <summary>
+        /// Creates a pool of up to <paramref name="size"/> copies of the prefab at the Resources
+        /// path.
+        /// </summary>
         public GameObjectPool CreatePool<T>(string path, int size, bool persistent) where T : Component
         {
             var prefab = ResourcesManager.Load<T>(path);
@@ -34,7 +37,10 @@ namespace AlvoLor.Tools.Pooling
         public Transform Transform { get { return Component.transform; } }
     }
 
-    /// <summary>A ring of reusable instances; GetNext restarts the oldest one (or makes a new one while below size).</summary>
+    /// <summary>
+    /// A ring of reusable instances; GetNext restarts the oldest one (or makes a new one while
+    /// below size).
+    /// </summary>
     public class GameObjectPool
     {
         private readonly Component prefab;

@@ -17,7 +17,9 @@ namespace AlvoLor.Tools.StateMachine
         }
     }
 
-    /// <summary>Holds one current state; changing it exits the old state and enters the new one at once.</summary>
+    /// <summary>
+    /// Holds one current state; changing it exits the old state and enters the new one at once.
+    /// </summary>
     public class StateMachine<TOwner, TState> where TState : State<TOwner>
     {
         public StateMachine(TOwner owner)

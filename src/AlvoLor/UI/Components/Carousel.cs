@@ -5,7 +5,10 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI.Components
 {
-    /// <summary>A row of nodes with one selected; the next/previous buttons move the selection, the content slides to it.</summary>
+    /// <summary>
+    /// A row of nodes with one selected; the next/previous buttons move the selection, the content
+    /// slides to it.
+    /// </summary>
     public class Carousel : MonoBehaviour
     {
         public Button NextButton;
@@ -48,7 +51,9 @@ namespace AlvoLor.UI.Components
             PreviousButton.onClick.AddListener(() => SetSelectedNode(selected - 1));
         }
 
-        /// <summary>Selects a node (clamped to the nodes there are) and raises OnSelectionChanged.</summary>
+        /// <summary>
+        /// Selects a node (clamped to the nodes there are) and raises OnSelectionChanged.
+        /// </summary>
         public void SetSelectedNode(int index)
         {
             if (nodes.Count == 0)

@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI.Components
 {
-    /// <summary>An on/off box; a Button on the same object toggles it.</summary>
+    /// <summary>
+    /// An on/off box; a Button on the same object toggles it.
+    /// </summary>
     public class Checkbox : MonoBehaviour
     {
         public GameObject CheckMark;

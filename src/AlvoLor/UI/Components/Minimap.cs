@@ -7,7 +7,9 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI.Components
 {
-    /// <summary>A top-down map with one indicator per player pawn.</summary>
+    /// <summary>
+    /// A top-down map with one indicator per player pawn.
+    /// </summary>
     public class Minimap : MonoBehaviour
     {
         public class Indicator
@@ -64,7 +66,9 @@ namespace AlvoLor.UI.Components
             return CreateIndicator(player.Controller.Pawn.Transform, PlayerSprite, Color.white);
         }
 
-        /// <summary>Replaces the player's indicator with one that follows the new pawn.</summary>
+        /// <summary>
+        /// Replaces the player's indicator with one that follows the new pawn.
+        /// </summary>
         protected virtual void OnPlayerPawnChanged(PlayerState player, Pawn newPawn, Pawn oldPawn)
         {
             Indicator old = GetIndicator(player);

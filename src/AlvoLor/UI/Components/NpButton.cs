@@ -2,7 +2,9 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI.Components
 {
-    /// <summary>A button that knows its label.</summary>
+    /// <summary>
+    /// A button that knows its label.
+    /// </summary>
     public class NpButton : Button
     {
         private Text text;

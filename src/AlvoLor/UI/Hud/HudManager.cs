@@ -6,8 +6,8 @@ using UnityEngine.SceneManagement;
 namespace AlvoLor.UI.Hud
 {
     /// <summary>
-    /// Holds the scene's HUD root, made on each scene load. A HUD part is found under it or loaded from
-    /// Resources at "Hud/&lt;TypeName&gt;" the first time it is asked for.
+    /// Holds the scene's HUD root, made on each scene load. A HUD part is found under it or loaded
+    /// from Resources at "Hud/&lt;TypeName&gt;" the first time it is asked for.
     /// </summary>
     public class HudManager : Manager<HudManager>
     {
@@ -44,7 +44,9 @@ namespace AlvoLor.UI.Hud
             OnSceneChanged();
         }
 
-        /// <summary>Creates the HUD root of the newly loaded scene.</summary>
+        /// <summary>
+        /// Creates the HUD root of the newly loaded scene.
+        /// </summary>
         public virtual void OnSceneChanged()
         {
             var root = new GameObject("Hud");

@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI.Menus
 {
-    /// <summary>A screen on the main window's stack; MenuManager stacks it, Close pops it.</summary>
+    /// <summary>
+    /// A screen on the main window's stack; MenuManager stacks it, Close pops it.
+    /// </summary>
     public class Menu : MonoBehaviour
     {
         public bool DisableBackButton;
@@ -65,7 +67,10 @@ namespace AlvoLor.UI.Menus
             HasFocus = false;
         }
 
-        /// <summary>Pops this menu, raises OnClosed, gives focus back to the menu below and destroys this one.</summary>
+        /// <summary>
+        /// Pops this menu, raises OnClosed, gives focus back to the menu below and destroys this
+        /// one.
+        /// </summary>
         public virtual void Close()
         {
             MenuManager.CloseMenu(this);

@@ -5,7 +5,9 @@ using UnityEngine.UI;
 
 namespace AlvoLor.UI.Menus
 {
-    /// <summary>A modal box with a title, a text and up to two buttons (Yes/Ok first, No second).</summary>
+    /// <summary>
+    /// A modal box with a title, a text and up to two buttons (Yes/Ok first, No second).
+    /// </summary>
     public class MessageBox : Menu
     {
         public enum MessageBoxOptions
@@ -61,7 +63,9 @@ namespace AlvoLor.UI.Menus
             SetOptions(MessageBoxOptions.Ok);
         }
 
-        /// <summary>Shows and labels the buttons for the options: one OK button, Yes and No, or none.</summary>
+        /// <summary>
+        /// Shows and labels the buttons for the options: one OK button, Yes and No, or none.
+        /// </summary>
         public void SetOptions(MessageBoxOptions newOptions)
         {
             options = newOptions;

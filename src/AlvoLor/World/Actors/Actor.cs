@@ -5,7 +5,9 @@ using UnityEngine.Networking;
 
 namespace AlvoLor.World.Actors
 {
-    /// <summary>A networked world object with health; damage and death raise events.</summary>
+    /// <summary>
+    /// A networked world object with health; damage and death raise events.
+    /// </summary>
     public class Actor : NetworkBehaviour
     {
         [SerializeField]
@@ -37,7 +39,9 @@ namespace AlvoLor.World.Actors
             SetDirtyBit(1u);
         }
 
-        /// <summary>Clients get the server's health, for their HUD.</summary>
+        /// <summary>
+        /// Clients get the server's health, for their HUD.
+        /// </summary>
         public override bool OnSerialize(NetworkWriter writer, bool initialState)
         {
             writer.Write(maxHealth);
@@ -51,7 +55,9 @@ namespace AlvoLor.World.Actors
             health = reader.ReadInt32();
         }
 
-        /// <summary>Applies the damage (simulated damage only raises OnDamaged); dies at 0 HP.</summary>
+        /// <summary>
+        /// Applies the damage (simulated damage only raises OnDamaged); dies at 0 HP.
+        /// </summary>
         public virtual void ApplyDamage(DamageEvent damageEvent)
         {
             if (isDead)

@@ -2,7 +2,10 @@ using UnityEngine;
 
 namespace AlvoLor.World.Actors
 {
-    /// <summary>A collision between two actors as seen by the receiver; Normal points from the other actor to it.</summary>
+    /// <summary>
+    /// A collision between two actors as seen by the receiver; Normal points from the other actor
+    /// to it.
+    /// </summary>
     public class ActorCollision
     {
         public Actor Other;

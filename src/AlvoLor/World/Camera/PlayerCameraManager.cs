@@ -4,13 +4,17 @@ using UnityEngine;
 
 namespace AlvoLor.World.Camera
 {
-    /// <summary>Points a player's camera at a view target through the active camera controller.</summary>
+    /// <summary>
+    /// Points a player's camera at a view target through the active camera controller.
+    /// </summary>
     public class PlayerCameraManager : MonoBehaviour
     {
         [SerializeField]
         private UnityEngine.Camera playerCamera;
 
-        /// <summary>The camera this manager moves; by default the main camera.</summary>
+        /// <summary>
+        /// The camera this manager moves; by default the main camera.
+        /// </summary>
         public UnityEngine.Camera Camera
         {
             get { return playerCamera != null ? playerCamera : (playerCamera = UnityEngine.Camera.main); }
@@ -25,7 +29,10 @@ namespace AlvoLor.World.Camera
             ViewTarget = target;
         }
 
-        /// <summary>Switches to the controller of type T (added on first use); snap jumps straight to its pose.</summary>
+        /// <summary>
+        /// Switches to the controller of type T (added on first use); snap jumps straight to its
+        /// pose.
+        /// </summary>
         public T SetCameraController<T>(bool snap) where T : CameraController
         {
             var controller = GetComponent<T>();

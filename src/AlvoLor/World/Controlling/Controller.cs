@@ -7,7 +7,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Controlling
 {
-    /// <summary>Possesses a pawn and holds the input that drives it.</summary>
+    /// <summary>
+    /// Possesses a pawn and holds the input that drives it.
+    /// </summary>
     public class Controller : MonoBehaviour
     {
         public delegate void PossessPawnHandler(Pawn newPawn, Pawn oldPawn);
@@ -22,7 +24,10 @@ namespace AlvoLor.World.Controlling
 
         public ControllerInput ControllerInput { get; private set; } = new ControllerInput();
 
-        /// <summary>On from the start, so a bot added mid-round drives (DerbyGameMode spawns it at once); rounds switch it off and on.</summary>
+        /// <summary>
+        /// On from the start, so a bot added mid-round drives (DerbyGameMode spawns it at once);
+        /// rounds switch it off and on.
+        /// </summary>
         public bool InputEnabled { get; set; } = true;
 
         public PlayerCameraManager PlayerCameraManager
@@ -42,7 +47,10 @@ namespace AlvoLor.World.Controlling
             ControllerInput.Reset();
         }
 
-        /// <summary>Takes the pawn (null releases it); raises OnPossessPawn, the player's OnPawnChanged and the game state's pawn-change hooks.</summary>
+        /// <summary>
+        /// Takes the pawn (null releases it); raises OnPossessPawn, the player's OnPawnChanged and
+        /// the game state's pawn-change hooks.
+        /// </summary>
         public virtual void Possess(Pawn newPawn)
         {
             var oldPawn = Pawn;

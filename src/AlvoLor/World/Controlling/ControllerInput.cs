@@ -1,12 +1,16 @@
 namespace AlvoLor.World.Controlling
 {
-    /// <summary>One input axis, -1..1.</summary>
+    /// <summary>
+    /// One input axis, -1..1.
+    /// </summary>
     public class InputAxis
     {
         public float Value;
     }
 
-    /// <summary>What a controller asks of its pawn: steer (MoveX), throttle/brake (MoveY), boost (Speed).</summary>
+    /// <summary>
+    /// What a controller asks of its pawn: steer (MoveX), throttle/brake (MoveY), boost (Speed).
+    /// </summary>
     public class ControllerInput
     {
         public readonly InputAxis MoveX = new InputAxis();

@@ -2,7 +2,10 @@ using UnityEngine;
 
 namespace AlvoLor.World.Controlling
 {
-    /// <summary>The controller of a player (human or bot), linked to its PlayerState; a local human drives with the keys.</summary>
+    /// <summary>
+    /// The controller of a player (human or bot), linked to its PlayerState; a local human drives
+    /// with the keys.
+    /// </summary>
     public class PlayerController : Controller
     {
         protected virtual void Update()

@@ -2,7 +2,9 @@ using AlvoLor.World.Actors;
 
 namespace AlvoLor.World.Damage
 {
-    /// <summary>One hit on an actor. IsSimulation marks damage predicted on a client and not applied.</summary>
+    /// <summary>
+    /// One hit on an actor. IsSimulation marks damage predicted on a client and not applied.
+    /// </summary>
     public class DamageEvent
     {
         public Actor Receiver { get; set; }

@@ -5,10 +5,15 @@ using UnityEngine;
 
 namespace Derby.Gameplay.GameModes.Deathmatch
 {
-    /// <summary>Free-for-all on a time limit; wrecked players (humans and bots) respawn while the round runs.</summary>
+    /// <summary>
+    /// Free-for-all on a time limit; wrecked players (humans and bots) respawn while the round
+    /// runs.
+    /// </summary>
     public class DeathmatchGameMode : DestructionGameMode
     {
-        /// <summary>Longer than the death cam's 2 s, so the camera menu doesn't reopen over the new life.</summary>
+        /// <summary>
+        /// Longer than the death cam's 2 s, so the camera menu doesn't reopen over the new life.
+        /// </summary>
         public float RespawnDelay = 4f;
 
         protected override void Awake()

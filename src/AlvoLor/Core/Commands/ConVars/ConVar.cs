@@ -3,7 +3,9 @@ using System.Globalization;
 
 namespace AlvoLor.Core.Commands.ConVars
 {
-    /// <summary>A named console variable; it registers itself with the console when created.</summary>
+    /// <summary>
+    /// A named console variable; it registers itself with the console when created.
+    /// </summary>
     public abstract class ConVar
     {
         protected ConVar(string name, string description, ConFlags flags)

@@ -36,7 +36,9 @@ namespace AlvoLor.IO.Formats.NP
             return nodes.FirstOrDefault(n => n.Name == name);
         }
 
-        /// <summary>Adds a child, replacing any other child with the same name.</summary>
+        /// <summary>
+        /// Adds a child, replacing any other child with the same name.
+        /// </summary>
         public void AddNode(Node node)
         {
             var index = nodes.FindIndex(n => n.Name == node.Name);
@@ -57,7 +59,9 @@ namespace AlvoLor.IO.Formats.NP
             return node;
         }
 
-        /// <summary>Reads this node's bytes into the file and binds the file to this node for later saves.</summary>
+        /// <summary>
+        /// Reads this node's bytes into the file and binds the file to this node for later saves.
+        /// </summary>
         public void ReadFile(NpInternalFile npFile)
         {
             var bytes = GetData();

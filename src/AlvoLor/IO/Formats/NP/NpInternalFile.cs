@@ -2,7 +2,9 @@ using System.IO;
 
 namespace AlvoLor.IO.Formats.NP
 {
-    /// <summary>A file in an NP tree whose bytes are produced and read by the subclass.</summary>
+    /// <summary>
+    /// A file in an NP tree whose bytes are produced and read by the subclass.
+    /// </summary>
     public abstract class NpInternalFile
     {
         protected NpInternalFile(string name)

@@ -3,7 +3,9 @@ using System.IO;
 
 namespace AlvoLor.IO.Formats.NP
 {
-    /// <summary>A key/value store (int, float, string, bool) saved as one NP file.</summary>
+    /// <summary>
+    /// A key/value store (int, float, string, bool) saved as one NP file.
+    /// </summary>
     public class NpPropertiesFile : NpInternalFile
     {
         private readonly Dictionary<string, object> values = new Dictionary<string, object>();

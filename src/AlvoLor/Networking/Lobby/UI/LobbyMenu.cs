@@ -7,7 +7,10 @@ using UnityEngine.UI;
 
 namespace AlvoLor.Networking.Lobby.UI
 {
-    /// <summary>The lobby screen: a row per player, the match countdown and, for the host, a start button. Back leaves the lobby.</summary>
+    /// <summary>
+    /// The lobby screen: a row per player, the match countdown and, for the host, a start button.
+    /// Back leaves the lobby.
+    /// </summary>
     public class LobbyMenu : Menu
     {
         public Button StartButton;
@@ -20,7 +23,9 @@ namespace AlvoLor.Networking.Lobby.UI
 
         public LobbyGameState GameState { get; private set; }
 
-        /// <summary>The lobby game mode; null on clients.</summary>
+        /// <summary>
+        /// The lobby game mode; null on clients.
+        /// </summary>
         public LobbyGameMode GameMode { get; private set; }
 
         protected override void Awake()
@@ -59,7 +64,9 @@ namespace AlvoLor.Networking.Lobby.UI
                 CountdownText.text = string.Format(CountdownFormat, Mathf.CeilToInt(Mathf.Max(0f, GameState.MatchStartTime - NetplayManager.Time)));
         }
 
-        /// <summary>Host only: starts the match countdown.</summary>
+        /// <summary>
+        /// Host only: starts the match countdown.
+        /// </summary>
         public void StartMatch()
         {
             if (GameMode != null)

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.UI.Hud.Parts
 {
-    /// <summary>A part of the heads-up display, placed under HudManager.HudTransform.</summary>
+    /// <summary>
+    /// A part of the heads-up display, placed under HudManager.HudTransform.
+    /// </summary>
     public class HudPart : MonoBehaviour
     {
         protected virtual void Awake()

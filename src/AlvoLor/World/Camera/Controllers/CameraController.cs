@@ -2,12 +2,16 @@ using UnityEngine;
 
 namespace AlvoLor.World.Camera.Controllers
 {
-    /// <summary>Moves the manager's camera towards a pose chosen from the view target.</summary>
+    /// <summary>
+    /// Moves the manager's camera towards a pose chosen from the view target.
+    /// </summary>
     public abstract class CameraController : MonoBehaviour
     {
         public PlayerCameraManager Manager { get; set; }
 
-        /// <summary>Moves the camera by blend (0..1) towards this controller's pose.</summary>
+        /// <summary>
+        /// Moves the camera by blend (0..1) towards this controller's pose.
+        /// </summary>
         public void UpdateCamera(float blend)
         {
             var camera = Manager != null ? Manager.Camera : null;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Camera.Controllers
 {
-    /// <summary>Follows behind and above the view target, looking at it.</summary>
+    /// <summary>
+    /// Follows behind and above the view target, looking at it.
+    /// </summary>
     public class CarThirdPersonCameraController : CameraController
     {
         public float Distance = 7f;

@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Damage.Impacts
 {
-    /// <summary>Damage from a collision: speed along the contact normal above a threshold, scaled.</summary>
+    /// <summary>
+    /// Damage from a collision: speed along the contact normal above a threshold, scaled.
+    /// </summary>
     public static class Impact
     {
         public static int GetDamage(Vector3 relativeVelocity, Vector3 normal, float minSpeed, float damagePerSpeed, float multiplier)

@@ -4,7 +4,9 @@ using UnityEngine.UI;
 
 namespace AlvoLor.Networking.Lobby.UI.Components
 {
-    /// <summary>One player's row in the lobby.</summary>
+    /// <summary>
+    /// One player's row in the lobby.
+    /// </summary>
     public class LobbyPlayerRow : MonoBehaviour
     {
         public Text NameText;

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Base
 {
-    /// <summary>A pawn moved by a rigidbody; reports collisions with other vehicles.</summary>
+    /// <summary>
+    /// A pawn moved by a rigidbody; reports collisions with other vehicles.
+    /// </summary>
     public class Vehicle : Pawn
     {
         public delegate void VehicleCollisionHandler(Vehicle receiver, Vehicle inflicter, ActorCollision collision);
@@ -17,7 +19,9 @@ namespace AlvoLor.World.Actors.Pawns.Vehicles.Base
             get { return body != null ? body : (body = GetComponent<Rigidbody>()); }
         }
 
-        /// <summary>Speed along the vehicle's forward axis, negative when reversing.</summary>
+        /// <summary>
+        /// Speed along the vehicle's forward axis, negative when reversing.
+        /// </summary>
         public float SignedSpeedKmh
         {
             get { return Rigidbody != null ? Vector3.Dot(Rigidbody.velocity, transform.forward) * 3.6f : 0f; }
@@ -33,7 +37,9 @@ namespace AlvoLor.World.Actors.Pawns.Vehicles.Base
             get { return AbsSpeedMs * 3.6f; }
         }
 
-        /// <summary>Raises OnCollidedWithVehicle when another vehicle's rigidbody hits this one.</summary>
+        /// <summary>
+        /// Raises OnCollidedWithVehicle when another vehicle's rigidbody hits this one.
+        /// </summary>
         protected virtual void OnCollisionEnter(Collision collision)
         {
             var other = collision.rigidbody != null ? collision.rigidbody.GetComponent<Vehicle>() : null;

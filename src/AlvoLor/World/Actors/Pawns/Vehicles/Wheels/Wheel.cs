@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Wheels
 {
-    /// <summary>A car wheel: its collider and whether it steers and/or drives.</summary>
+    /// <summary>
+    /// A car wheel: its collider and whether it steers and/or drives.
+    /// </summary>
     public class Wheel : MonoBehaviour
     {
         public bool IsSteering;

@@ -5,7 +5,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Cars.Default
 {
-    /// <summary>A wheeled vehicle driven by its controller's input; wakes its car components.</summary>
+    /// <summary>
+    /// A wheeled vehicle driven by its controller's input; wakes its car components.
+    /// </summary>
     public class Car : Vehicle
     {
         public float MaxSteerAngle = 30f;

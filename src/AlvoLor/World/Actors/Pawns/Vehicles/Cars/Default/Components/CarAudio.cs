@@ -2,7 +2,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Cars.Default.Components
 {
-    /// <summary>Engine loop pitched by speed, crash clips, and child audio sources.</summary>
+    /// <summary>
+    /// Engine loop pitched by speed, crash clips, and child audio sources.
+    /// </summary>
     public class CarAudio : CarComponent
     {
         public AudioClip EngineClip;

@@ -3,7 +3,9 @@ using UnityEngine;
 
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Cars.Default.Components
 {
-    /// <summary>A part of a car, woken by the car's Awake through AwakeComponent.</summary>
+    /// <summary>
+    /// A part of a car, woken by the car's Awake through AwakeComponent.
+    /// </summary>
     public abstract class CarComponent : MonoBehaviour
     {
         public Car Car { get; private set; }

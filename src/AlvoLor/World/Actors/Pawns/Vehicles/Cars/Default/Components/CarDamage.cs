@@ -1,6 +1,8 @@
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Cars.Default.Components
 {
-    /// <summary>The car's damage handling; subclasses add tools.</summary>
+    /// <summary>
+    /// The car's damage handling; subclasses add tools.
+    /// </summary>
     public class CarDamage : CarComponent
     {
     }

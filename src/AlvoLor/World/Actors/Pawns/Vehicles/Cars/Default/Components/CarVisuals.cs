@@ -1,6 +1,8 @@
 namespace AlvoLor.World.Actors.Pawns.Vehicles.Cars.Default.Components
 {
-    /// <summary>The car's looks; subclasses add effects.</summary>
+    /// <summary>
+    /// The car's looks; subclasses add effects.
+    /// </summary>
     public class CarVisuals : CarComponent
     {
     }
