@@ -38,7 +38,11 @@ namespace AlvoLor.Networking.Lobby
             }
             IsMatchStarting = true;
             float startTime = NetplayManager.Time + countdownDuration;
-            (GameState as LobbyGameState)?.SetMatchStarting(true, startTime);
+            LobbyGameState lobbyGameState = GameState as LobbyGameState;
+            if (lobbyGameState != null)
+            {
+                lobbyGameState.SetMatchStarting(true, startTime);
+            }
             EvaluateMatchStartPossible();
             StartCoroutine(StartMatchAt(startTime));
         }
