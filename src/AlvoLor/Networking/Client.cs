@@ -88,13 +88,19 @@ namespace AlvoLor.Networking
         internal void SetServerInfo(ServerInfo info)
         {
             ServerInfo = info;
-            OnServerInfoUpdated?.Invoke(info);
+            if (OnServerInfoUpdated != null)
+            {
+                OnServerInfoUpdated(info);
+            }
         }
 
         internal void Stop(DisconnectReason reason)
         {
             DisconnectReason = reason;
-            OnStopping?.Invoke(reason);
+            if (OnStopping != null)
+            {
+                OnStopping(reason);
+            }
         }
     }
 }

@@ -50,7 +50,10 @@ namespace AlvoLor.Networking
         private void SetMatchStarting(bool isStarting)
         {
             isMatchStarting = isStarting;
-            OnMatchStartingChanged?.Invoke(isStarting, matchStartTime);
+            if (OnMatchStartingChanged != null)
+            {
+                OnMatchStartingChanged(isStarting, matchStartTime);
+            }
         }
     }
 }

@@ -135,10 +135,16 @@ namespace AlvoLor.Networking
             }
             Server.Instance = null;
             Client.Instance = null;
-            client?.Stop(reason);
+            if (client != null)
+            {
+                client.Stop(reason);
+            }
             NetworkClient.ShutdownAll();
             NetworkServer.Shutdown();
-            server?.Stop();
+            if (server != null)
+            {
+                server.Stop();
+            }
             MatchInfo match = NetworkManager.singleton.matchInfo;
             if (server != null && match != null && NetworkManager.singleton.matchMaker != null)
             {

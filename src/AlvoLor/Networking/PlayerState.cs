@@ -164,7 +164,10 @@ namespace AlvoLor.Networking
             {
                 ControllerId = ControllerId, MoveX = input.MoveX.Value, MoveY = input.MoveY.Value, Speed = input.Speed, Enabled = Controller.InputEnabled
             };
-            Client.Instance?.Send(NetplayMsgType.Input, sentInput);
+            if (Client.Instance != null)
+            {
+                Client.Instance.Send(NetplayMsgType.Input, sentInput);
+            }
         }
 
         public virtual void SerializePlayerProfile(NetworkWriter writer)
@@ -224,7 +227,10 @@ namespace AlvoLor.Networking
             {
                 SetDirtyBit(PawnBit);
             }
-            OnPawnChanged?.Invoke(this, newPawn, oldPawn);
+            if (OnPawnChanged != null)
+            {
+                OnPawnChanged(this, newPawn, oldPawn);
+            }
         }
     }
 }

@@ -257,7 +257,10 @@ namespace AlvoLor.Gameplay.GameType
                 LocalPlayers.Add(player);
             }
             OnPlayerStateAdded(player);
-            OnPlayerJoined?.Invoke(player);
+            if (OnPlayerJoined != null)
+            {
+                OnPlayerJoined(player);
+            }
         }
 
         internal void RemovePlayerState(PlayerState player)
@@ -270,7 +273,10 @@ namespace AlvoLor.Gameplay.GameType
             HumanPlayers.Remove(player);
             LocalPlayers.Remove(player);
             OnPlayerStateRemoved(player);
-            OnPlayerLeft?.Invoke(player);
+            if (OnPlayerLeft != null)
+            {
+                OnPlayerLeft(player);
+            }
         }
 
         internal void NotifyPlayerFinishedJoining(PlayerState player)
@@ -287,7 +293,10 @@ namespace AlvoLor.Gameplay.GameType
             {
                 OnLocalPlayerPawnChanged(player, newPawn, oldPawn);
             }
-            OnPlayerPawnChangedEvent?.Invoke(player, newPawn, oldPawn);
+            if (OnPlayerPawnChangedEvent != null)
+            {
+                OnPlayerPawnChangedEvent(player, newPawn, oldPawn);
+            }
         }
 
         protected virtual void OnPlayerStateAdded(PlayerState playerState)

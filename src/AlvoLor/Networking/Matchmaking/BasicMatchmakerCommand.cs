@@ -14,7 +14,10 @@ namespace AlvoLor.Networking.Matchmaking
         public void Start()
         {
             IsRunning = true;
-            OnStarted?.Invoke();
+            if (OnStarted != null)
+            {
+                OnStarted();
+            }
             Execute();
         }
 

@@ -28,12 +28,18 @@ namespace AlvoLor.Networking.Matchmaking
                     }
                     if (!success)
                     {
-                        OnMatchCreationFailed?.Invoke(info);
+                        if (OnMatchCreationFailed != null)
+                        {
+                            OnMatchCreationFailed(info);
+                        }
                         return;
                     }
                     ServerSettings created = settings;
                     created.MatchInfo = match;
-                    OnMatchCreationSuccessful?.Invoke(created);
+                    if (OnMatchCreationSuccessful != null)
+                    {
+                        OnMatchCreationSuccessful(created);
+                    }
                 });
         }
     }

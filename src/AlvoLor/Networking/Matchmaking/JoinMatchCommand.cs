@@ -35,11 +35,17 @@ namespace AlvoLor.Networking.Matchmaking
                 }
                 if (success)
                 {
-                    OnJoinSuccessful?.Invoke(match);
+                    if (OnJoinSuccessful != null)
+                    {
+                        OnJoinSuccessful(match);
+                    }
                 }
                 else
                 {
-                    OnJoinFailed?.Invoke(networkId, info);
+                    if (OnJoinFailed != null)
+                    {
+                        OnJoinFailed(networkId, info);
+                    }
                 }
             });
         }

@@ -40,11 +40,17 @@ namespace AlvoLor.Networking.Matchmaking
                 }
                 if (!success)
                 {
-                    OnListingFailed?.Invoke();
+                    if (OnListingFailed != null)
+                    {
+                        OnListingFailed();
+                    }
                     return;
                 }
-                OnListingReceived?.Invoke(matches.FindAll(m => (ignoredMatches == null || !ignoredMatches.Contains(m.networkId))
-                    && (includeFull || m.currentSize < m.maxSize) && (includeEmpty || m.currentSize > 0)));
+                if (OnListingReceived != null)
+                {
+                    OnListingReceived(matches.FindAll(m => (ignoredMatches == null || !ignoredMatches.Contains(m.networkId))
+                        && (includeFull || m.currentSize < m.maxSize) && (includeEmpty || m.currentSize > 0)));
+                }
             });
         }
     }

@@ -14,7 +14,10 @@ namespace AlvoLor.Networking.Tools
             {
                 yield return null;
             }
-            onReached?.Invoke();
+            if (onReached != null)
+            {
+                onReached();
+            }
         }
     }
 }
