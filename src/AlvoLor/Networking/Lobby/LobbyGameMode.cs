@@ -4,7 +4,10 @@ using AlvoLor.Networking.Tools;
 
 namespace AlvoLor.Networking.Lobby
 {
-    /// <summary>Server side of the lobby: counts ready players and, after a countdown, switches to PendingServerSettings.</summary>
+    /// <summary>
+    /// Server side of the lobby: counts ready players and, after a countdown, switches to
+    /// PendingServerSettings.
+    /// </summary>
     public class LobbyGameMode : GameMode
     {
         private const float DefaultCountdown = 5f;
@@ -35,7 +38,11 @@ namespace AlvoLor.Networking.Lobby
             }
             IsMatchStarting = true;
             float startTime = NetplayManager.Time + countdownDuration;
-            (GameState as LobbyGameState)?.SetMatchStarting(true, startTime);
+            LobbyGameState lobbyGameState = GameState as LobbyGameState;
+            if (lobbyGameState != null)
+            {
+                lobbyGameState.SetMatchStarting(true, startTime);
+            }
             EvaluateMatchStartPossible();
             StartCoroutine(StartMatchAt(startTime));
         }

@@ -2,7 +2,9 @@ using System;
 
 namespace AlvoLor.Networking.Matchmaking
 {
-    /// <summary>Creates a match; private ones are unadvertised. On success the settings carry the MatchInfo.</summary>
+    /// <summary>
+    /// Creates a match; private ones are unadvertised. On success the settings carry the MatchInfo.
+    /// </summary>
     public class CreateMatchCommand : BasicMatchmakerCommand
     {
         private readonly ServerSettings settings;
@@ -26,12 +28,18 @@ namespace AlvoLor.Networking.Matchmaking
                     }
                     if (!success)
                     {
-                        OnMatchCreationFailed?.Invoke(info);
+                        if (OnMatchCreationFailed != null)
+                        {
+                            OnMatchCreationFailed(info);
+                        }
                         return;
                     }
                     ServerSettings created = settings;
                     created.MatchInfo = match;
-                    OnMatchCreationSuccessful?.Invoke(created);
+                    if (OnMatchCreationSuccessful != null)
+                    {
+                        OnMatchCreationSuccessful(created);
+                    }
                 });
         }
     }

@@ -4,7 +4,9 @@ using UnityEngine.Networking.Types;
 
 namespace AlvoLor.Networking.Matchmaking
 {
-    /// <summary>Joins a listed match or one given by its id.</summary>
+    /// <summary>
+    /// Joins a listed match or one given by its id.
+    /// </summary>
     public class JoinMatchCommand : BasicMatchmakerCommand
     {
         private readonly NetworkID networkId;
@@ -33,11 +35,17 @@ namespace AlvoLor.Networking.Matchmaking
                 }
                 if (success)
                 {
-                    OnJoinSuccessful?.Invoke(match);
+                    if (OnJoinSuccessful != null)
+                    {
+                        OnJoinSuccessful(match);
+                    }
                 }
                 else
                 {
-                    OnJoinFailed?.Invoke(networkId, info);
+                    if (OnJoinFailed != null)
+                    {
+                        OnJoinFailed(networkId, info);
+                    }
                 }
             });
         }
