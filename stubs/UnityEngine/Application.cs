@@ -1,11 +1,8 @@
 // Stand-in for the Unity engine (UnityEngine): Application, Screen.
 using System;
-using System.Runtime.InteropServices;
 
 namespace UnityEngine
 {
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-
     public static class Application
     {
         public delegate void LogCallback(string condition, string stackTrace, LogType type);
@@ -17,15 +14,6 @@ namespace UnityEngine
         public static string persistentDataPath { get { return EngineHost.DataPath; } }
         public static string version { get; set; } = "1.0";
         public static int targetFrameRate { get; set; } = -1;
-
-        public static RuntimePlatform platform
-        {
-            get
-            {
-                return RuntimeInformation.IsOSPlatform(OSPlatform.Windows) ? RuntimePlatform.WindowsPlayer
-                    : RuntimeInformation.IsOSPlatform(OSPlatform.OSX) ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-            }
-        }
 
         /// <summary>Records the URL in EngineHost.OpenedUrls; nothing is opened.</summary>
         public static void OpenURL(string url) { EngineHost.OpenedUrls.Add(url); }

@@ -155,26 +155,5 @@ namespace UnityEngine
             g.destroyed = true;
             objects.Remove(g);
         }
-
-        /// <summary>For tests: destroys every object now and resets time, input, scene, caches and quit state.</summary>
-        public static void Reset()
-        {
-            foreach (var g in objects.ToArray())
-                if (!g.destroyed && g.tr.par == null) DestroyNow(g);
-            objects.Clear();
-            behaviours.Clear();
-            bodies.Clear();
-            coroutines.Clear();
-            invokes.Clear();
-            destroys.Clear();
-            assetMode = hold = 0;
-            Time.Reset();
-            Input.Reset();
-            SceneManager.Reset();
-            Resources.cache.Clear();
-            PlayerPrefs.Unload();
-            QuitRequested = false;
-            OpenedUrls.Clear();
-        }
     }
 }

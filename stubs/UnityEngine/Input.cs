@@ -36,8 +36,6 @@ namespace UnityEngine
             pending.Clear();
         }
 
-        internal static void Reset() { lock (pending) pending.Clear(); held.Clear(); down.Clear(); up.Clear(); }
-
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
         public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }

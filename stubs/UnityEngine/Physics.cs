@@ -65,14 +65,6 @@ namespace UnityEngine
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!isKinematic) velocity += Change(force, mode, mass); }
         public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += Change(torque, mode, mass); }
 
-        public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force)
-        {
-            AddForce(force, mode);
-            AddTorque(Vector3.Cross(position - worldCenterOfMass, force), mode);
-        }
-
-        public Vector3 GetPointVelocity(Vector3 worldPoint) { return velocity + Vector3.Cross(angularVelocity, worldPoint - worldCenterOfMass); }
-
         /// <summary>Hits of the body's shapes moved along the direction (tested every 0.1 m up to maxDistance, at most 100 m).</summary>
         public RaycastHit[] SweepTestAll(Vector3 direction, float maxDistance = Mathf.Infinity)
         {
@@ -159,14 +151,6 @@ namespace UnityEngine
         public bool isGrounded { get; private set; }
         public float rpm { get; private set; }
         WheelHit hit;
-
-        public bool GetGroundHit(out WheelHit hit) { hit = this.hit; return isGrounded; }
-
-        public void GetWorldPose(out Vector3 pos, out Quaternion quat)
-        {
-            pos = transform.TransformPoint(center - Vector3.up * suspensionDistance * 0.5f);
-            quat = transform.rotation * Quaternion.Euler(0f, steerAngle, 0f);
-        }
 
         /// <summary>The grounded wheels push the body along its heading, brake it, turn it and stop it skidding sideways.</summary>
         internal static void Drive(Rigidbody body, WheelCollider[] wheels, float dt)

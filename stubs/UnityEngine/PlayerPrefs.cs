@@ -33,8 +33,6 @@ namespace UnityEngine
             }
         }
 
-        internal static void Unload() { lock (gate) store = null; }
-
         static void Remove(string key) { S.Ints.Remove(key); S.Floats.Remove(key); S.Strings.Remove(key); }
 
         public static void SetInt(string key, int value) { lock (gate) { Remove(key); S.Ints[key] = value; } }

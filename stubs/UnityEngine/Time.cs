@@ -19,15 +19,6 @@ namespace UnityEngine
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get { return frames; } }
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
-
-        internal static void Reset()
-        {
-            t = ft = ut = real = 0f;
-            frames = 0;
-            scale = 1f;
-            fixedDeltaTime = 0.02f;
-            inFixed = false;
-        }
     }
 
     public static class Random

@@ -90,9 +90,7 @@ namespace AlvoLor.Gameplay
 
             var path = GetProfilePath(profile.Index);
             Directory.CreateDirectory(Path.GetDirectoryName(path));
-            var temp = path + ".tmp";
-            profile.RootDir.Write(temp);
-            File.Move(temp, path, true);
+            profile.RootDir.Write(path);
         }
 
         /// <summary>Deletes the slot's file and resets the profile to a fresh one in place.</summary>

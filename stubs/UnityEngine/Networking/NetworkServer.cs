@@ -56,29 +56,6 @@ namespace UnityEngine.Networking
 
         public static void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
 
-        public static void ClearHandlers() { handlers.Clear(); }
-
-        public static bool SendToAll(short msgType, MessageBase msg)
-        {
-            bool ok = true;
-            foreach (NetworkConnection conn in connectionList.ToArray()) ok &= conn.Send(msgType, msg);
-            return ok;
-        }
-
-        public static bool SendToReady(GameObject contextObj, short msgType, MessageBase msg)
-        {
-            bool ok = true;
-            foreach (NetworkConnection conn in connectionList.ToArray())
-                if (conn.isReady) ok &= conn.Send(msgType, msg);
-            return ok;
-        }
-
-        public static void SendToClient(int connectionId, short msgType, MessageBase msg)
-        {
-            foreach (NetworkConnection conn in connectionList.ToArray())
-                if (conn.connectionId == connectionId) conn.Send(msgType, msg);
-        }
-
         /// <summary>A remote client that turns ready gets every spawned object, in spawn order.</summary>
         public static void SetClientReady(NetworkConnection conn)
         {
@@ -87,8 +64,6 @@ namespace UnityEngine.Networking
             foreach (NetworkIdentity identity in objects.Values.OrderBy(i => i.netId.Value).ToArray())
                 if (identity != null) SendSpawn(conn, identity);
         }
-
-        public static void SetClientNotReady(NetworkConnection conn) { conn.isReady = false; }
 
         /// <summary>Before a scene change: every client must load it and say it is ready again.</summary>
         public static void SetAllClientsNotReady()
@@ -183,8 +158,6 @@ namespace UnityEngine.Networking
             if (localClientActive) ClientScene.StartLocalObject(identity);
             foreach (NetworkConnection conn in RemoteReady) SendSpawn(conn, identity);
         }
-
-        public static void UnSpawn(GameObject obj) { Forget(obj, false); }
 
         public static void Destroy(GameObject obj) { Forget(obj, true); }
 

@@ -34,12 +34,6 @@ namespace UnityEngine.SceneManagement
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { pending = (sceneName, mode); }
 
-        internal static void Reset()
-        {
-            active = new Scene { handle = ++handles, name = "" };
-            pending = null;
-        }
-
         internal static void LoadPending()
         {
             var (name, mode) = pending.Value;

@@ -84,34 +84,6 @@ namespace UnityEngine.Networking.Match
             Reply(() => callback?.Invoke(found, found ? null : "Match not found"));
         }
 
-        public void DropConnection(NetworkID netId, NodeID dropNodeId, int requestDomain, BasicResponseDelegate callback)
-        {
-            bool found = false;
-            Edit(list =>
-            {
-                foreach (string[] e in list.Where(x => x[0] == Id(netId)))
-                {
-                    e[2] = Math.Max(1, int.Parse(e[2]) - 1).ToString();
-                    found = true;
-                }
-            });
-            Reply(() => callback?.Invoke(found, found ? null : "Match not found"));
-        }
-
-        public void SetMatchAttributes(NetworkID networkId, bool isListed, int requestDomain, BasicResponseDelegate callback)
-        {
-            bool found = false;
-            Edit(list =>
-            {
-                foreach (string[] e in list.Where(x => x[0] == Id(networkId)))
-                {
-                    e[4] = isListed ? "1" : "0";
-                    found = true;
-                }
-            });
-            Reply(() => callback?.Invoke(found, found ? null : "Match not found"));
-        }
-
         private static string Id(NetworkID id) => ((ulong) id).ToString();
 
         private static string Clean(string s) => (s ?? string.Empty).Replace('\t', ' ').Replace('\n', ' ');

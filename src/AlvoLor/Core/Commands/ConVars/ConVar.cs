@@ -31,14 +31,11 @@ namespace AlvoLor.Core.Commands.ConVars
             : base(name, description, flags)
         {
             value = defaultValue;
-            DefaultValue = defaultValue;
             if (onValueChanged != null)
                 OnValueChanged += onValueChanged;
         }
 
         public event Action<T, T> OnValueChanged;
-
-        public T DefaultValue { get; private set; }
 
         public T Value
         {
