@@ -4,7 +4,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-    public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
+    public enum PlayMode { StopSameLayer = 0 }
 
     public sealed class AnimationState
     {
@@ -55,12 +55,6 @@ namespace UnityEngine
             return s;
         }
 
-        public void AddClip(AnimationClip clip, string newName)
-        {
-            var s = State(newName);
-            s.clip = clip;
-        }
-
         public bool isPlaying { get { return states.Any(s => s.Playing); } }
         public bool IsPlaying(string name) { return states.Any(s => s.name == name && s.Playing); }
         public bool Play() { return clip != null && Play(clip.name); }
@@ -76,6 +70,5 @@ namespace UnityEngine
 
         public void CrossFade(string animation, float fadeLength = 0.3f, PlayMode mode = PlayMode.StopSameLayer) { Play(animation, mode); }
         public void Stop() { foreach (var s in states) { s.enabled = false; s.time = 0f; } }
-        public void Stop(string name) { foreach (var s in states.Where(x => x.name == name)) { s.enabled = false; s.time = 0f; } }
     }
 }

@@ -33,11 +33,10 @@ namespace UnityEngine
         public override string ToString() { return content; }
     }
 
-    public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8, Clamp = 1 }
+    public enum WrapMode { Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
     public sealed class Sprite : Object
     {
-        public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
     }
 
     public sealed class AudioClip : Object

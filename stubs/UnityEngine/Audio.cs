@@ -10,9 +10,6 @@ namespace UnityEngine
         public float volume { get; set; } = 1f;
         public float pitch { get; set; } = 1f;
         public bool loop { get; set; }
-        public bool mute { get; set; }
-        public bool playOnAwake { get; set; } = true;
-        public float spatialBlend { get; set; }
 
         /// <summary>Playing while looping, or until the clip's length has passed (scaled by pitch).</summary>
         public bool isPlaying
@@ -28,7 +25,5 @@ namespace UnityEngine
 
         public void Play() { playing = true; paused = false; startedAt = Time.time; }
         public void Stop() { playing = false; paused = false; }
-        public void Pause() { paused = true; }
-        public void UnPause() { paused = false; }
     }
 }

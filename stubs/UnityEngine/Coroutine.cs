@@ -18,8 +18,6 @@ namespace UnityEngine
 
         internal Coroutine(MonoBehaviour owner, IEnumerator routine) { this.owner = owner; stack.Push(routine); }
 
-        internal bool Has(IEnumerator e) { return stack.Contains(e); }
-
         internal void Finish()
         {
             done = true;

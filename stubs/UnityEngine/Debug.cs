@@ -22,13 +22,10 @@ namespace UnityEngine
         static string F(string format, object[] args) { return args == null || args.Length == 0 ? format : string.Format(format, args); }
 
         public static void Log(object message) { Write(LogType.Log, message?.ToString() ?? "Null", ""); }
-        public static void Log(object message, Object context) { Log(message); }
         public static void LogFormat(string format, params object[] args) { Log(F(format, args)); }
         public static void LogWarning(object message) { Write(LogType.Warning, message?.ToString() ?? "Null", ""); }
-        public static void LogWarning(object message, Object context) { LogWarning(message); }
         public static void LogWarningFormat(string format, params object[] args) { LogWarning(F(format, args)); }
         public static void LogError(object message) { Write(LogType.Error, message?.ToString() ?? "Null", ""); }
-        public static void LogError(object message, Object context) { LogError(message); }
         public static void LogErrorFormat(string format, params object[] args) { LogError(F(format, args)); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
     }

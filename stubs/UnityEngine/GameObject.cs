@@ -17,7 +17,6 @@ namespace UnityEngine
         public bool isStatic;
         public string tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, Type.EmptyTypes) { }
 
         public GameObject(string name, params Type[] components)
@@ -36,11 +35,8 @@ namespace UnityEngine
         }
 
         public Transform transform { get { return tr; } }
-        public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return self; } }
         public bool activeInHierarchy { get { return self && (tr.par == null || tr.par.go.activeInHierarchy); } }
-        public Scene scene { get { return tr.root.go.sceneF; } }
-        public bool CompareTag(string t) { return tag == t; }
 
         public void SetActive(bool value)
         {
@@ -122,10 +118,7 @@ namespace UnityEngine
         public T GetComponent<T>() { return (T)(object)GetComponent(typeof(T)); }
         public Component GetComponent(Type type) { return comps.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed); }
         public T[] GetComponents<T>() { return comps.Where(c => c is T && !c.destroyed).Cast<T>().ToArray(); }
-        public Component[] GetComponents(Type type) { return comps.Where(c => type.IsInstanceOfType(c) && !c.destroyed).ToArray(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return GetComponentsInChildren<T>(includeInactive).FirstOrDefault(); }
-        public Component GetComponentInChildren(Type type, bool includeInactive = false)
-        { return (Component)Tree(includeInactive).SelectMany(g => g.GetComponents(type)).FirstOrDefault(); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         { return Tree(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray(); }
         public T GetComponentInParent<T>() { return GetComponentsInParent<T>().FirstOrDefault(); }

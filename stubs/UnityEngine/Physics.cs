@@ -4,14 +4,14 @@
 // slows it, it moves, and its wheels hold it on the collider below them. Then box shapes that overlap are pushed apart with a
 // bouncy impulse (bodies only turn about the vertical, collisions do not spin them) and OnCollisionEnter / OnTriggerEnter are
 // sent when a pair starts to touch. Boxes are tested on their six face axes; a sphere counts as the box around it. Queries
-// (Raycast, RaycastNonAlloc, SweepTestAll) test the same shapes and skip triggers and shapes that contain the ray's start.
+// (RaycastNonAlloc, SweepTestAll) test the same shapes and skip triggers and shapes that contain the ray's start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum ForceMode { Force = 0, Impulse = 1, VelocityChange = 2, Acceleration = 5 }
+    public enum ForceMode { Force = 0, Impulse = 1, Acceleration = 5 }
 
     [Serializable]
     public struct LayerMask
@@ -20,7 +20,6 @@ namespace UnityEngine
         int m_Mask;
 
         public int value { get { return m_Mask; } set { m_Mask = value; } }
-        public static implicit operator int(LayerMask mask) { return mask.m_Mask; }
         public static implicit operator LayerMask(int intVal) { return new LayerMask { m_Mask = intVal }; }
 
         /// <summary>Built-in layers as in Unity; any other name gets the next free user layer (8 and up).</summary>
@@ -52,9 +51,6 @@ namespace UnityEngine
         public bool isKinematic { get; set; }
         public bool useGravity { get; set; } = true;
         public Vector3 centerOfMass { get; set; }
-        public Vector3 worldCenterOfMass { get { return transform.TransformPoint(centerOfMass); } }
-        public Vector3 position { get { return transform.position; } set { transform.position = value; } }
-        public Quaternion rotation { get { return transform.rotation; } set { transform.rotation = value; } }
 
         static Vector3 Change(Vector3 v, ForceMode mode, float mass)
         {
@@ -63,7 +59,6 @@ namespace UnityEngine
         }
 
         public void AddForce(Vector3 force, ForceMode mode = ForceMode.Force) { if (!isKinematic) velocity += Change(force, mode, mass); }
-        public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force) { if (!isKinematic) angularVelocity += Change(torque, mode, mass); }
 
         /// <summary>Hits of the body's shapes moved along the direction (tested every 0.1 m up to maxDistance, at most 100 m).</summary>
         public RaycastHit[] SweepTestAll(Vector3 direction, float maxDistance = Mathf.Infinity)
@@ -130,8 +125,6 @@ namespace UnityEngine
         public Collider collider { get; set; }
         public Vector3 point { get; set; }
         public Vector3 normal { get; set; }
-        public float forwardSlip { get; set; }
-        public float sidewaysSlip { get; set; }
     }
 
     /// <summary>A ray down from the wheel's centre: grounded when it meets a collider within radius + suspensionDistance.</summary>
@@ -142,7 +135,6 @@ namespace UnityEngine
         public Vector3 center { get; set; }
         public float radius { get; set; } = 0.5f;
         public float suspensionDistance { get; set; } = 0.3f;
-        public float mass { get; set; } = 20f;
         public WheelFrictionCurve forwardFriction { get; set; } = new WheelFrictionCurve { extremumSlip = 0.4f, extremumValue = 1f, asymptoteSlip = 0.8f, asymptoteValue = 0.5f, stiffness = 1f };
         public WheelFrictionCurve sidewaysFriction { get; set; } = new WheelFrictionCurve { extremumSlip = 0.2f, extremumValue = 1f, asymptoteSlip = 0.5f, asymptoteValue = 0.75f, stiffness = 1f };
         public float motorTorque { get; set; }
@@ -220,7 +212,6 @@ namespace UnityEngine
         public Collider collider { get; internal set; }
         public ContactPoint[] contacts { get; internal set; } = new ContactPoint[0];
         public Rigidbody rigidbody { get { return collider != null ? collider.attachedRigidbody : null; } }
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
         public GameObject gameObject { get { return collider != null ? collider.gameObject : null; } }
     }
 
@@ -365,9 +356,6 @@ namespace UnityEngine
             hitInfo = hits.FirstOrDefault();
             return hits.Count > 0;
         }
-
-        public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
-        { return Cast(Shapes(), origin, direction, maxDistance, layerMask, null, out hitInfo); }
 
         public static int RaycastNonAlloc(Vector3 origin, Vector3 direction, RaycastHit[] results, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {

@@ -37,13 +37,9 @@ namespace UnityEngine
 
         public static void SetInt(string key, int value) { lock (gate) { Remove(key); S.Ints[key] = value; } }
         public static void SetFloat(string key, float value) { lock (gate) { Remove(key); S.Floats[key] = value; } }
-        public static void SetString(string key, string value) { lock (gate) { Remove(key); S.Strings[key] = value; } }
         public static int GetInt(string key, int defaultValue = 0) { lock (gate) return S.Ints.TryGetValue(key, out var v) ? v : defaultValue; }
         public static float GetFloat(string key, float defaultValue = 0f) { lock (gate) return S.Floats.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static string GetString(string key, string defaultValue = "") { lock (gate) return S.Strings.TryGetValue(key, out var v) ? v : defaultValue; }
-        public static bool HasKey(string key) { lock (gate) return S.Ints.ContainsKey(key) || S.Floats.ContainsKey(key) || S.Strings.ContainsKey(key); }
         public static void DeleteKey(string key) { lock (gate) Remove(key); }
-        public static void DeleteAll() { lock (gate) store = new Store { }; }
 
         public static void Save()
         {

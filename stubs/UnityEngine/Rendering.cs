@@ -31,7 +31,6 @@ namespace UnityEngine
 
     public class Renderer : Component
     {
-        public bool enabled { get; set; } = true;
     }
 
     public sealed class LineRenderer : Renderer
@@ -42,7 +41,6 @@ namespace UnityEngine
         public int positionCount { get { return points.Length; } set { System.Array.Resize(ref points, value); } }
         public void SetVertexCount(int count) { positionCount = count; }
         public void SetPosition(int index, Vector3 position) { points[index] = position; }
-        public Vector3 GetPosition(int index) { return points[index]; }
     }
 
     public sealed class ParticleSystem : Component
@@ -50,17 +48,8 @@ namespace UnityEngine
         float startedAt;
         bool playing;
 
-        public struct MainModule
-        {
-            readonly ParticleSystem ps;
-            internal MainModule(ParticleSystem ps) { this.ps = ps; }
-            public float duration { get { return ps.duration; } set { ps.duration = value; } }
-            public bool loop { get { return ps.loop; } set { ps.loop = value; } }
-        }
-
         public float duration { get; set; } = 5f;
         public bool loop { get; set; }
-        public MainModule main { get { return new MainModule(this); } }
 
         /// <summary>Playing while looping, or until its duration has passed.</summary>
         public bool isPlaying { get { return playing && (loop || Time.time - startedAt < duration); } }

@@ -13,9 +13,6 @@ namespace UnityEngine
         public static float time { get { return inFixed ? ft : t; } }
         public static float deltaTime { get { return inFixed ? fixedDeltaTime : dt; } }
         public static float unscaledTime { get { return ut; } }
-        public static float unscaledDeltaTime { get { return udt; } }
-        public static float realtimeSinceStartup { get { return real; } }
-        public static float fixedTime { get { return ft; } }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static int frameCount { get { return frames; } }
         public static float timeScale { get { return scale; } set { scale = Math.Max(0f, value); } }
@@ -26,7 +23,6 @@ namespace UnityEngine
         static System.Random rng = new System.Random();
 
         public static void InitState(int seed) { rng = new System.Random(seed); }
-        public static float value { get { return (float)rng.NextDouble(); } }
         public static float Range(float min, float max) { return min + (float)rng.NextDouble() * (max - min); }
         public static int Range(int min, int max) { return max <= min ? min : rng.Next(min, max); }
     }

@@ -20,19 +20,13 @@ namespace UnityEngine.Events
             if (call != null) Calls.Add(call);
         }
 
-        protected void Remove(Delegate call) => Calls.RemoveAll(c => c.Equals(call));
-
         protected Delegate[] Snapshot() => Calls.ToArray();
-
-        public void RemoveAllListeners() => Calls.Clear();
     }
 
     [Serializable]
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => Add(call);
-
-        public void RemoveListener(UnityAction call) => Remove(call);
 
         public void Invoke()
         {
@@ -44,8 +38,6 @@ namespace UnityEngine.Events
     public abstract class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => Add(call);
-
-        public void RemoveListener(UnityAction<T0> call) => Remove(call);
 
         public void Invoke(T0 arg0)
         {

@@ -7,30 +7,5 @@ namespace UnityEngine.Networking
     public class SyncVarAttribute : Attribute { public string hook; }
 
     [AttributeUsage(AttributeTargets.Method)]
-    public class ClientRpcAttribute : Attribute { public int channel; }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class TargetRpcAttribute : Attribute { public int channel; }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class CommandAttribute : Attribute { public int channel; }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ServerAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ServerCallbackAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ClientAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Method)]
-    public class ClientCallbackAttribute : Attribute { }
-
-    [AttributeUsage(AttributeTargets.Class)]
-    public class NetworkSettingsAttribute : Attribute
-    {
-        public int channel;
-        public float sendInterval = 0.1f;
-    }
+    public class ClientRpcAttribute : Attribute { }
 }

@@ -119,8 +119,6 @@ namespace UnityEngine.Networking
             msg.Deserialize(reader);
             return msg;
         }
-
-        public void ReadMessage<TMsg>(TMsg msg) where TMsg : MessageBase { msg.Deserialize(reader); }
     }
 
     public class MsgType
@@ -128,18 +126,12 @@ namespace UnityEngine.Networking
         public const short ObjectDestroy = 1;
         public const short Rpc = 2;
         public const short ObjectSpawn = 3;
-        public const short Owner = 4;
-        public const short Command = 5;
         public const short UpdateVars = 8;
-        public const short SpawnFinished = 12;
         public const short Connect = 32;
         public const short Disconnect = 33;
-        public const short Error = 34;
         public const short Ready = 35;
         public const short NotReady = 36;
         public const short AddPlayer = 37;
-        public const short RemovePlayer = 38;
-        public const short Scene = 39;
         public const short Highest = 47;
     }
 }

@@ -18,15 +18,10 @@ namespace UnityEngine.Networking
 
         private NetworkIdentity Identity => identity != null ? identity : (identity = GetComponent<NetworkIdentity>());
 
-        public bool localPlayerAuthority => Identity != null && Identity.localPlayerAuthority;
         public bool isServer => Identity != null && Identity.isServer;
         public bool isClient => Identity != null && Identity.isClient;
         public bool isLocalPlayer => Identity != null && Identity.isLocalPlayer;
-        public bool hasAuthority => Identity != null && Identity.hasAuthority;
         public NetworkInstanceId netId => Identity != null ? Identity.netId : NetworkInstanceId.Zero;
-        public short playerControllerId => Identity != null ? Identity.playerControllerId : (short) -1;
-        public NetworkConnection connectionToServer => Identity != null ? Identity.connectionToServer : null;
-        public NetworkConnection connectionToClient => Identity != null ? Identity.connectionToClient : null;
 
         /// <summary>Writes the field and marks it dirty when the value changed (hooks are the caller's part).</summary>
         public void SetSyncVar<T>(T value, ref T fieldValue, uint dirtyBit)
@@ -87,8 +82,6 @@ namespace UnityEngine.Networking
         public virtual void OnStartLocalPlayer() { }
 
         public virtual void OnStartAuthority() { }
-
-        public virtual void OnStopAuthority() { }
 
         public virtual void OnNetworkDestroy() { }
     }

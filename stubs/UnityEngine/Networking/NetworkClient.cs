@@ -11,7 +11,6 @@ namespace UnityEngine.Networking
         private static readonly List<NetworkClient> clients = new List<NetworkClient>();
 
         public static bool active { get; set; }
-        public static List<NetworkClient> allClients => clients;
 
         public NetworkConnection connection;
         public string serverIp = string.Empty;
@@ -20,8 +19,6 @@ namespace UnityEngine.Networking
         public NetworkClient() { clients.Add(this); }
 
         public Dictionary<short, NetworkMessageDelegate> handlers { get; } = new Dictionary<short, NetworkMessageDelegate>();
-
-        public bool isConnected => connection != null && connection.isConnected;
 
         /// <summary>Connects over TCP; the Connect handler (or Disconnect, when it fails) runs on a later frame.</summary>
         public void Connect(string serverIp, int serverPort)
@@ -166,10 +163,6 @@ namespace UnityEngine.Networking
             }
         }
 
-        public static bool AddPlayer(short playerControllerId) => AddPlayer(readyConnection, playerControllerId, null);
-
-        public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId) => AddPlayer(readyConn, playerControllerId, null);
-
         /// <summary>Asks the server for a player: sends MsgType.AddPlayer with an AddPlayerMessage carrying extraMessage.</summary>
         public static bool AddPlayer(NetworkConnection readyConn, short playerControllerId, MessageBase extraMessage)
         {
@@ -192,8 +185,6 @@ namespace UnityEngine.Networking
             NetworkIdentity identity = prefab.GetComponent<NetworkIdentity>();
             if (identity != null) identity.assetId = prefab.name;
         }
-
-        public static void UnregisterPrefab(GameObject prefab) { prefabs.Remove(prefab.name); }
 
         public static GameObject FindLocalObject(NetworkInstanceId netId)
         {

@@ -49,10 +49,6 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
-
-        public void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
-
         /// <summary>Closes both ends; the other end's Disconnect handler runs.</summary>
         public virtual void Disconnect()
         {
@@ -78,15 +74,11 @@ namespace UnityEngine.Networking
         public NetworkIdentity unetView;
         public GameObject gameObject;
 
-        public PlayerController() { }
-
         public PlayerController(GameObject go, short playerControllerId)
         {
             gameObject = go;
             unetView = go.GetComponent<NetworkIdentity>();
             this.playerControllerId = playerControllerId;
         }
-
-        public bool IsValid => playerControllerId != -1;
     }
 }

@@ -3,11 +3,9 @@ namespace UnityEngine.Networking
 {
     public sealed class NetworkIdentity : MonoBehaviour
     {
-        [SerializeField] private bool m_ServerOnly;
         [SerializeField] private bool m_LocalPlayerAuthority;
         [SerializeField] private string m_AssetId;
 
-        public bool serverOnly { get => m_ServerOnly; set => m_ServerOnly = value; }
         public bool localPlayerAuthority { get => m_LocalPlayerAuthority; set => m_LocalPlayerAuthority = value; }
         /// <summary>The registered prefab clients instantiate for this object (its name).</summary>
         public string assetId { get => m_AssetId; internal set => m_AssetId = value; }

@@ -5,7 +5,6 @@ namespace UnityEngine.Networking
 {
     public struct NetworkInstanceId : IEquatable<NetworkInstanceId>
     {
-        public static NetworkInstanceId Invalid = new NetworkInstanceId(uint.MaxValue);
         internal static NetworkInstanceId Zero = new NetworkInstanceId(0);
 
         private uint m_Value;
@@ -23,9 +22,5 @@ namespace UnityEngine.Networking
         public override int GetHashCode() => (int) m_Value;
 
         public override string ToString() => m_Value.ToString();
-
-        public static bool operator ==(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value == b.m_Value;
-
-        public static bool operator !=(NetworkInstanceId a, NetworkInstanceId b) => a.m_Value != b.m_Value;
     }
 }

@@ -39,11 +39,5 @@ namespace UnityEngine.Networking
             matchMaker = gameObject.GetComponent<NetworkMatch>();
             if (matchMaker == null) matchMaker = gameObject.AddComponent<NetworkMatch>();
         }
-
-        public void StopMatchMaker()
-        {
-            if (matchMaker != null) Destroy(matchMaker);
-            matchMaker = null;
-        }
     }
 }

@@ -10,8 +10,6 @@ namespace UnityEngine.Networking
         private readonly MemoryStream stream;
         private readonly BinaryReader reader;
 
-        public NetworkReader() : this(new byte[0]) { }
-
         public NetworkReader(NetworkWriter writer) : this(writer.ToArray()) { }
 
         public NetworkReader(byte[] buffer)
@@ -19,12 +17,6 @@ namespace UnityEngine.Networking
             stream = new MemoryStream(buffer ?? new byte[0], false);
             reader = new BinaryReader(stream, Encoding.UTF8);
         }
-
-        public uint Position => (uint) stream.Position;
-
-        public int Length => (int) stream.Length;
-
-        public void SeekZero() { stream.Position = 0; }
 
         public char ReadChar() => (char) reader.ReadUInt16();
         public byte ReadByte() => reader.ReadByte();
@@ -37,7 +29,6 @@ namespace UnityEngine.Networking
         public ulong ReadUInt64() => reader.ReadUInt64();
         public float ReadSingle() => reader.ReadSingle();
         public double ReadDouble() => reader.ReadDouble();
-        public decimal ReadDecimal() => reader.ReadDecimal();
         public bool ReadBoolean() => reader.ReadBoolean();
 
         public string ReadString() => Encoding.UTF8.GetString(ReadBytes(reader.ReadUInt16()));
@@ -74,22 +65,6 @@ namespace UnityEngine.Networking
         public Vector3 ReadVector3() => new Vector3(ReadSingle(), ReadSingle(), ReadSingle());
         public Quaternion ReadQuaternion() => new Quaternion(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
         public Color ReadColor() => new Color(ReadSingle(), ReadSingle(), ReadSingle(), ReadSingle());
-
-        /// <summary>Looks the id up among this process's spawned objects (server side first, then client side).</summary>
-        public NetworkIdentity ReadNetworkIdentity()
-        {
-            NetworkInstanceId id = ReadNetworkId();
-            if (id.IsEmpty()) return null;
-            NetworkIdentity identity;
-            if (NetworkServer.active && NetworkServer.objects.TryGetValue(id, out identity)) return identity;
-            return ClientScene.objects.TryGetValue(id, out identity) ? identity : null;
-        }
-
-        public GameObject ReadGameObject()
-        {
-            NetworkIdentity identity = ReadNetworkIdentity();
-            return identity != null ? identity.gameObject : null;
-        }
 
         public TMsg ReadMessage<TMsg>() where TMsg : MessageBase, new()
         {

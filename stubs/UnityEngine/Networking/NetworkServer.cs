@@ -34,8 +34,6 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public static bool Listen(string ipAddress, int serverPort) => Listen(serverPort);
-
         public static void Shutdown()
         {
             Transport.StopListening();
@@ -53,8 +51,6 @@ namespace UnityEngine.Networking
         }
 
         public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
-
-        public static void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
 
         /// <summary>A remote client that turns ready gets every spawned object, in spawn order.</summary>
         public static void SetClientReady(NetworkConnection conn)
@@ -171,12 +167,6 @@ namespace UnityEngine.Networking
                 foreach (NetworkBehaviour b in identity.Behaviours) b.OnNetworkDestroy();
             identity.ClearState();
             if (destroy) Object.Destroy(obj);
-        }
-
-        public static GameObject FindLocalObject(NetworkInstanceId netId)
-        {
-            NetworkIdentity identity;
-            return objects.TryGetValue(netId, out identity) && identity != null ? identity.gameObject : null;
         }
 
         /// <summary>Makes player the connection's player object and spawns it; for the host's own connection it is the local player.</summary>

@@ -16,29 +16,7 @@ namespace UnityEngine.Networking
             writer = new BinaryWriter(stream, Encoding.UTF8);
         }
 
-        public short Position => (short) stream.Position;
-
         public byte[] ToArray() => stream.ToArray();
-
-        public byte[] AsArray() => stream.ToArray();
-
-        public void SeekZero() { stream.SetLength(0); }
-
-        /// <summary>Starts a message: a ushort size (filled by FinishMessage) then the type.</summary>
-        public void StartMessage(short msgType)
-        {
-            SeekZero();
-            writer.Write((ushort) 0);
-            writer.Write(msgType);
-        }
-
-        public void FinishMessage()
-        {
-            long end = stream.Position;
-            stream.Position = 0;
-            writer.Write((ushort) (end - 4));
-            stream.Position = end;
-        }
 
         public void Write(char value) => writer.Write((ushort) value);
         public void Write(byte value) => writer.Write(value);
@@ -51,7 +29,6 @@ namespace UnityEngine.Networking
         public void Write(ulong value) => writer.Write(value);
         public void Write(float value) => writer.Write(value);
         public void Write(double value) => writer.Write(value);
-        public void Write(decimal value) => writer.Write(value);
         public void Write(bool value) => writer.Write(value);
 
         /// <summary>A ushort byte count then UTF-8; null is written as the empty string, as Unity does.</summary>
@@ -64,7 +41,6 @@ namespace UnityEngine.Networking
         }
 
         public void Write(byte[] buffer, int count) => writer.Write(buffer, 0, count);
-        public void Write(byte[] buffer, int offset, int count) => writer.Write(buffer, offset, count);
 
         public void WriteBytesAndSize(byte[] buffer, int count)
         {
@@ -96,11 +72,5 @@ namespace UnityEngine.Networking
         public void Write(Vector3 value) { writer.Write(value.x); writer.Write(value.y); writer.Write(value.z); }
         public void Write(Quaternion value) { writer.Write(value.x); writer.Write(value.y); writer.Write(value.z); writer.Write(value.w); }
         public void Write(Color value) { writer.Write(value.r); writer.Write(value.g); writer.Write(value.b); writer.Write(value.a); }
-
-        public void Write(NetworkIdentity value) => WritePackedUInt32(value != null ? value.netId.Value : 0);
-
-        public void Write(GameObject value) => Write(value != null ? value.GetComponent<NetworkIdentity>() : null);
-
-        public void Write(MessageBase msg) => msg.Serialize(this);
     }
 }

@@ -5,17 +5,12 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene : IEquatable<Scene>
     {
         internal int handle;
         public string name { get; internal set; }
-        public int buildIndex { get { return -1; } }
-        public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
-        public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
         public bool Equals(Scene o) { return handle == o.handle; }
         public override bool Equals(object o) { return o is Scene s && Equals(s); }
         public override int GetHashCode() { return handle; }

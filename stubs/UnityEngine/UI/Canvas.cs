@@ -12,8 +12,6 @@ namespace UnityEngine
         public float alpha = 1f;
 
         public bool interactable = true;
-
-        public bool blocksRaycasts = true;
     }
 
     public static class RectTransformUtility

@@ -21,8 +21,6 @@ namespace UnityEngine.UI
     {
         public enum FitMode { Unconstrained, MinSize, PreferredSize }
 
-        public FitMode horizontalFit;
-
         public FitMode verticalFit;
     }
 }

@@ -5,12 +5,8 @@ namespace UnityEngine.UI
 
     public class ScrollRect : UIBehaviour
     {
-        public RectTransform content;
-
         public Vector2 normalizedPosition;
 
         public float horizontalNormalizedPosition { get => normalizedPosition.x; set => normalizedPosition.x = value; }
-
-        public float verticalNormalizedPosition { get => normalizedPosition.y; set => normalizedPosition.y = value; }
     }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine.UI
 
         public float maxValue { get => m_MaxValue; set { m_MaxValue = value; Set(m_Value); } }
 
-        public bool wholeNumbers { get => m_WholeNumbers; set { m_WholeNumbers = value; Set(m_Value); } }
-
         public virtual float value { get => m_WholeNumbers ? MathF.Round(m_Value) : m_Value; set => Set(value); }
 
         public float normalizedValue
