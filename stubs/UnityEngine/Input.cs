@@ -36,14 +36,7 @@ namespace UnityEngine
             pending.Clear();
         }
 
-        internal static void Reset() { lock (pending) pending.Clear(); held.Clear(); down.Clear(); up.Clear(); }
-
         public static bool GetKey(KeyCode key) { return held.Contains(key); }
-        public static bool GetKeyDown(KeyCode key) { return down.Contains(key); }
         public static bool GetKeyUp(KeyCode key) { return up.Contains(key); }
-        public static float GetAxis(string axisName) { return 0f; }
-        public static Vector3 mousePosition { get { return Vector3.zero; } }
-        public static int touchCount { get { return 0; } }
-        public static Vector3 acceleration { get { return Vector3.zero; } }
     }
 }

@@ -34,8 +34,6 @@ namespace UnityEngine.Networking
             return true;
         }
 
-        public static bool Listen(string ipAddress, int serverPort) => Listen(serverPort);
-
         public static void Shutdown()
         {
             Transport.StopListening();
@@ -54,31 +52,6 @@ namespace UnityEngine.Networking
 
         public static void RegisterHandler(short msgType, NetworkMessageDelegate handler) { handlers[msgType] = handler; }
 
-        public static void UnregisterHandler(short msgType) { handlers.Remove(msgType); }
-
-        public static void ClearHandlers() { handlers.Clear(); }
-
-        public static bool SendToAll(short msgType, MessageBase msg)
-        {
-            bool ok = true;
-            foreach (NetworkConnection conn in connectionList.ToArray()) ok &= conn.Send(msgType, msg);
-            return ok;
-        }
-
-        public static bool SendToReady(GameObject contextObj, short msgType, MessageBase msg)
-        {
-            bool ok = true;
-            foreach (NetworkConnection conn in connectionList.ToArray())
-                if (conn.isReady) ok &= conn.Send(msgType, msg);
-            return ok;
-        }
-
-        public static void SendToClient(int connectionId, short msgType, MessageBase msg)
-        {
-            foreach (NetworkConnection conn in connectionList.ToArray())
-                if (conn.connectionId == connectionId) conn.Send(msgType, msg);
-        }
-
         /// <summary>A remote client that turns ready gets every spawned object, in spawn order.</summary>
         public static void SetClientReady(NetworkConnection conn)
         {
@@ -87,8 +60,6 @@ namespace UnityEngine.Networking
             foreach (NetworkIdentity identity in objects.Values.OrderBy(i => i.netId.Value).ToArray())
                 if (identity != null) SendSpawn(conn, identity);
         }
-
-        public static void SetClientNotReady(NetworkConnection conn) { conn.isReady = false; }
 
         /// <summary>Before a scene change: every client must load it and say it is ready again.</summary>
         public static void SetAllClientsNotReady()
@@ -184,8 +155,6 @@ namespace UnityEngine.Networking
             foreach (NetworkConnection conn in RemoteReady) SendSpawn(conn, identity);
         }
 
-        public static void UnSpawn(GameObject obj) { Forget(obj, false); }
-
         public static void Destroy(GameObject obj) { Forget(obj, true); }
 
         private static void Forget(GameObject obj, bool destroy)
@@ -198,12 +167,6 @@ namespace UnityEngine.Networking
                 foreach (NetworkBehaviour b in identity.Behaviours) b.OnNetworkDestroy();
             identity.ClearState();
             if (destroy) Object.Destroy(obj);
-        }
-
-        public static GameObject FindLocalObject(NetworkInstanceId netId)
-        {
-            NetworkIdentity identity;
-            return objects.TryGetValue(netId, out identity) && identity != null ? identity.gameObject : null;
         }
 
         /// <summary>Makes player the connection's player object and spawns it; for the host's own connection it is the local player.</summary>

@@ -5,17 +5,12 @@ using System.Linq;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene : IEquatable<Scene>
     {
         internal int handle;
         public string name { get; internal set; }
-        public int buildIndex { get { return -1; } }
-        public bool isLoaded { get { return handle != 0; } }
-        public bool IsValid() { return handle != 0; }
-        public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-        public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
         public bool Equals(Scene o) { return handle == o.handle; }
         public override bool Equals(object o) { return o is Scene s && Equals(s); }
         public override int GetHashCode() { return handle; }
@@ -33,12 +28,6 @@ namespace UnityEngine.SceneManagement
         public static Scene GetActiveScene() { return active; }
         public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
         public static void LoadScene(string sceneName, LoadSceneMode mode) { pending = (sceneName, mode); }
-
-        internal static void Reset()
-        {
-            active = new Scene { handle = ++handles, name = "" };
-            pending = null;
-        }
 
         internal static void LoadPending()
         {
