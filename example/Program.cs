@@ -5,6 +5,7 @@
 // sleeping.
 using System;
 using System.Collections.Concurrent;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
@@ -97,8 +98,11 @@ public static class Program
                 return true;
             case "quit":
                 return false;
-            case "wait":
-                for (var end = Time.time + float.Parse(parts[1]); Time.time < end;)
+            case "wait": // a bare `wait` lets one frame pass
+                var seconds = EngineHost.FrameTime;
+                if (parts.Length > 1 && !float.TryParse(parts[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
+                    System.Console.WriteLine("Not a number of seconds: " + parts[1]);
+                for (var end = Time.time + seconds; Time.time < end;)
                     Frame();
                 return true;
             case "pause": // the app goes to the background and comes back

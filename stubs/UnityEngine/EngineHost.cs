@@ -9,13 +9,10 @@ namespace UnityEngine
 {
     public static class EngineHost
     {
-        internal struct Invocation { public MonoBehaviour owner; public string method; public float due; }
-
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
-        internal static readonly List<Invocation> invokes = new List<Invocation>();
         internal static readonly List<(Object obj, float at)> destroys = new List<(Object, float)>();
         internal static int assetMode, hold;
         internal static bool inStep;
@@ -46,7 +43,7 @@ namespace UnityEngine
             for (float end = Time.unscaledTime + seconds - 1e-5f; Time.unscaledTime < end;) Step();
         }
 
-        /// <summary>One frame: scene load, FixedUpdate + physics, Update, coroutines and Invokes, LateUpdate, end-of-frame
+        /// <summary>One frame: scene load, FixedUpdate + physics, Update, coroutines, LateUpdate, end-of-frame
         /// coroutines, destroys; then time advances. A new object's Start runs before its first physics step or Update.</summary>
         public static void Step()
         {
@@ -79,7 +76,6 @@ namespace UnityEngine
             StartNew();
             Each(b => b.started, "Update");
             Tick(false);
-            RunInvokes();
             Each(b => b.started, "LateUpdate");
             Tick(true);
 
@@ -90,7 +86,6 @@ namespace UnityEngine
 
             Time.t += Time.dt;
             Time.ut += Time.udt;
-            Time.real += Time.udt;
             Time.frames++;
         }
 
@@ -115,18 +110,6 @@ namespace UnityEngine
                 if (co.Ready(endOfFrame)) co.Advance();
             }
             coroutines.RemoveAll(c => c.done);
-        }
-
-        static void RunInvokes()
-        {
-            foreach (var i in invokes.ToArray())
-            {
-                if (!invokes.Contains(i)) continue;
-                if (Object.Dead(i.owner)) { invokes.Remove(i); continue; }
-                if (Time.t < i.due) continue;
-                invokes.Remove(i);
-                i.owner.Send(i.method);
-            }
         }
 
         internal static void DestroyNow(Object o)

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal readonly List<Component> comps = new List<Component>();
         internal Transform tr;
         internal bool self = true, isAsset, ddol;
-        internal Scene sceneF;
 
         public int layer;
         public bool isStatic;
@@ -26,10 +25,7 @@ namespace UnityEngine
             tr = (Transform)Component.Make(components.Contains(typeof(RectTransform)) ? typeof(RectTransform) : typeof(Transform), this);
             comps.Add(tr);
             if (!isAsset)
-            {
-                sceneF = SceneManager.active;
                 EngineHost.objects.Add(this);
-            }
             foreach (var t in components)
                 if (t != typeof(Transform) && t != typeof(RectTransform)) AddComponent(t);
         }

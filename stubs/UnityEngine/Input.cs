@@ -18,7 +18,7 @@ namespace UnityEngine
     public static class Input
     {
         internal static readonly HashSet<KeyCode> pending = new HashSet<KeyCode>(), held = new HashSet<KeyCode>(),
-            down = new HashSet<KeyCode>(), up = new HashSet<KeyCode>();
+            up = new HashSet<KeyCode>();
 
         internal static void BeginFrame()
         {
@@ -30,8 +30,6 @@ namespace UnityEngine
             up.Clear();
             up.UnionWith(held);
             held.Clear();
-            down.Clear();
-            down.UnionWith(pending);
             held.UnionWith(pending);
             pending.Clear();
         }

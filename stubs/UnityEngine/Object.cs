@@ -49,7 +49,6 @@ namespace UnityEngine
             if (Dead(g)) return;
             g = g.transform.root.go;
             g.ddol = true;
-            g.sceneF = SceneManagement.SceneManager.ddolScene;
         }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

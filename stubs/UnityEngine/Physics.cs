@@ -120,13 +120,6 @@ namespace UnityEngine
         public float stiffness { get; set; }
     }
 
-    public struct WheelHit
-    {
-        public Collider collider { get; set; }
-        public Vector3 point { get; set; }
-        public Vector3 normal { get; set; }
-    }
-
     /// <summary>A ray down from the wheel's centre: grounded when it meets a collider within radius + suspensionDistance.</summary>
     public sealed class WheelCollider : Collider
     {
@@ -142,7 +135,6 @@ namespace UnityEngine
         public float steerAngle { get; set; }
         public bool isGrounded { get; private set; }
         public float rpm { get; private set; }
-        WheelHit hit;
 
         /// <summary>The grounded wheels push the body along its heading, brake it, turn it and stop it skidding sideways.</summary>
         internal static void Drive(Rigidbody body, WheelCollider[] wheels, float dt)
@@ -187,7 +179,6 @@ namespace UnityEngine
             {
                 var top = w.transform.TransformPoint(w.center) + Vector3.up * w.radius;
                 w.isGrounded = Physics.Cast(shapes, top, Vector3.down, 2f * w.radius + w.suspensionDistance, -1, body, out var h);
-                w.hit = new WheelHit { collider = h.collider, point = h.point, normal = h.normal };
                 if (!w.isGrounded) continue;
                 lift += 2f * w.radius + w.suspensionDistance * 0.5f - h.distance;
                 grounded++;

@@ -5,7 +5,7 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static float t, ft, dt, ut, udt, real;
+        internal static float t, ft, dt, ut, udt;
         internal static int frames;
         internal static bool inFixed;
         static float scale = 1f;

@@ -28,11 +28,9 @@ namespace UnityEngine
             Vector3 wp = position, wsc = lossyScale;
             Quaternion wr = rotation;
             bool was = go.activeInHierarchy;
-            var oldRoot = root.go;
             par?.kids.Remove(this);
             par = p;
             p?.kids.Add(this);
-            if (p == null) go.sceneF = oldRoot.sceneF;
             if (worldPositionStays)
             {
                 position = wp;

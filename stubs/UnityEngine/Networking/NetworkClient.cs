@@ -65,7 +65,6 @@ namespace UnityEngine.Networking
 
         internal static List<PlayerController> localPlayers { get; } = new List<PlayerController>();
         public static bool ready { get; private set; }
-        public static NetworkConnection readyConnection { get; private set; }
         public static Dictionary<NetworkInstanceId, NetworkIdentity> objects { get; } = new Dictionary<NetworkInstanceId, NetworkIdentity>();
 
         /// <summary>Starts the host's own client: both ends in this process, messages delivered directly.</summary>
@@ -89,7 +88,6 @@ namespace UnityEngine.Networking
         {
             if (ready) return false;
             ready = true;
-            readyConnection = conn;
             conn.isReady = true;
             if (conn.peer != null) NetworkServer.SetClientReady(conn.peer);
             else conn.Send(MsgType.Ready, new RawMessage(new NetworkWriter()));
@@ -206,7 +204,6 @@ namespace UnityEngine.Networking
             localPlayers.Clear();
             objects.Clear();
             ready = false;
-            readyConnection = null;
         }
     }
 }

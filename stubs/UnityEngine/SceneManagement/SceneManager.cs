@@ -20,7 +20,6 @@ namespace UnityEngine.SceneManagement
     {
         static int handles = 1;
         internal static Scene active = new Scene { handle = 1, name = "" };
-        internal static readonly Scene ddolScene = new Scene { handle = -1, name = "DontDestroyOnLoad" };
         internal static (string name, LoadSceneMode mode)? pending;
 
         public static event Action<Scene, LoadSceneMode> sceneLoaded;

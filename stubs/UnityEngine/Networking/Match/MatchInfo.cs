@@ -8,7 +8,6 @@ namespace UnityEngine.Networking.Match
         public string address { get; set; }
         public int port { get; set; }
         public NetworkID networkId { get; set; } = NetworkID.Invalid;
-        public NodeID nodeId { get; set; }
 
         public override string ToString() => string.Format("{0} @ {1}:{2}", networkId, address, port);
     }
@@ -16,10 +15,8 @@ namespace UnityEngine.Networking.Match
     public class MatchInfoSnapshot
     {
         public NetworkID networkId { get; set; } = NetworkID.Invalid;
-        public NodeID hostNodeId { get; set; }
         public string name { get; set; }
         public int maxSize { get; set; }
         public int currentSize { get; set; }
-        public bool isPrivate { get; set; }
     }
 }

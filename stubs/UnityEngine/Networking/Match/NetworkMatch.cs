@@ -38,7 +38,7 @@ namespace UnityEngine.Networking.Match
                 list.Add(new[] { Id(id), Clean(matchName), "1", matchSize.ToString(), matchAdvertise ? "1" : "0",
                     Clean(matchPassword), address, port.ToString(), Environment.ProcessId.ToString() });
             });
-            Reply(() => callback?.Invoke(true, null, new MatchInfo { networkId = id, address = address, port = port, nodeId = (NodeID) 1 }));
+            Reply(() => callback?.Invoke(true, null, new MatchInfo { networkId = id, address = address, port = port }));
         }
 
         public void ListMatches(int startPageNumber, int resultPageSize, string matchNameFilter,
@@ -51,8 +51,8 @@ namespace UnityEngine.Networking.Match
                 .Skip(Math.Max(0, startPageNumber) * resultPageSize).Take(resultPageSize)
                 .Select(e => new MatchInfoSnapshot
                 {
-                    networkId = (NetworkID) ulong.Parse(e[0]), hostNodeId = (NodeID) 1, name = e[1],
-                    currentSize = int.Parse(e[2]), maxSize = int.Parse(e[3]), isPrivate = e[5].Length > 0
+                    networkId = (NetworkID) ulong.Parse(e[0]), name = e[1],
+                    currentSize = int.Parse(e[2]), maxSize = int.Parse(e[3])
                 }).ToList();
             Reply(() => callback?.Invoke(true, null, result));
         }
@@ -71,7 +71,7 @@ namespace UnityEngine.Networking.Match
                 else
                 {
                     e[2] = (int.Parse(e[2]) + 1).ToString();
-                    info = new MatchInfo { networkId = netId, address = e[6], port = int.Parse(e[7]), nodeId = (NodeID) int.Parse(e[2]) };
+                    info = new MatchInfo { networkId = netId, address = e[6], port = int.Parse(e[7]) };
                 }
             });
             Reply(() => callback?.Invoke(error == null, error, info));
