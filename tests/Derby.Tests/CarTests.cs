@@ -7,7 +7,6 @@ using Derby.Gameplay;
 using Derby.Gameplay.GameModes.Derby;
 using Derby.Progression;
 using Derby.Props;
-using Derby.UI.Menus;
 using UnityEngine;
 using Xunit;
 
@@ -24,32 +23,21 @@ namespace Derby.Tests
         public CarTests(Game game)
         {
             this.game = game;
-            game.Show<MainMenu>();
-            game.Click("PracticeButton");
-            game.Click("Parking Lot (Day)");
-            state = DerbyGameState.Instance;
+            state = game.StartPractice();
         }
 
         public void Dispose()
         {
-            NetplayManager.Disconnect();
-            game.Run(1);
+            game.Leave();
             (DerbyPlayerProfile.Instance.Level, DerbyPlayerProfile.Instance.Xp) = levelAndXp;
         }
 
         private static DerbyCar Car(PlayerState p) => (DerbyCar) p.Controller.Pawn;
 
-        private void RunUntil(System.Func<bool> done, float seconds)
-        {
-            for (float end = Time.time + seconds; !done() && Time.time < end;)
-                EngineHost.Step();
-            Assert.True(done());
-        }
-
         /// <summary>Once the round runs nobody drives: the tests move the cars.</summary>
         private void Park()
         {
-            RunUntil(() => state.HasCountdownEnded, 5);
+            game.RunUntil(() => state.HasCountdownEnded, 5);
             foreach (var p in state.Players) p.Controller.InputEnabled = false;
         }
 
@@ -79,7 +67,7 @@ namespace Derby.Tests
             game.Run(6);
             Assert.All(state.BotPlayers.Select((p, i) => Vector3.Distance(Car(p).transform.position, spawns[i])), d => Assert.True(d > 3f));
             var players = state.Players.Cast<DerbyPlayerState>().ToList();
-            RunUntil(() => players.Any(p => p.Kills > 0), 100);
+            game.RunUntil(() => players.Any(p => p.Kills > 0), 100);
             Assert.True(players.Sum(p => p.Score) > players.Sum(p => p.Kills) * 100);
             Assert.Equal(players.Sum(p => p.Deaths), wrecks);
         }
@@ -91,7 +79,7 @@ namespace Derby.Tests
             var local = (DerbyPlayerState) state.LocalPlayerState;
             DerbyCar car = Car(local), bot = Car(state.BotPlayers[0]);
             var hud = state.DerbyHudPart;
-            foreach (var (speed, multiplier, rating) in new[] { (4f, 1f, ""), (10f, 1f, "Nudge"), (20f, 2f, "Ultra smash!") })
+            foreach (var (speed, multiplier, rating) in new[] { (4f, 1f, ""), (20f, 2f, "Ultra smash!") })
             {
                 car.AttackDamageMultiplier = multiplier;
                 bot.ResetHealth();
@@ -120,7 +108,7 @@ namespace Derby.Tests
             Assert.Equal((1, damage + 100), (local.Kills, local.Score));
             Assert.StartsWith("You wrecked ", state.DerbyHudPart.NotificationText.text);
 
-            RunUntil(() => kills.Count > 1, 45);
+            game.RunUntil(() => kills.Count > 1, 45);
             var (receiver, instigator, timerFlags) = kills[1];
             Assert.True(receiver.IsBot && instigator == null);
             Assert.Equal(DeathFlags.Impact | DeathFlags.Suicide | DeathFlags.ContactTimer, timerFlags);

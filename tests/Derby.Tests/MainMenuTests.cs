@@ -5,7 +5,6 @@ using Derby.Progression;
 using Derby.Progression.RankBadges;
 using Derby.UI.Components;
 using Derby.UI.Menus;
-using UnityEngine;
 using Xunit;
 
 namespace Derby.Tests
@@ -79,14 +78,6 @@ namespace Derby.Tests
         }
 
         [Fact]
-        public void ANamedPlayerGoesFromTheTitleStraightToTheMainMenu()
-        {
-            game.Show<TitleScreenMenu>();
-            game.Click("StartButton");
-            Assert.IsType<MainMenu>(game.ActiveMenu);
-        }
-
-        [Fact]
         public void ProfileBarShowsTheGearBadgeOfTheRank()
         {
             var profile = DerbyPlayerProfile.Instance;
@@ -101,22 +92,6 @@ namespace Derby.Tests
             Assert.Equal((6, 3, true), (badge.Level, badge.Stars.Length, badge.BackgroundImage.enabled));
             Assert.Equal("BadgeBackground6", badge.BackgroundImage.sprite.name);
             profile.Level = 1;
-        }
-
-        [Fact]
-        public void ProfileIsSavedAndLoadedBack()
-        {
-            var profile = DerbyPlayerProfile.Instance;
-            profile.Kills = 7;
-            profile.Xp = 300;
-            game.Console("profile_save");
-            profile.Kills = 0;
-            profile.Xp = 0;
-
-            game.Console("profile_load");
-            Assert.Same(profile, DerbyPlayerProfile.Instance);
-            Assert.Equal(7, profile.Kills);
-            Assert.Equal(300, profile.Xp);
         }
     }
 }

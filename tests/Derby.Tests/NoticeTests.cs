@@ -2,9 +2,11 @@ using System;
 using System.IO;
 using AlvoLor.Networking;
 using AlvoLor.UI.Menus;
+using Derby.Gameplay.GameModes.Lobby;
 using Derby.UI;
 using Derby.UI.Menus;
 using UnityEngine;
+using UnityEngine.Networking.Match;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -85,13 +87,22 @@ namespace Derby.Tests
         [Fact]
         public void FindNewMatchOpensQuickMatchOnce()
         {
-            game.Show<MainMenu>();
-            MainMenuManager.FindNewMatch = true;
-            ReturnToMainMenu();
-
-            Assert.NotNull(Client.Instance); // quick match ran: it hosts a public lobby when none is listed
-            Assert.False(MainMenuManager.FindNewMatch);
-            NetplayManager.Disconnect();
+            string store = NetworkMatch.storePath;
+            NetworkMatch.storePath = Path.Combine(Directory.CreateTempSubdirectory("derby-matches").FullName, "m.txt");
+            try
+            {
+                game.Show<MainMenu>();
+                MainMenuManager.FindNewMatch = true;
+                ReturnToMainMenu();
+                Assert.False(MainMenuManager.FindNewMatch);
+                var settings = Server.Instance.Settings; // none listed: quick match hosts a public lobby
+                Assert.True(settings.GameMode is DerbyLobbyGameMode && !settings.IsPrivate);
+            }
+            finally
+            {
+                game.Leave();
+                NetworkMatch.storePath = store;
+            }
             ReturnToMainMenu();
             Assert.IsType<MainMenu>(game.ActiveMenu);
         }

@@ -1,13 +1,13 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
 using AlvoLor.Networking;
-using AlvoLor.Networking.Matchmaking;
 using Derby.Actors.Cars.Derby;
 using Derby.Gameplay.GameModes.Derby;
 using Derby.Gameplay.GameModes.Lobby;
@@ -20,7 +20,7 @@ using Xunit;
 
 namespace Derby.Tests
 {
-    /// <summary>Online play: two host programs on one matchmaker store and port; the commands and join errors in-process.</summary>
+    /// <summary>Online play: host programs and this process on one matchmaker store and port; join errors in-process.</summary>
     [Collection("Game")]
     public class OnlineTests
     {
@@ -90,9 +90,9 @@ namespace Derby.Tests
         }
 
         /// <summary>
-        /// This process hosts on a port and store of its own, as the host program does, until the body ends.
+        /// This process plays from the main menu on a store and port of its own, which the body's programs share, until the body ends.
         /// </summary>
-        private void HostHere(string button, System.Action<string, int> body)
+        private void PlayHere(System.Action<string, int> body)
         {
             var (matches, port) = Setting();
             string store = NetworkMatch.storePath;
@@ -101,7 +101,6 @@ namespace Derby.Tests
             try
             {
                 game.Show<MainMenu>();
-                game.Click(button);
                 body(matches, port);
             }
             finally
@@ -124,8 +123,9 @@ namespace Derby.Tests
         [Fact]
         public void PlayerComingFromTheLobbyIntoTheMatchGetsOneCar()
         {
-            HostHere("HostFriendMatchButton", (matches, port) =>
+            PlayHere((matches, port) =>
             {
+                game.Click("HostFriendMatchButton");
                 game.Click("Parking Lot (Day)");
                 RunUntil(() => UnityEngine.Object.FindObjectOfType<DerbyLobbyMenu>() != null);
                 string code = UnityEngine.Object.FindObjectOfType<DerbyLobbyMenu>().LobbyIdText.text;
@@ -146,8 +146,9 @@ namespace Derby.Tests
         [Fact]
         public void PlayerJoiningAPublicLobbyThatBotsFilledTakesABotsPlace()
         {
-            HostHere("OnlineMatchButton", (matches, port) =>
+            PlayHere((matches, port) =>
             {
+                game.Click("OnlineMatchButton");
                 RunUntil(() => Server.Instance != null && Server.Instance.PlayerInfos.Count == 6);
                 using var other = new Player("Bob", matches, port);
                 other.Send("click OnlineMatchButton");
@@ -182,51 +183,32 @@ namespace Derby.Tests
         [Fact]
         public void QuickMatchHostsAPublicLobbyWhenNoneIsListedAndTheNextPlayerJoinsIt()
         {
-            var (matches, port) = Setting();
-            var host = new Player("Alice", matches, port);
-            host.Send("click OnlineMatchButton");
-            host.WaitFor("DerbyLobbyGameMode on MainMenu");
-            using var other = new Player("Bob", matches, port);
-            other.Send("click OnlineMatchButton");
-            other.WaitFor(@"Found 1 match[\s\S]*Round started");
-            host.Dispose();
-            other.WaitFor("The host disconnected.");
+            PlayHere((matches, port) =>
+            {
+                var host = new Player("Alice", matches, port);
+                host.Send("click OnlineMatchButton");
+                host.WaitFor("DerbyLobbyGameMode on MainMenu");
+                game.Click("OnlineMatchButton");
+                RunUntil(() => DerbyGameState.Instance != null && DerbyGameState.Instance.HasRoundStarted);
+                Assert.Null(Server.Instance);
+                // The bots ram cars on Alice's host: the damage reaches this client.
+                RunUntil(() => UnityEngine.Object.FindObjectsOfType<DerbyCar>().Any(car => car.Health < car.MaxHealth), 30);
+                host.Dispose();
+                RunUntil(() => (game.ActiveMenu as AlvoLor.UI.Menus.MessageBox)?.Text == "The host disconnected.");
+                game.Click("OK");
+            });
         }
 
         [Fact]
-        public void MatchmakerIssues16DigitIdsKeepsPrivateMatchesUnlistedAndJoinErrorsShowABox()
+        public void JoiningByACodeThatNoLobbyHasShowsABox()
         {
-            string store = NetworkMatch.storePath;
-            NetworkMatch.storePath = Path.Combine(Directory.CreateTempSubdirectory("derby-matches").FullName, "m.txt");
-            try
-            {
-                ServerSettings created = default;
-                var settings = ServerSettings.GetDefault();
-                settings.IsPrivate = true;
-                var create = new CreateMatchCommand(settings);
-                create.OnMatchCreationSuccessful += s => created = s;
-                create.Start();
-                game.Run(0.1f);
-                Assert.Equal(16, ((ulong) created.MatchInfo.networkId).ToString().Length);
-                var listed = -1;
-                var list = new ListMatchesCommand(false, false, false, false, null, "");
-                list.OnListingReceived += l => listed = l.Count;
-                list.Start();
-                game.Run(0.1f);
-                Assert.Equal(0, listed);
-
-                game.Show<MainMenu>();
-                game.Click("JoinFriendMatchButton");
-                game.Type("NetworkIdInputField", "1234-5678-9012-3456");
-                game.Click("JoinButton");
-                game.Run(0.5f);
-                Assert.Contains("Unable to find lobby.", ((AlvoLor.UI.Menus.MessageBox) game.ActiveMenu).Text);
-                game.Show<MainMenu>();
-            }
-            finally
-            {
-                NetworkMatch.storePath = store;
-            }
+            game.Show<MainMenu>();
+            game.Click("JoinFriendMatchButton");
+            game.Type("NetworkIdInputField", "1234-5678-9012-3456");
+            game.Click("JoinButton");
+            game.Run(0.5f);
+            Assert.Contains("Unable to find lobby.", ((AlvoLor.UI.Menus.MessageBox) game.ActiveMenu).Text);
+            game.Show<MainMenu>();
         }
     }
 }

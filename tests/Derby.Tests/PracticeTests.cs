@@ -37,33 +37,11 @@ namespace Derby.Tests
             (DerbyPlayerProfile.Instance.Level, DerbyPlayerProfile.Instance.Xp) = levelAndXp;
         }
 
-        /// <summary>Main menu, Practice, the first level: the host starts, loads it and the round begins.</summary>
-        private DerbyGameState StartPractice()
-        {
-            game.Show<MainMenu>();
-            game.Click("PracticeButton");
-            game.Click("Parking Lot (Day)");
-            return DerbyGameState.Instance;
-        }
-
-        private void Leave()
-        {
-            NetplayManager.Disconnect();
-            game.Run(1);
-        }
-
         private void AssertBackAtTheMainMenu()
         {
             Assert.Equal("MainMenu", SceneManager.GetActiveScene().name);
             Assert.False(NetworkServer.active || NetworkClient.active);
             Assert.IsType<MainMenu>(game.ActiveMenu);
-        }
-
-        private void RunUntil(System.Func<bool> done, float seconds)
-        {
-            for (float end = Time.time + seconds; !done() && Time.time < end;)
-                EngineHost.Step();
-            Assert.True(done());
         }
 
         [Fact]
@@ -80,7 +58,7 @@ namespace Derby.Tests
                 var hud = state.DerbyHudPart;
                 Assert.True(HudManager.IsHudEnabled && hud.gameObject.activeInHierarchy && hud.CountdownEnabled);
                 Assert.Null(game.ActiveMenu);
-                RunUntil(() => game.ActiveMenu is DeathmatchResultMenu, 135);
+                game.RunUntil(() => game.ActiveMenu is DeathmatchResultMenu, 135);
                 Assert.True(state.HasRoundEnded);
                 var roundEnd = ((ScoreMenu) game.ActiveMenu).RoundEndMenu;
                 Assert.False(HudManager.IsHudEnabled);
@@ -91,13 +69,13 @@ namespace Derby.Tests
                 game.Click("Restart");
                 Assert.True(state.HasRoundStarted && !state.HasRoundEnded && hud.CountdownEnabled);
                 Assert.Null(game.ActiveMenu);
-                RunUntil(() => Game.Find<Button>("QuitButton") != null, 135);
+                game.RunUntil(() => Game.Find<Button>("QuitButton") != null, 135);
                 game.Click("QuitButton");
                 game.Run(1);
             }
             finally
             {
-                if (Server.Instance != null) Leave();
+                game.Leave();
             }
             AssertBackAtTheMainMenu();
         }
@@ -105,7 +83,7 @@ namespace Derby.Tests
         [Fact]
         public void HudCountsDownWithTheSpritesThenShowsTheClockAndRanking()
         {
-            var state = StartPractice();
+            var state = game.StartPractice();
             try
             {
                 var hud = state.DerbyHudPart;
@@ -131,7 +109,7 @@ namespace Derby.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
@@ -143,8 +121,8 @@ namespace Derby.Tests
             profile.Xp = DerbyPlayerProfileManager.GetRank(1).MaxXp - 1;
             try
             {
-                var state = StartPractice();
-                RunUntil(() => game.ActiveMenu is RoundEndMenu, 130);
+                var state = game.StartPractice();
+                game.RunUntil(() => game.ActiveMenu is RoundEndMenu, 130);
                 var menu = (RoundEndMenu) game.ActiveMenu;
                 var progression = state.StatsProgression;
                 Assert.True(progression.RoundXp + progression.ChallengeXp > 0);
@@ -153,24 +131,24 @@ namespace Derby.Tests
                 var ribbons = menu.ChallengeRibbonTemplate.transform.parent.GetComponentsInChildren<ChallengeRibbonDisplay>();
                 Assert.Equal(progression.CompletedChallenges.Keys.OrderBy(c => c.name), ribbons.Select(r => r.Challenge).OrderBy(c => c.name));
 
-                RunUntil(() => menu.LeveledUpBox.gameObject.activeSelf, 1);
+                game.RunUntil(() => menu.LeveledUpBox.gameObject.activeSelf, 1);
                 Assert.Equal(2, menu.LeveledUpBox.Rank.Level);
                 Assert.Equal(1, menu.CurrentRankBadgeDisplay.Rank.Level);
-                RunUntil(() => game.ActiveMenu is DeathmatchResultMenu, 5);
+                game.RunUntil(() => game.ActiveMenu is DeathmatchResultMenu, 5);
                 Assert.Equal((2, 3), (menu.CurrentRankBadgeDisplay.Rank.Level, menu.NextRankBadgeDisplay.Rank.Level));
                 Assert.Equal(string.Format("{0:n0}/{1:n0}", profile.Xp, DerbyPlayerProfileManager.GetRank(2).MaxXp), menu.CurrentXpText.text);
                 Assert.Equal(string.Format(menu.TotalXpTextFormat, progression.RoundXp + progression.ChallengeXp), menu.TotalXpText.text);
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
 
         [Fact]
         public void PauseHidesTheHudResumeBringsItBackAndQuitDisconnects()
         {
-            StartPractice();
+            game.StartPractice();
             try
             {
                 game.Click("PauseButton");
@@ -186,7 +164,7 @@ namespace Derby.Tests
             }
             finally
             {
-                if (Server.Instance != null) Leave();
+                game.Leave();
             }
             AssertBackAtTheMainMenu();
         }
@@ -194,7 +172,7 @@ namespace Derby.Tests
         [Fact]
         public void AWreckByABotShowsTheKillerOnTheDeathCamUntilTheRespawn()
         {
-            var state = StartPractice();
+            var state = game.StartPractice();
             try
             {
                 game.Run(4);
@@ -202,7 +180,7 @@ namespace Derby.Tests
                 var bot = (DerbyPlayerState) state.BotPlayers[0];
                 var pawn = state.LocalPlayerState.Controller.Pawn;
                 pawn.ApplyDamage(new DamageEvent(pawn, bot.Controller.Pawn, pawn.Health));
-                RunUntil(() => game.ActiveMenu is DeathCamMenu, 2.5f);
+                game.RunUntil(() => game.ActiveMenu is DeathCamMenu, 2.5f);
                 var cam = (DeathCamMenu) game.ActiveMenu;
                 Assert.Equal(bot.Name.ToRichText(), cam.NameText.text);
                 Assert.Equal(((DeathmatchGameState) state).GetRankingPosition(bot) + "/" + state.Players.Count, cam.PositionText.text);
@@ -213,7 +191,7 @@ namespace Derby.Tests
             }
             finally
             {
-                Leave();
+                game.Leave();
             }
         }
     }

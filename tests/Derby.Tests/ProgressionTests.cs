@@ -6,13 +6,11 @@ using AlvoLor.UI;
 using AlvoLor.World.Damage;
 using Derby.AI;
 using Derby.Gameplay.GameModes.Deathmatch;
-using Derby.Gameplay.GameModes.Deathmatch.Menus;
 using Derby.Gameplay.GameModes.Derby;
 using Derby.Progression;
 using Derby.Progression.Challenges;
 using Derby.UI.Menus;
 using Derby.UI.Menus.RoundEnd;
-using UnityEngine;
 using Xunit;
 
 namespace Derby.Tests
@@ -43,19 +41,10 @@ namespace Derby.Tests
         private void Practice(float seconds, System.Action<DerbyGameState> body)
         {
             DerbyAiPlayer.ConVarAiEnabled.SetValue(false);
-            game.Show<MainMenu>();
-            game.Click("PracticeButton");
-            game.Click("Parking Lot (Day)");
+            var state = game.StartPractice();
             game.Run(seconds);
-            try { body(DerbyGameState.Instance); }
-            finally { Leave(); DerbyAiPlayer.ConVarAiEnabled.SetValue(true); }
-        }
-
-        private void Leave()
-        {
-            if (Server.Instance == null) return;
-            NetplayManager.Disconnect();
-            game.Run(1);
+            try { body(state); }
+            finally { game.Leave(); DerbyAiPlayer.ConVarAiEnabled.SetValue(true); }
         }
 
         private static T C<T>() where T : Challenge => ChallengeManager.Challenges.OfType<T>().Single();
@@ -86,17 +75,19 @@ namespace Derby.Tests
                 Assert.Equal((2, 2), (P.Level, local.Level));
                 Assert.True(state.DerbyHudPart.LeveledUpNotification.IsShowing);
 
-                for (float end = Time.time + 130; !(game.ActiveMenu is RoundEndMenu) && Time.time < end;) EngineHost.Step();
-                var menu = Assert.IsType<RoundEndMenu>(game.ActiveMenu);
+                game.RunUntil(() => game.ActiveMenu is RoundEndMenu, 130);
+                var menu = (RoundEndMenu) game.ActiveMenu;
                 Assert.Equal(string.Format(menu.RoundXpTextFormat, local.Score), menu.RoundXpText.text);
                 Assert.Contains(C<FirstBloodChallenge>(), progression.CompletedChallenges.Keys);
                 int xp = progression.RoundXp + progression.ChallengeXp, kills = local.Kills, deaths = local.Deaths;
                 int win = ((DeathmatchGameState) state).LocalPlayerRanking == 1 ? 1 : 0;
-                Leave();
+                var rank = (P.Level, P.Xp);
+                game.Leave();
 
+                P.Kills = P.Xp = 0;
                 DerbyPlayerProfileManager.Instance.LoadProfile(0);
-                Assert.Equal((k + kills, d + deaths, played + 1, completed + 1, won + win, score + xp, firstBlood + 1),
-                    (P.Kills, P.Deaths, P.MatchesPlayed, P.MatchesCompleted, P.MatchesWon, P.Score, C<FirstBloodChallenge>().CompletionCount));
+                Assert.Equal((k + kills, d + deaths, played + 1, completed + 1, won + win, score + xp, firstBlood + 1, rank),
+                    (P.Kills, P.Deaths, P.MatchesPlayed, P.MatchesCompleted, P.MatchesWon, P.Score, C<FirstBloodChallenge>().CompletionCount, (P.Level, P.Xp)));
                 Assert.True(P.PlayTime > time + 120);
             });
         }
@@ -144,8 +135,11 @@ namespace Derby.Tests
             Practice(8, state =>
             {
                 Hit(state.LocalPlayerState, state.BotPlayers[0]);
+                int started = 0;
+                state.OnRoundStarted += () => started++;
                 DerbyGameMode.Instance.EndRound();
                 DerbyGameMode.Instance.StartRound();
+                Assert.Equal(1, started);
                 Assert.All(state.Players, p => Assert.Equal(0, ((DerbyPlayerState) p).Deaths));
                 int played = P.MatchesPlayed;
                 game.Run(5);

@@ -1,6 +1,5 @@
 using System.IO;
 using System.Linq;
-using AlvoLor.Networking;
 using AlvoLor.UI;
 using AlvoLor.UI.Menus;
 using AlvoLor.World.Damage;
@@ -28,8 +27,7 @@ namespace Derby.Tests
 
         public void Dispose()
         {
-            if (Server.Instance != null) NetplayManager.Disconnect();
-            game.Run(1);
+            game.Leave();
             TutorialManager.StopTutorial();
             PlayerPrefs.SetInt("HasFinishedTutorial", 1);
             (DerbyPlayerProfile.Instance.Level, DerbyPlayerProfile.Instance.Xp) = levelAndXp;
