@@ -13,6 +13,7 @@ using AlvoLor.World.Actors.Pawns.Vehicles.Base;
 using AlvoLor.World.Controlling;
 using AlvoLor.World.Damage;
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Derby.AI
@@ -126,6 +127,7 @@ namespace Derby.AI
             {
                 PlayerState.OnPawnChanged -= OnPawnChanged;
             }
+            SetCar(null);
 
             // Releases the threat handler's own hooks when the bot goes away.
             ThreatHandler.OnDestroy();
@@ -381,6 +383,8 @@ namespace Derby.AI
             // Ray starts half a metre above the car origin so the road surface is not hit at once.
             var origin = Transform.position + Vector3.up * 0.5f;
             int count = Physics.RaycastNonAlloc(origin, direction, hitBuffer, maxDistance, layerMask);
+            // The hits come back in no order, so the nearest is checked first.
+            Array.Sort(hitBuffer, 0, count, Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance)));
 
             for (int i = 0; i < count; i++)
             {

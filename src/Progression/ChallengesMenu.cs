@@ -45,7 +45,7 @@ namespace Derby.Progression
 		{
 			ChallengeRibbonDisplay ribbonDisplay = Instantiate(ChallengeRibbonTemplate);
 			ribbonDisplay.gameObject.SetActive(true);
-			ribbonDisplay.RectTransform.SetParent(ChallengeRibbonRoot);
+			ribbonDisplay.RectTransform.SetParent(ChallengeRibbonRoot, false);
 			ribbonDisplay.Challenge = challenge;
 
 			// Add click listener

@@ -64,7 +64,7 @@ namespace Derby.Progression
 			var xpProgress = profile.LevelProgress;
 			// Stops easing within 0.01 of the target, so the bar never keeps creeping toward it.
 			if (Mathf.Abs(xpProgress - XpBarFill.fillAmount) > 0.01f)
-				XpBarFill.fillAmount = Mathf.Lerp(XpBarFill.fillAmount, xpProgress, Time.deltaTime*5f);
+				XpBarFill.fillAmount = Mathf.Lerp(XpBarFill.fillAmount, xpProgress, Time.deltaTime*XpBarSpeed);
 		}
 
 		protected virtual void UpdateDetails()

@@ -57,7 +57,6 @@ namespace Derby.Tools
 
 			for (var i = 0; i < chars.Length; i++)
 			{
-				var exp = chars.Length - 1 - i;
 				var charInput = chars[i];
 				var index = Array.IndexOf(encBase, charInput);
 
@@ -67,8 +66,7 @@ namespace Derby.Tools
 					throw new ArgumentException(err);
 				}
 
-				// Math.Pow works in double, so very large values can lose precision.
-				result += (ulong) (index*Math.Pow(numBase, exp));
+				result = result*(ulong) numBase + (ulong) index;
 			}
 
 			return result;

@@ -2,6 +2,7 @@ namespace Derby.Tutorial {
     using System;
     using System.Collections;
     using System.Collections.Generic;
+    using System.Globalization;
     using AlvoLor.Core;
     using Derby.Tutorial.Steps;
     using AlvoLor.Core.Commands;
@@ -193,7 +194,7 @@ namespace Derby.Tutorial {
             }
             XAttribute maxwidthAttribute = element.Attribute("maxWidth");
             float t;
-            if (maxwidthAttribute != null && float.TryParse(maxwidthAttribute.Value, out t)) {
+            if (maxwidthAttribute != null && float.TryParse(maxwidthAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out t)) {
                 msg.MaxWidth = t;
             }
             return msg;
@@ -222,8 +223,9 @@ namespace Derby.Tutorial {
             MenuManager.UseBackButtonToClose = true;
             IsTutorialInProgress = false;
             HasFinishedTutorial = true;
-            // Tears down the current step; index -1 then leaves Step unchanged.
+            // Tears down the current step and forgets it, so a restart doesn't tear it down again.
             SetStep(null);
+            Step = null;
             PlayerPrefs.Save();
             Debug.Log("Tutorial stopped.");
         }
@@ -413,9 +415,9 @@ namespace Derby.Tutorial {
         private static void CmdReloadStep(string[] parameterValues) {
             Manager<TutorialManager>.Instance.tutorialMessages.Clear();
             Manager<TutorialManager>.Instance.LoadTutorialTexts();
-            // Re-enters the current step with the new texts. Its OnDisable then OnEnable rebuild
-            // the box.
-            TutorialManager.SetStep(stepIndex);
+            // Re-enters the current step with the new texts while the tutorial runs. Its OnDisable
+            // then OnEnable rebuild the box.
+            if (IsTutorialInProgress) TutorialManager.SetStep(stepIndex);
         }
 
         #endregion

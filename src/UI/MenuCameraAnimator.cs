@@ -48,7 +48,7 @@ namespace Derby.UI
             // Switches clips at 95% instead of 100% so a new clip starts before the current one
             // ends and stops.
             if (position >= 0.95f)
-                PlayRandomClip(crossFade: false, crossFadeTime: 0.3f);
+                PlayRandomClip(crossFade: true, crossFadeTime: 0.3f);
         }
 
         private void PlayClip(int index, bool crossFade, float crossFadeTime = 0.3f)

@@ -58,13 +58,17 @@ namespace Derby.Tests
                 var hud = state.DerbyHudPart;
                 Assert.True(HudManager.IsHudEnabled && hud.gameObject.activeInHierarchy && hud.CountdownEnabled);
                 Assert.Null(game.ActiveMenu);
+                MenuManager.MainWindow.View.transform.localScale = Vector3.one * 0.5f;
                 game.RunUntil(() => game.ActiveMenu is DeathmatchResultMenu, 135);
+                MenuManager.MainWindow.View.transform.localScale = Vector3.one;
                 Assert.True(state.HasRoundEnded);
                 var roundEnd = ((ScoreMenu) game.ActiveMenu).RoundEndMenu;
                 Assert.False(HudManager.IsHudEnabled);
                 Assert.Equal("Restart", roundEnd.LobbyButton.Text.text);
                 Assert.False(roundEnd.FindNewMatchButton.gameObject.activeSelf || roundEnd.ReturnToLobbyCountdownRoot.gameObject.activeSelf);
-                Assert.Equal(state.Players.Count, Object.FindObjectsOfType<DeathmatchResultRow>().Count(r => r.gameObject.activeInHierarchy));
+                var rows = Object.FindObjectsOfType<DeathmatchResultRow>().Where(r => r.gameObject.activeInHierarchy).ToList();
+                Assert.Equal(state.Players.Count, rows.Count);
+                Assert.All(rows, r => Assert.Equal(Vector3.one, r.transform.localScale));
 
                 game.Click("Restart");
                 Assert.True(state.HasRoundStarted && !state.HasRoundEnded && hud.CountdownEnabled);

@@ -1,8 +1,10 @@
 using System.Linq;
+using AlvoLor.UI;
 using Derby.Progression;
 using Derby.Progression.ChallengeModel.UI;
 using Derby.Progression.Challenges;
 using Derby.UI.Menus;
+using UnityEngine;
 using Xunit;
 
 namespace Derby.Tests
@@ -52,7 +54,10 @@ namespace Derby.Tests
             var revenge = ChallengeManager.Challenges.Single(c => c.Name == "Revenge");
             revenge.CompletionCount = 2;
             game.Show<PlayerProfileMenu>();
+            var canvas = MenuManager.MainWindow.View.transform;
+            canvas.localScale = Vector3.one * 0.5f;
             game.Click("ChallengesButton");
+            canvas.localScale = Vector3.one;
             var menu = (ChallengesMenu) game.ActiveMenu;
             var ribbons = Enumerable.Range(0, menu.ChallengeRibbonRoot.childCount)
                 .Select(i => menu.ChallengeRibbonRoot.GetChild(i).GetComponent<ChallengeRibbonDisplay>())
@@ -60,6 +65,7 @@ namespace Derby.Tests
             Assert.Equal(ChallengeManager.Challenges.Length, ribbons.Count);
             var ribbon = ribbons.Single(r => r.Challenge == revenge);
             Assert.Equal(("x2", revenge.XpReward + " XP"), (ribbon.QuantityText.text, ribbon.XpText.text));
+            Assert.Equal(Vector3.one, ribbon.transform.localScale);
 
             Assert.Same(ChallengeManager.Challenges[0], menu.DetailChallengeRibbonDisplay.Challenge);
             game.Click("Revenge");

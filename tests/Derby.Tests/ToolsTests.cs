@@ -13,6 +13,7 @@ namespace Derby.Tests
             Assert.Equal("10", BaseEncoding.EncodeBase62(62));
             Assert.Equal("0", BaseEncoding.EncodeBase62(0));
             Assert.Equal(123456789UL, BaseEncoding.DecodeBase62(BaseEncoding.EncodeBase62(123456789)));
+            Assert.Equal(ulong.MaxValue, BaseEncoding.DecodeBase62(BaseEncoding.EncodeBase62(ulong.MaxValue)));
             Assert.Equal("FF", BaseEncoding.EncodeHex(255));
             Assert.Equal(255UL, BaseEncoding.DecodeHex("FF\r\n"));
             Assert.Throws<ArgumentException>(() => BaseEncoding.DecodeHex("FG"));

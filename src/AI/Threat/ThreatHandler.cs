@@ -199,6 +199,15 @@ namespace Derby.AI.Threat {
                 gameState.OnPlayerJoined -= OnPlayerJoined;
                 gameState.OnPlayerLeft -= OnPlayerLeft;
             }
+
+            if (Owner.PlayerState != null) {
+                var controller = Owner.PlayerState.Controller;
+                controller.OnPossessPawn -= OnPawnChanged;
+
+                if (controller.Pawn != null) {
+                    controller.Pawn.OnDamaged -= OnDamaged;
+                }
+            }
         }
 
         /// <summary>

@@ -229,10 +229,11 @@ namespace Derby.Gameplay.Racing
             for (var i = 0 ; i < RaceProgress.Length ; i++)
             {
                 var progress = RaceProgress[i];
-                // Finished pawns keep their last progress value; only their position is reassigned
-                // below.
+                // Finished pawns rank ahead of every unfinished pawn, in their finishing order.
                 if (progress.HasFinished)
                 {
+                    progress.CheckpointProgress =
+                        Laps * CheckPoints.Length + 1 + RaceProgress.Length - progress.FinishPosition;
                     continue;
                 }
 

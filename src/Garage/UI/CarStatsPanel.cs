@@ -65,7 +65,7 @@ namespace Derby.Garage.UI
 
 			var newBar = Instantiate(BarTemplate);
 			newBar.gameObject.SetActive(true);
-			newBar.transform.SetParent(BarTemplate.transform.parent);
+			newBar.transform.SetParent(BarTemplate.transform.parent, false);
 			newBar.StatType = carStat.Type;
 			newBar.SetRating(0, true);
 
@@ -89,8 +89,8 @@ namespace Derby.Garage.UI
 
 
 		/// <summary>
-		/// Needs both the shown car and the profile's selected car set, and the selected car must
-		/// carry a CarTuner for the comparison loop.
+		/// Needs both the shown car and the profile's selected car set; a selected car without a
+		/// CarTuner is compared as the shown car itself.
 		/// </summary>
 		private void RefreshStats()
 		{
@@ -114,6 +114,10 @@ namespace Derby.Garage.UI
 				// previous car's ratings.
 				ClearStatRatings();
 				return;
+			}
+			if (selectedTuner == null)
+			{
+				selectedTuner = carTuner;
 			}
 
 			foreach (var bar in Bars)

@@ -24,7 +24,7 @@ namespace Derby.Progression.RankBadges
 			// The base fills the badge's whole rect.
 			badgeBase = Instantiate(BadgeBasePrefab);
 			var badgeRectTransform = badgeBase.RectTransform;
-			badgeRectTransform.SetParent(RectTransform);
+			badgeRectTransform.SetParent(RectTransform, false);
 			badgeRectTransform.FullStretch();
 
 			UpdateDisplay();

@@ -30,11 +30,32 @@ namespace Derby.UI.Components
 		{
 			base.OnPlayerPawnChanged(player, newPawn, oldPawn);
 
+			if (oldPawn != null)
+			{
+				oldPawn.OnDeath -= this.OnPlayerPawnDeath;
+			}
+
 			if (newPawn != null)
 			{
                 // Each new pawn gets a death handler so its marker can be greyed out when it is
                 // wrecked.
                 newPawn.OnDeath += this.OnPlayerPawnDeath;
+			}
+		}
+
+		protected override void OnDestroy()
+		{
+			base.OnDestroy();
+
+			if (AlvoLor.Gameplay.GameType.GameState.Instance != null)
+			{
+				foreach (AlvoLor.Networking.PlayerState player in AlvoLor.Gameplay.GameType.GameState.Instance.Players)
+				{
+					if (player.Controller != null && player.Controller.Pawn != null)
+					{
+						player.Controller.Pawn.OnDeath -= this.OnPlayerPawnDeath;
+					}
+				}
 			}
 		}
 

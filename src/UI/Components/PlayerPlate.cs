@@ -135,7 +135,7 @@ namespace Derby.UI.Components
 			}
 
 			// Damage fill is not visible.
-			if (Math.Abs(this.normalizedDamage) < 0.001 && Mathf.Abs(this.DamageBarFill.fillAmount) > 0.001f)
+			if (Math.Abs(this.normalizedDamage) < 0.001)
 			{
 				this.DamageBarFill.fillAmount = 0.0f;
 			}

@@ -67,6 +67,10 @@ namespace Derby.UI.Components
 
 		protected virtual void OnDestroy()
 		{
+			Window window = MenuManager.MainWindow;
+			if (window != null)
+				window.View.OnMenuStacked -= this.OnMenuStacked;
+
 			DerbyPlayerProfile profile = DerbyPlayerProfile.Instance;
 			profile.OnPlayerNameChanged -= this.OnPlayerNameChanged;
 			profile.OnLevelChanged -= this.OnPlayerLevelChanged;

@@ -577,7 +577,7 @@ namespace Derby.Gameplay.GameModes.Derby
 
 		protected override void OnLocalPlayerPawnChanged(PlayerState player, Pawn newPawn, Pawn oldPawn)
 		{
-			base.OnLocalPlayerPawnChanged(player, newPawn, newPawn);
+			base.OnLocalPlayerPawnChanged(player, newPawn, oldPawn);
 			DerbyCar derbyCar = oldPawn as DerbyCar;
 			DerbyCar derbyCar2 = newPawn as DerbyCar;
 			if (oldPawn != null)

@@ -44,6 +44,11 @@ namespace Derby.Gameplay.GameModes.Destruction {
             ConVarContactInterval.OnValueChanged += OnMaxContactIntervalChanged;
         }
 
+        protected override void OnDestroy() {
+            base.OnDestroy();
+            ConVarContactInterval.OnValueChanged -= OnMaxContactIntervalChanged;
+        }
+
         protected override void Update() {
             base.Update();
             if(HasCountdownEnded && !HasRoundEnded) {

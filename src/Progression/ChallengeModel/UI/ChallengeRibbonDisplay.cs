@@ -51,7 +51,7 @@ namespace Derby.Progression.ChallengeModel.UI
 			Ribbon = Instantiate(challengePrefab);
 
 			var ribbonTransform = Ribbon.RectTransform;
-			ribbonTransform.SetParent(RibbonRoot);
+			ribbonTransform.SetParent(RibbonRoot, false);
 			// The ribbon fills the root rectangle and takes its size from there.
 			ribbonTransform.FullStretch();
 

@@ -125,13 +125,14 @@ namespace Derby.UI.Menus.Multiplayer
             this.SetStatus("Joining lobby...");
             NetplayManager.StartClient(matchInfo);
 
-            // Subscribed only once joining succeeds, so a failed connection to the lobby shows an
+            // Subscribed only once joining succeeds, so a failed connection to the lobby shows one
             // error.
             Client.Instance.OnStopping += this.OnClientStopping;
         }
 
         private void OnClientStopping(DisconnectReason reason)
         {
+            Client.Instance.OnStopping -= this.OnClientStopping;
             this.JoinButton.interactable = true;
             this.SetErrorStatus("Could not connect to the lobby.");
         }

@@ -327,7 +327,7 @@ namespace Derby.UI.Menus.RoundEnd
         {
             var ribbon = Instantiate(ChallengeRibbonTemplate);
             ribbon.gameObject.SetActive(true);
-            ribbon.RectTransform.SetParent(challengeRibbonRoot);
+            ribbon.RectTransform.SetParent(challengeRibbonRoot, false);
             ribbon.SetChallenge(challenge, quantity);
             ribbons.Add(ribbon);
         }

@@ -40,7 +40,7 @@ namespace Derby.UI.Menus.RoundEnd
 
             ribbon = Instantiate(ribbonPrefab);
             var ribbonRT = ribbon.RectTransform;
-            ribbonRT.SetParent(RibbonRoot);
+            ribbonRT.SetParent(RibbonRoot, false);
             ribbonRT.FullStretch();
             ribbon.Challenge = challenge;
 

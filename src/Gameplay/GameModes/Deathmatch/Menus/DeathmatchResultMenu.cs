@@ -53,7 +53,7 @@ namespace Derby.Gameplay.GameModes.Deathmatch.Menus
 			row.name = "Row_" + player.Name;
 			
 			RectTransform rectTransform = row.GetComponent<RectTransform>();
-			rectTransform.SetParent(RowsRoot);
+			rectTransform.SetParent(RowsRoot, false);
 			
 			// The row shows a one-based place, so index 0 is shown as "1.".
 			row.SetPlayer(player, playerRankIndex + 1);

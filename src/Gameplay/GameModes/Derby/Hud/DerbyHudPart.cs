@@ -445,7 +445,7 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
                 var star = Instantiate(HitRatingStarTemplate);
                 star.gameObject.SetActive(true);
                 // Clones go under the template's parent so the template's layout positions them.
-                star.transform.SetParent(HitRatingStarTemplate.transform.parent);
+                star.transform.SetParent(HitRatingStarTemplate.transform.parent, false);
                 hitRatingStars[i] = star;
             }
         }

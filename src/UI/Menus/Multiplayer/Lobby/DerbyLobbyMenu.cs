@@ -298,7 +298,7 @@ namespace Derby.UI.Menus.Multiplayer.Lobby
             // We don't need to handle this for the start button, since it's owned by LobbyMenu
             if (this.GameMode != null)
             {
-                this.StartWithBotsButton.interactable = !isStarting;
+                this.StartWithBotsButton.interactable = !isStarting && ((DerbyLobbyGameMode) this.GameMode).CanStartWithBots;
             }
         }
 

@@ -27,11 +27,28 @@ namespace Derby.UI.Menus.Multiplayer.Lobby
         {
             // Rows in this lobby expect DerbyPlayerState; any other player state makes the cast
             // throw.
+            if (this.DerbyPlayer != null)
+            {
+                this.DerbyPlayer.OnLevelChanged -= this.OnPlayerLevelChanged;
+            }
             this.DerbyPlayer = (DerbyPlayerState) newPlayer;
             // Refreshes the rank badge when the player's level changes.
-            this.DerbyPlayer.OnLevelChanged += (int state) => this.UpdateUi();
+            this.DerbyPlayer.OnLevelChanged += this.OnPlayerLevelChanged;
 
             base.SetPlayer(newPlayer);
+        }
+
+        protected virtual void OnDestroy()
+        {
+            if (this.DerbyPlayer != null)
+            {
+                this.DerbyPlayer.OnLevelChanged -= this.OnPlayerLevelChanged;
+            }
+        }
+
+        private void OnPlayerLevelChanged(int level)
+        {
+            this.UpdateUi();
         }
 
         protected override void UpdateUi()

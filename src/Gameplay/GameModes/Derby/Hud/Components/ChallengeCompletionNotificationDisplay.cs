@@ -92,7 +92,7 @@ namespace Derby.Gameplay.GameModes.Derby.Hud.Components
                 ribbon = Instantiate(prefab);
 
                 var ribbonRt = ribbon.RectTransform;
-                ribbonRt.SetParent(RibbonRoot);
+                ribbonRt.SetParent(RibbonRoot, false);
                 ribbonRt.FullStretch();
 
                 ribbon.Challenge = Challenge;
