@@ -373,6 +373,9 @@ namespace Derby.AI
         /// </summary>
         private readonly RaycastHit[] hitBuffer = new RaycastHit[20];
 
+        private static readonly Comparer<RaycastHit> HitDistanceComparer =
+            Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance));
+
         public bool IsObjectInWay(Vector3 direction, float maxDistance, bool staticObjectsOnly, out RaycastHit hit)
         {
             return IsObjectInWay(direction, maxDistance, -1, staticObjectsOnly, out hit);
@@ -384,7 +387,7 @@ namespace Derby.AI
             var origin = Transform.position + Vector3.up * 0.5f;
             int count = Physics.RaycastNonAlloc(origin, direction, hitBuffer, maxDistance, layerMask);
             // The hits come back in no order, so the nearest is checked first.
-            Array.Sort(hitBuffer, 0, count, Comparer<RaycastHit>.Create((a, b) => a.distance.CompareTo(b.distance)));
+            Array.Sort(hitBuffer, 0, count, HitDistanceComparer);
 
             for (int i = 0; i < count; i++)
             {
