@@ -84,7 +84,7 @@ namespace Derby.AI
         public StateMachine<DerbyAiPlayer, DerbyAiState> GoalStateMachine;
         public StateMachine<DerbyAiPlayer, DerbyAiState> MoveStateMachine;
 
-        private float lastStuckTime = 0f;
+        private float lastNotStuckTime = 0f;
         private Vector3 lastNotStuckPosition;
         
         public bool ShowDebug;
@@ -189,11 +189,11 @@ namespace Derby.AI
             // throttle is given; a car parked on purpose never becomes stuck.
             if (Car.AbsSpeedKmh > StuckSpeedThreshold || MoveStateMachine.CurrentState is DistanceState || Math.Abs(ControllerInput.MoveY.Value) < 0.001f)
             {
-                lastStuckTime = Time.time;
+                lastNotStuckTime = Time.time;
                 lastNotStuckPosition = Car.Transform.position;
             }
 
-            float timeDiff = Time.time - lastStuckTime;
+            float timeDiff = Time.time - lastNotStuckTime;
             if (timeDiff < StuckTime)
             {
                 IsStuck = false;
