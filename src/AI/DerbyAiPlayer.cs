@@ -296,11 +296,11 @@ namespace Derby.AI
         public void SteerTowards(Vector3 position)
         {
             Vector3 carSpaceDirection = Transform.InverseTransformDirection(position - Transform.position);
-            Quaternion fromQuaternion2 = Quaternion.LookRotation(carSpaceDirection);
+            Quaternion rotationToPosition = Quaternion.LookRotation(carSpaceDirection);
 
             // Euler y is 0..360; converting it to a signed angle makes targets on the left
             // negative.
-            float angle = fromQuaternion2.eulerAngles.y.SignAngle();
+            float angle = rotationToPosition.eulerAngles.y.SignAngle();
 
             SetSteerAngle(angle);
         }
