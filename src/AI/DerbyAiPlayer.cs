@@ -421,10 +421,10 @@ namespace Derby.AI
             for (int i = 0; i < hits.Length; i++)
             {
                 var hit = hits[i];
-                var obj = hit.transform.gameObject;
+                var hitObject = hit.transform.gameObject;
 
                 // Only objects that are both static and carry a rigidbody count as blocking.
-                if (!obj.isStatic || obj.GetComponent<Rigidbody>() == null)
+                if (!hitObject.isStatic || hitObject.GetComponent<Rigidbody>() == null)
                 {
                     continue;
                 }
