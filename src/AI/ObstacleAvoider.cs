@@ -92,9 +92,7 @@ namespace Derby.AI
             // The sign of the cross product's y tells which side the wall faces, and the steer
             // goes the other way, giving a full -1 or 1.
             float realAngleBetween = (180f - angleBetween) * Mathf.Sign(cross.y);
-            float invert = realAngleBetween >= 0f ? -1f : 1f;
-
-            return invert;
+            return realAngleBetween >= 0f ? -1f : 1f;
         }
 
         public void ApplyInputToCar()
