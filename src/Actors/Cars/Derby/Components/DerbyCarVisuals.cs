@@ -53,7 +53,7 @@ namespace Derby.Actors.Cars.Derby.Components {
             nitroEffects = new ParticleSystem[ExhaustEmissionRoots.Length];
 
             for (int i = 0; i < ExhaustEmissionRoots.Length; i++) {
-                var effect = (ParticleSystem) GameObject.Instantiate(NitroEffectPrefab);
+                var effect = GameObject.Instantiate(NitroEffectPrefab);
                 // Stopped right away so the effect does not show before nitro is used.
                 effect.Stop(true);
 
