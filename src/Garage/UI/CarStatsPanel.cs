@@ -138,18 +138,17 @@ namespace Derby.Garage.UI
 		}
 
 		/// <summary>
-		/// The parameter names run opposite to the caller: the first argument is the selected car's
-		/// rating and becomes the bar's value, and the second is the shown car's rating used for
-		/// comparison.
+		/// The first argument is the selected car's rating and becomes the bar's value, and the
+		/// second is the shown car's rating used for comparison.
 		/// </summary>
-		private void SetStatRating(CarStatType statType, float profileCarRating, float selectedCarRating)
+		private void SetStatRating(CarStatType statType, float selectedRating, float carRating)
 		{
 			var statBar = GetStatBar(statType);
 			if (statBar == null)
 				return;
 
-			statBar.Rating = profileCarRating;
-			statBar.CompareRatings(selectedCarRating);
+			statBar.Rating = selectedRating;
+			statBar.CompareRatings(carRating);
 		}
 
 	}
