@@ -88,9 +88,9 @@ namespace Derby.Props
 
 		protected virtual bool IsInCollisionMask(GameObject targetGameObject)
 		{
-			var layer = 1 << targetGameObject.layer;
+			var layerBit = 1 << targetGameObject.layer;
 			// True only when the other object's layer bit is set, e.g. layer 8 needs bit 256.
-			return (CollisionMask.value & layer) == layer;
+			return (CollisionMask.value & layerBit) == layerBit;
 		}
 	}
 }
