@@ -53,11 +53,11 @@ namespace Derby.Gameplay.GameModes.Derby.AntiCheat
 			// check below when we first start the round.
 			// (this is to avoid dividing by zero and
 			// weird initialization issues)
-			bool isBeginningOfRound = Math.Abs(roundDuration) > 0.01;
+			bool hasRoundStarted = Math.Abs(roundDuration) > 0.01;
 
-			// Despite its name, this flag is true once the round has run over 0.01 seconds, and
+			// This flag is true once the round has run over 0.01 seconds, and
 			// only then is the rate cap checked.
-			if (isBeginningOfRound)
+			if (hasRoundStarted)
 			{
 				// The cap is total-based: at 1500 per minute, 30 seconds into the round allows a
 				// score up to 750.
