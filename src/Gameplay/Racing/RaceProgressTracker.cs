@@ -253,8 +253,8 @@ namespace Derby.Gameplay.Racing
                 var checkpointProgress = 1f - (distanceToCheckpoint / checkpointDistance);
 
                 // Combine checkpoint index and progress.
-                var checkpointTime = (progress.Lap - 1) * CheckPoints.Length + progress.NextCheckPointIndex;
-                progress.CheckpointProgress = checkpointTime + checkpointProgress;
+                var checkpointsPassed = (progress.Lap - 1) * CheckPoints.Length + progress.NextCheckPointIndex;
+                progress.CheckpointProgress = checkpointsPassed + checkpointProgress;
             }
 
             // Sort by progress.
