@@ -312,28 +312,28 @@ namespace Derby.Gameplay.GameModes.Derby
                 Color = reader.ReadColor();
                 return;
             }
-            int num = (int) reader.ReadPackedUInt32();
-            if ((num & 1) != 0)
+            int dirtyBits = (int) reader.ReadPackedUInt32();
+            if ((dirtyBits & 1) != 0)
             {
                 SetKills((int) reader.ReadPackedUInt32());
             }
-            if ((num & 2) != 0)
+            if ((dirtyBits & 2) != 0)
             {
                 SetScore((int) reader.ReadPackedUInt32());
             }
-            if ((num & 4) != 0)
+            if ((dirtyBits & 4) != 0)
             {
                 SetDeaths((int)reader.ReadPackedUInt32());
             }
-            if ((num & 8) != 0)
+            if ((dirtyBits & 8) != 0)
             {
                 SetLevel((int) reader.ReadPackedUInt32());
             }
-            if ((num & 16) != 0)
+            if ((dirtyBits & 16) != 0)
             {
                 CarPrefabId = reader.ReadString();
             }
-            if ((num & 32) != 0)
+            if ((dirtyBits & 32) != 0)
             {
                 Color = reader.ReadColor();
             }
