@@ -137,8 +137,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newKills = value;
-                
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -146,7 +144,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
            
-                SetSyncVar(newKills, ref Kills, 1u);
+                SetSyncVar(value, ref Kills, 1u);
             }
         }
 
@@ -156,8 +154,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newScore = value;
-                
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -165,7 +161,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
             
-                SetSyncVar(newScore, ref Score, 2u);
+                SetSyncVar(value, ref Score, 2u);
             }
         }
 
@@ -175,8 +171,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newDeaths = value;
-                
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -184,7 +178,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
             
-                SetSyncVar(newDeaths, ref Deaths, 4u);
+                SetSyncVar(value, ref Deaths, 4u);
 
             }
         }
@@ -195,8 +189,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newLevel = value;
-
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -204,7 +196,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
 
-                SetSyncVar(newLevel, ref Level, 8u);
+                SetSyncVar(value, ref Level, 8u);
             }
         }
 
