@@ -251,7 +251,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			// The most recently awakened game state replaces any previous Instance.
 			Instance = this;
 			StatsProgression = new PlayerStatsProgression(DerbyPlayerProfile.Instance);
-			DerbyGameMode derbyGameMode = (DerbyGameMode)(object)base.GameModePrefab;
+			DerbyGameMode derbyGameMode = (DerbyGameMode)base.GameModePrefab;
 			cheatDetector = derbyGameMode.CreateCheatDetector();
 		}
 
@@ -427,7 +427,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			{
 				this.OnRoundStarted();
 			}
-			Debug.Log((object)"Round started on GameState");
+			Debug.Log("Round started on GameState");
 		}
 
 		protected virtual void OnCountdownFinished()
@@ -458,7 +458,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			StartCoroutine(ShowRoundEndMenuDelayed(JoinedAfterRoundEnded ? 1f : 3f));
 			GameAnalytics.NewDesignEvent("player:completedround");
-			Debug.Log((object)"Round ended on GameState.");
+			Debug.Log("Round ended on GameState.");
 		}
 
 		private static IEnumerator ShowRoundEndMenuDelayed(float delay)
@@ -518,7 +518,7 @@ namespace Derby.Gameplay.GameModes.Derby
 		protected override void OnPlayerStateAdded(PlayerState playerState)
 		{
 			base.OnPlayerStateAdded(playerState);
-			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)(object)playerState;
+			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)playerState;
 			derbyPlayerState.OnScoreChanged += OnPlayerScoreChanged;
 			derbyPlayerState.OnKillsChanged += OnPlayerKillsChanged;
 			derbyPlayerState.OnDeathsChanged += OnPlayerDeathsChanged;
@@ -534,7 +534,7 @@ namespace Derby.Gameplay.GameModes.Derby
 		protected override void OnPlayerStateRemoved(PlayerState playerState)
 		{
 			base.OnPlayerStateRemoved(playerState);
-			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)(object)playerState;
+			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)playerState;
 			derbyPlayerState.OnScoreChanged -= OnPlayerScoreChanged;
 			derbyPlayerState.OnKillsChanged -= OnPlayerKillsChanged;
 			derbyPlayerState.OnDeathsChanged -= OnPlayerDeathsChanged;
@@ -582,11 +582,11 @@ namespace Derby.Gameplay.GameModes.Derby
 			DerbyCar derbyCar2 = newPawn as DerbyCar;
 			if (oldPawn != null)
 			{
-				((Actor)oldPawn).OnDamaged -= OnLocalPlayerDamaged;
+				oldPawn.OnDamaged -= OnLocalPlayerDamaged;
 			}
 			if (newPawn != null)
 			{
-				((Actor)newPawn).OnDamaged += OnLocalPlayerDamaged;
+				newPawn.OnDamaged += OnLocalPlayerDamaged;
 			}
 			if (derbyCar != null)
 			{
@@ -630,12 +630,12 @@ namespace Derby.Gameplay.GameModes.Derby
 			{
 				if (Application.isEditor)
 				{
-					Debug.LogWarning((object)"Cheats were detected. Not updating profile to avoid stat corruption.");
+					Debug.LogWarning("Cheats were detected. Not updating profile to avoid stat corruption.");
 				}
 			}
 			else
 			{
-				DerbyPlayerState playerState = (DerbyPlayerState)(object)base.LocalPlayerState;
+				DerbyPlayerState playerState = (DerbyPlayerState)base.LocalPlayerState;
 				DerbyPlayerProfile instance = DerbyPlayerProfile.Instance;
 				UpdatePlayerProfile(playerState, instance);
 			}
