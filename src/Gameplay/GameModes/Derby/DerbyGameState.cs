@@ -475,15 +475,15 @@ namespace Derby.Gameplay.GameModes.Derby
 		}
 
 		[ClientRpc]
-		public void RpcOnPlayerKilled(NetworkInstanceId receiverNum, NetworkInstanceId instigatorNum, byte flags)
+		public void RpcOnPlayerKilled(NetworkInstanceId receiverId, NetworkInstanceId instigatorId, byte flags)
 		{
-			PlayerState playerState = GetPlayerState(receiverNum);
-			PlayerState playerState2 = GetPlayerState(instigatorNum);
+			PlayerState receiver = GetPlayerState(receiverId);
+			PlayerState instigator = GetPlayerState(instigatorId);
 			// The receiver must be known. The instigator may be null, for example when the death
 			// has no killer.
-			if (!(playerState == null))
+			if (!(receiver == null))
 			{
-				OnPlayerKilled(playerState, playerState2, (DeathFlags)flags);
+				OnPlayerKilled(receiver, instigator, (DeathFlags)flags);
 			}
 		}
 
@@ -578,8 +578,8 @@ namespace Derby.Gameplay.GameModes.Derby
 		protected override void OnLocalPlayerPawnChanged(PlayerState player, Pawn newPawn, Pawn oldPawn)
 		{
 			base.OnLocalPlayerPawnChanged(player, newPawn, oldPawn);
-			DerbyCar derbyCar = oldPawn as DerbyCar;
-			DerbyCar derbyCar2 = newPawn as DerbyCar;
+			DerbyCar oldCar = oldPawn as DerbyCar;
+			DerbyCar newCar = newPawn as DerbyCar;
 			if (oldPawn != null)
 			{
 				oldPawn.OnDamaged -= OnLocalPlayerDamaged;
@@ -588,17 +588,17 @@ namespace Derby.Gameplay.GameModes.Derby
 			{
 				newPawn.OnDamaged += OnLocalPlayerDamaged;
 			}
-			if (derbyCar != null)
+			if (oldCar != null)
 			{
-				derbyCar.OnHitOpponent -= OnLocalPlayerDamagedOpponent;
+				oldCar.OnHitOpponent -= OnLocalPlayerDamagedOpponent;
 			}
-			if (derbyCar2 != null)
+			if (newCar != null)
 			{
-				derbyCar2.OnHitOpponent += OnLocalPlayerDamagedOpponent;
+				newCar.OnHitOpponent += OnLocalPlayerDamagedOpponent;
 			}
 			// LocalCar becomes null when the new pawn is not a DerbyCar, which makes the HUD show
 			// empty bars.
-			LocalCar = derbyCar2;
+			LocalCar = newCar;
 			DerbyHudPart.gameObject.SetActive(value: true);
 			NotificationHud.gameObject.SetActive(value: false);
 			MenuManager.DeactivateMenus();
@@ -636,8 +636,8 @@ namespace Derby.Gameplay.GameModes.Derby
 			else
 			{
 				DerbyPlayerState playerState = (DerbyPlayerState)base.LocalPlayerState;
-				DerbyPlayerProfile instance = DerbyPlayerProfile.Instance;
-				UpdatePlayerProfile(playerState, instance);
+				DerbyPlayerProfile profile = DerbyPlayerProfile.Instance;
+				UpdatePlayerProfile(playerState, profile);
 			}
 		}
 
