@@ -89,7 +89,7 @@ namespace Derby.Gameplay.GameModes.Deathmatch
 			// The death camera only runs while the killer still has a pawn and the round is live,
 			// so it never fights the end-of-round winner camera.
 			if (instigator != null &&
-				((Controller)instigator.Controller).Pawn != null &&
+				instigator.Controller.Pawn != null &&
 				!HasRoundEnded)
 			{
 				StartCoroutine(UpdateDeathCamera(instigator));
@@ -98,14 +98,14 @@ namespace Derby.Gameplay.GameModes.Deathmatch
 
 		private IEnumerator UpdateDeathCamera(PlayerState instigator)
 		{
-			PlayerCameraManager playerCameraManager = ((Controller)LocalPlayerState.Controller).PlayerCameraManager;
+			PlayerCameraManager playerCameraManager = LocalPlayerState.Controller.PlayerCameraManager;
 			
 			UnityEngine.Camera playerCamera = playerCameraManager.Camera;
 			// Both early exits leave the camera untouched when there is nothing to look from or
 			// at.
 			if (playerCamera == null) yield break;
 			
-			var instigatorPawn = ((Controller)instigator.Controller).Pawn;
+			var instigatorPawn = instigator.Controller.Pawn;
 			if (instigatorPawn == null) yield break;
 
 			// change camera view to the instigator
@@ -178,10 +178,10 @@ namespace Derby.Gameplay.GameModes.Deathmatch
 				NotificationHud.ShowWinnerNotification(winner);
 
 				// when game ends move the camera to the player
-				Pawn pawn = ((Controller)winner.Controller).Pawn;
+				Pawn pawn = winner.Controller.Pawn;
 				if (pawn != null)
 				{
-					PlayerCameraManager cameraManager = ((Controller)LocalPlayerState.Controller).PlayerCameraManager;
+					PlayerCameraManager cameraManager = LocalPlayerState.Controller.PlayerCameraManager;
 					cameraManager.SetViewTarget(pawn);
 					cameraManager.SetCameraController<CarThirdPersonCameraController>(false);
 				}
