@@ -530,7 +530,7 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
             }
             else
             {
-                targetHealthBarFillAmount = (float)health / (float)maxHealth;
+                targetHealthBarFillAmount = (float)health / maxHealth;
             }
         }
 
@@ -544,7 +544,7 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
 
             // Not clamped; timeLeft above maxTime gives a fill over 1, which the image itself
             // limits.
-            targetNitroFillAmount = (float)timeLeft / maxTime;
+            targetNitroFillAmount = timeLeft / maxTime;
         }
 
         public void SetRespawnButtonEnabled(bool enable)
