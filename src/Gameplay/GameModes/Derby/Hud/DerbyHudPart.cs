@@ -205,11 +205,11 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
         {
             base.Update();
 
-            var input = UnityEngine.Input.GetKeyUp(KeyCode.Escape);
+            var escapeReleased = UnityEngine.Input.GetKeyUp(KeyCode.Escape);
 
             // Escape, which is also the Android back key, opens the pause menu only when menus
             // allow back to close.
-            if (input && MenuManager.UseBackButtonToClose)
+            if (escapeReleased && MenuManager.UseBackButtonToClose)
             {
                 OnPauseButtonClicked();
             }
@@ -334,7 +334,7 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
 
             // Scale up the ranking text when it updates
             var trans = RankingPositionText.transform;
-            var t = UiEffects.FadeIn(0.3f, Vector3.one * 3, (alpha, scale) =>
+            var coroutine = UiEffects.FadeIn(0.3f, Vector3.one * 3, (alpha, scale) =>
             {
                 trans.localScale = scale;
             });
@@ -342,7 +342,7 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
             // Stops any running pop so two rank changes in quick succession don't fight over the
             // scale.
             UiManager.StopUiCoroutines(RankingPositionText.gameObject);
-            UiManager.StartUiCoroutine(t, RankingPositionText.gameObject);
+            UiManager.StartUiCoroutine(coroutine, RankingPositionText.gameObject);
         }
 
         private void UpdateConnectionStatus()
@@ -476,13 +476,13 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
 
             HitRatingText.text = description;
 
-            var t = UiEffects.FadeInOut(0.3f, 0.3f, 2.0f, Vector3.one * 1.5f, Vector3.one, (alpha, scale) =>
+            var coroutine = UiEffects.FadeInOut(0.3f, 0.3f, 2.0f, Vector3.one * 1.5f, Vector3.one, (alpha, scale) =>
             {
                 HitRatingBox.alpha = alpha;
                 HitRatingBox.transform.localScale = scale;
             });
 
-            UiManager.StartUiCoroutine(t, HitRatingBox.gameObject);
+            UiManager.StartUiCoroutine(coroutine, HitRatingBox.gameObject);
         }
 
         #endregion
@@ -554,15 +554,15 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
             if (enable)
             {
                 // Adds a CanvasGroup on first use so the fade can drive the button's alpha.
-                var canvasGrup = RespawnButton.TryAddComponent<CanvasGroup>();
-                var t = UiEffects.FadeIn(0.3f, Vector3.one * 1.5f, (alpha, scale) =>
+                var canvasGroup = RespawnButton.TryAddComponent<CanvasGroup>();
+                var coroutine = UiEffects.FadeIn(0.3f, Vector3.one * 1.5f, (alpha, scale) =>
                 {
-                    canvasGrup.alpha = alpha;
+                    canvasGroup.alpha = alpha;
                     RespawnButton.transform.localScale = scale;
                 });
 
                 UiManager.StopUiCoroutines(RespawnButton.gameObject);
-                UiManager.StartUiCoroutine(t, RespawnButton.gameObject);
+                UiManager.StartUiCoroutine(coroutine, RespawnButton.gameObject);
             }
         }
 
@@ -572,13 +572,13 @@ namespace Derby.Gameplay.GameModes.Derby.Hud
 
             NotificationText.text = messageText;
 
-            var t = UiEffects.FadeInOut(0.3f, 0.3f, stayTime, Vector3.one * 1.5f, Vector3.one, (alpha, scale) =>
+            var coroutine = UiEffects.FadeInOut(0.3f, 0.3f, stayTime, Vector3.one * 1.5f, Vector3.one, (alpha, scale) =>
             {
                 NotificationCanvasGroup.alpha = alpha;
                 NotificationText.rectTransform.localScale = scale;
             });
 
-            UiManager.StartUiCoroutine(t, NotificationCanvasGroup.gameObject);
+            UiManager.StartUiCoroutine(coroutine, NotificationCanvasGroup.gameObject);
         }
 
         public void ShowWreckedNotification(PlayerState receiver, PlayerState inflicter = null)
