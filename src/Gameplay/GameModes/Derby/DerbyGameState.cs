@@ -251,7 +251,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			// The most recently awakened game state replaces any previous Instance.
 			Instance = this;
 			StatsProgression = new PlayerStatsProgression(DerbyPlayerProfile.Instance);
-			DerbyGameMode derbyGameMode = (DerbyGameMode)(object)base.GameModePrefab;
+			DerbyGameMode derbyGameMode = (DerbyGameMode)base.GameModePrefab;
 			cheatDetector = derbyGameMode.CreateCheatDetector();
 		}
 
@@ -427,7 +427,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			{
 				this.OnRoundStarted();
 			}
-			Debug.Log((object)"Round started on GameState");
+			Debug.Log("Round started on GameState");
 		}
 
 		protected virtual void OnCountdownFinished()
@@ -458,7 +458,7 @@ namespace Derby.Gameplay.GameModes.Derby
 			}
 			StartCoroutine(ShowRoundEndMenuDelayed(JoinedAfterRoundEnded ? 1f : 3f));
 			GameAnalytics.NewDesignEvent("player:completedround");
-			Debug.Log((object)"Round ended on GameState.");
+			Debug.Log("Round ended on GameState.");
 		}
 
 		private static IEnumerator ShowRoundEndMenuDelayed(float delay)
@@ -475,15 +475,15 @@ namespace Derby.Gameplay.GameModes.Derby
 		}
 
 		[ClientRpc]
-		public void RpcOnPlayerKilled(NetworkInstanceId receiverNum, NetworkInstanceId instigatorNum, byte flags)
+		public void RpcOnPlayerKilled(NetworkInstanceId receiverId, NetworkInstanceId instigatorId, byte flags)
 		{
-			PlayerState playerState = GetPlayerState(receiverNum);
-			PlayerState playerState2 = GetPlayerState(instigatorNum);
+			PlayerState receiver = GetPlayerState(receiverId);
+			PlayerState instigator = GetPlayerState(instigatorId);
 			// The receiver must be known. The instigator may be null, for example when the death
 			// has no killer.
-			if (!(playerState == null))
+			if (!(receiver == null))
 			{
-				OnPlayerKilled(playerState, playerState2, (DeathFlags)flags);
+				OnPlayerKilled(receiver, instigator, (DeathFlags)flags);
 			}
 		}
 
@@ -518,7 +518,7 @@ namespace Derby.Gameplay.GameModes.Derby
 		protected override void OnPlayerStateAdded(PlayerState playerState)
 		{
 			base.OnPlayerStateAdded(playerState);
-			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)(object)playerState;
+			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)playerState;
 			derbyPlayerState.OnScoreChanged += OnPlayerScoreChanged;
 			derbyPlayerState.OnKillsChanged += OnPlayerKillsChanged;
 			derbyPlayerState.OnDeathsChanged += OnPlayerDeathsChanged;
@@ -534,7 +534,7 @@ namespace Derby.Gameplay.GameModes.Derby
 		protected override void OnPlayerStateRemoved(PlayerState playerState)
 		{
 			base.OnPlayerStateRemoved(playerState);
-			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)(object)playerState;
+			DerbyPlayerState derbyPlayerState = (DerbyPlayerState)playerState;
 			derbyPlayerState.OnScoreChanged -= OnPlayerScoreChanged;
 			derbyPlayerState.OnKillsChanged -= OnPlayerKillsChanged;
 			derbyPlayerState.OnDeathsChanged -= OnPlayerDeathsChanged;
@@ -578,27 +578,27 @@ namespace Derby.Gameplay.GameModes.Derby
 		protected override void OnLocalPlayerPawnChanged(PlayerState player, Pawn newPawn, Pawn oldPawn)
 		{
 			base.OnLocalPlayerPawnChanged(player, newPawn, oldPawn);
-			DerbyCar derbyCar = oldPawn as DerbyCar;
-			DerbyCar derbyCar2 = newPawn as DerbyCar;
+			DerbyCar oldCar = oldPawn as DerbyCar;
+			DerbyCar newCar = newPawn as DerbyCar;
 			if (oldPawn != null)
 			{
-				((Actor)oldPawn).OnDamaged -= OnLocalPlayerDamaged;
+				oldPawn.OnDamaged -= OnLocalPlayerDamaged;
 			}
 			if (newPawn != null)
 			{
-				((Actor)newPawn).OnDamaged += OnLocalPlayerDamaged;
+				newPawn.OnDamaged += OnLocalPlayerDamaged;
 			}
-			if (derbyCar != null)
+			if (oldCar != null)
 			{
-				derbyCar.OnHitOpponent -= OnLocalPlayerDamagedOpponent;
+				oldCar.OnHitOpponent -= OnLocalPlayerDamagedOpponent;
 			}
-			if (derbyCar2 != null)
+			if (newCar != null)
 			{
-				derbyCar2.OnHitOpponent += OnLocalPlayerDamagedOpponent;
+				newCar.OnHitOpponent += OnLocalPlayerDamagedOpponent;
 			}
 			// LocalCar becomes null when the new pawn is not a DerbyCar, which makes the HUD show
 			// empty bars.
-			LocalCar = derbyCar2;
+			LocalCar = newCar;
 			DerbyHudPart.gameObject.SetActive(value: true);
 			NotificationHud.gameObject.SetActive(value: false);
 			MenuManager.DeactivateMenus();
@@ -630,14 +630,14 @@ namespace Derby.Gameplay.GameModes.Derby
 			{
 				if (Application.isEditor)
 				{
-					Debug.LogWarning((object)"Cheats were detected. Not updating profile to avoid stat corruption.");
+					Debug.LogWarning("Cheats were detected. Not updating profile to avoid stat corruption.");
 				}
 			}
 			else
 			{
-				DerbyPlayerState playerState = (DerbyPlayerState)(object)base.LocalPlayerState;
-				DerbyPlayerProfile instance = DerbyPlayerProfile.Instance;
-				UpdatePlayerProfile(playerState, instance);
+				DerbyPlayerState playerState = (DerbyPlayerState)base.LocalPlayerState;
+				DerbyPlayerProfile profile = DerbyPlayerProfile.Instance;
+				UpdatePlayerProfile(playerState, profile);
 			}
 		}
 

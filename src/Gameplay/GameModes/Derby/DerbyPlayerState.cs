@@ -137,8 +137,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newKills = value;
-                
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -146,7 +144,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
            
-                SetSyncVar(newKills, ref Kills, 1u);
+                SetSyncVar(value, ref Kills, 1u);
             }
         }
 
@@ -156,8 +154,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newScore = value;
-                
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -165,7 +161,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
             
-                SetSyncVar(newScore, ref Score, 2u);
+                SetSyncVar(value, ref Score, 2u);
             }
         }
 
@@ -175,8 +171,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newDeaths = value;
-                
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -184,7 +178,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
             
-                SetSyncVar(newDeaths, ref Deaths, 4u);
+                SetSyncVar(value, ref Deaths, 4u);
 
             }
         }
@@ -195,8 +189,6 @@ namespace Derby.Gameplay.GameModes.Derby
             [param: In]
             set
             {
-                var newLevel = value;
-
                 if (NetworkServer.localClientActive && !syncVarHookGuard)
                 {
                     syncVarHookGuard = true;
@@ -204,7 +196,7 @@ namespace Derby.Gameplay.GameModes.Derby
                     syncVarHookGuard = false;
                 }
 
-                SetSyncVar(newLevel, ref Level, 8u);
+                SetSyncVar(value, ref Level, 8u);
             }
         }
 
@@ -312,28 +304,28 @@ namespace Derby.Gameplay.GameModes.Derby
                 Color = reader.ReadColor();
                 return;
             }
-            int num = (int) reader.ReadPackedUInt32();
-            if ((num & 1) != 0)
+            int dirtyBits = (int) reader.ReadPackedUInt32();
+            if ((dirtyBits & 1) != 0)
             {
                 SetKills((int) reader.ReadPackedUInt32());
             }
-            if ((num & 2) != 0)
+            if ((dirtyBits & 2) != 0)
             {
                 SetScore((int) reader.ReadPackedUInt32());
             }
-            if ((num & 4) != 0)
+            if ((dirtyBits & 4) != 0)
             {
                 SetDeaths((int)reader.ReadPackedUInt32());
             }
-            if ((num & 8) != 0)
+            if ((dirtyBits & 8) != 0)
             {
                 SetLevel((int) reader.ReadPackedUInt32());
             }
-            if ((num & 16) != 0)
+            if ((dirtyBits & 16) != 0)
             {
                 CarPrefabId = reader.ReadString();
             }
-            if ((num & 32) != 0)
+            if ((dirtyBits & 32) != 0)
             {
                 Color = reader.ReadColor();
             }
