@@ -129,11 +129,10 @@ namespace Derby.Progression
 		{
 			var score = 0f;
 
-			// PlayTime / 60 counts whole minutes, despite the name; under a minute the display
-			// stays 0.
-			var hours = Mathf.FloorToInt(Profile.PlayTime/60);
-			if (hours != 0 && Profile.Score != 0)
-				score = (float) Profile.Score/hours;
+			// PlayTime / 60 counts whole minutes; under a minute the display stays 0.
+			var minutes = Mathf.FloorToInt(Profile.PlayTime/60);
+			if (minutes != 0 && Profile.Score != 0)
+				score = (float) Profile.Score/minutes;
 
 			ScorePerMinuteText.text = string.Format("{0:0}", score);
 		}
