@@ -92,26 +92,26 @@ namespace Derby.Progression
 
 		private void UpdateMatchCompletionRatio()
 		{
-			var delta = 0f;
+			var ratio = 0f;
 
 			if (Profile.MatchesPlayed > 0)
 			{
 				if (Profile.MatchesCompleted == 0)
 				{
-					delta = 0;
+					ratio = 0;
 				}
 				else
 				{
-					delta = (float) Profile.MatchesCompleted/Profile.MatchesPlayed;
+					ratio = (float) Profile.MatchesCompleted/Profile.MatchesPlayed;
 				}
 			}
 			else
 			{
 				// With no matches played the ratio shows 1.00, not a division by zero.
-				delta = 1;
+				ratio = 1;
 			}
 
-			MatchCompletionRatio.text = string.Format("{0:0.00}", delta);
+			MatchCompletionRatio.text = string.Format("{0:0.00}", ratio);
 		}
 
 		private void UpdatePlayTime()
