@@ -19,7 +19,7 @@ namespace Derby.Tutorial.Steps {
         /// Static so a box closed by one step can hand its position to the box opened by the next
         /// step in the same frame.
         /// </summary>
-        private static Vector3 prevMessageBoxWorldPosisition;
+        private static Vector3 prevMessageBoxWorldPosition;
         private static int prevMessageBoxFrame;
 
         protected TutorialStep(string id, Type menuType) {
@@ -114,7 +114,7 @@ namespace Derby.Tutorial.Steps {
             var menu = MessageBox.RectTransform;
             // Stores the centre in world space so the next box can start from the same spot on
             // screen.
-            prevMessageBoxWorldPosisition = menu.TransformPoint(menu.rect.center);
+            prevMessageBoxWorldPosition = menu.TransformPoint(menu.rect.center);
             prevMessageBoxFrame = Time.frameCount;
         }
 
@@ -175,7 +175,7 @@ namespace Derby.Tutorial.Steps {
             var menuRect = MessageBox.RectTransform;
             Vector2 newPosition;
             if (hasPrevious) {
-                var localPos = menuRect.InverseTransformPoint(prevMessageBoxWorldPosisition);
+                var localPos = menuRect.InverseTransformPoint(prevMessageBoxWorldPosition);
                 var prev = menuRect.rect;
                 // Shifts from the old centre to where the pivot sits. Example: pivot (1, 0.5) and
                 // width 900 adds +450 in x.
