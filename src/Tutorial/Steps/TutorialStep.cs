@@ -111,10 +111,10 @@ namespace Derby.Tutorial.Steps {
         public virtual void OnLeftContext() {}
 
         private void OnMessageBoxClosed() {
-            var menu = MessageBox.RectTransform;
+            var menuRect = MessageBox.RectTransform;
             // Stores the centre in world space so the next box can start from the same spot on
             // screen.
-            prevMessageBoxWorldPosition = menu.TransformPoint(menu.rect.center);
+            prevMessageBoxWorldPosition = menuRect.TransformPoint(menuRect.rect.center);
             prevMessageBoxFrame = Time.frameCount;
         }
 
@@ -176,10 +176,10 @@ namespace Derby.Tutorial.Steps {
             Vector2 newPosition;
             if (hasPrevious) {
                 var localPos = menuRect.InverseTransformPoint(prevMessageBoxWorldPosition);
-                var prev = menuRect.rect;
+                var rect = menuRect.rect;
                 // Shifts from the old centre to where the pivot sits. Example: pivot (1, 0.5) and
                 // width 900 adds +450 in x.
-                newPosition = localPos + new Vector3((menuRect.pivot.x - 0.5f) * prev.width, (menuRect.pivot.y - 0.5f) * prev.height);
+                newPosition = localPos + new Vector3((menuRect.pivot.x - 0.5f) * rect.width, (menuRect.pivot.y - 0.5f) * rect.height);
             } else {
                 var uiCamera = UiManager.Instance.UiCamera;
                 // Otherwise the box starts at the bottom centre of the UI camera's viewport,
