@@ -179,8 +179,8 @@ namespace Derby.Tutorial {
             if (idAttribute == null) return null;
             string id = idAttribute.Value;
             // Trims leading spaces only, not tabs or newlines.
-            string message = element.Value.TrimStart(' ');
-            TutorialMessage msg = new TutorialMessage(id, message);
+            string text = element.Value.TrimStart(' ');
+            TutorialMessage msg = new TutorialMessage(id, text);
             if (!TryParseVector2(element, "pivot", id, out msg.Pivot)) {
                 msg.Pivot = new Vector2(0.5f, 0.5f);
             }
@@ -192,10 +192,10 @@ namespace Derby.Tutorial {
             if (!TryParseVector2(element, "position", id, out msg.Position)) {
                 msg.Position = Vector2.zero;
             }
-            XAttribute maxwidthAttribute = element.Attribute("maxWidth");
-            float t;
-            if (maxwidthAttribute != null && float.TryParse(maxwidthAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out t)) {
-                msg.MaxWidth = t;
+            XAttribute maxWidthAttribute = element.Attribute("maxWidth");
+            float maxWidth;
+            if (maxWidthAttribute != null && float.TryParse(maxWidthAttribute.Value, NumberStyles.Float, CultureInfo.InvariantCulture, out maxWidth)) {
+                msg.MaxWidth = maxWidth;
             }
             return msg;
         }
