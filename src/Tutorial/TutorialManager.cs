@@ -304,10 +304,10 @@ namespace Derby.Tutorial {
             // earlier pulses from the same origin.
             UiManager.StopUiCoroutines(origin.gameObject); // Cancel any previous pulsations
             var buttonRect = button.GetComponent<RectTransform>();
-            IEnumerator show = UiEffects.Pulsate(1f, float.PositiveInfinity, Vector3.one * 1.1f, scale => {
+            IEnumerator pulsation = UiEffects.Pulsate(1f, float.PositiveInfinity, Vector3.one * 1.1f, scale => {
                     buttonRect.localScale = scale;
                 });
-            UiManager.StartUiCoroutine(show, origin.gameObject); // Will be stopped when disposing pointer
+            UiManager.StartUiCoroutine(pulsation, origin.gameObject); // Will be stopped when disposing pointer
 
             pointer.Button = button;
             pointer.Overlay = overlay;
