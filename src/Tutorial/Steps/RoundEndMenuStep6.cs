@@ -20,19 +20,19 @@ namespace Derby.Tutorial.Steps
         public override void OnEnteredContext()
         {
             var menu = GetMenu<DeathmatchResultMenu>();
-            var nextButton = menu.RoundEndMenu.QuitButton;
+            var quitButton = menu.RoundEndMenu.QuitButton;
 
             // Create a message box.
             var messageBox = ShowMessage();
             messageBox.SetOptions(MessageBox.MessageBoxOptions.AllowEveryone);
 
             // Target the quit button.
-            TutorialManager.PointToButton(nextButton, messageBox.ContentRoot, true, () =>
+            TutorialManager.PointToButton(quitButton, messageBox.ContentRoot, true, () =>
             {
                 // The step advances before the quit runs, so the tutorial state has moved on
                 // before the match is left.
                 GoToNextStep();
-                nextButton.OnSubmit(null);
+                quitButton.OnSubmit(null);
             });
         }
     }
