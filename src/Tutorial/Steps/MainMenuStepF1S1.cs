@@ -36,10 +36,10 @@ namespace Derby.Tutorial.Steps
             messageBox.OnYesClicked += GoToNextStep;
             
             // Make it flash for a while.
-            var yesButton = messageBox.Buttons[0].GetComponent<UnityEngine.UI.Image>();
-            yesButton.sprite = TutorialManager.Instance.YesButtonSprite;
+            var yesButtonImage = messageBox.Buttons[0].GetComponent<UnityEngine.UI.Image>();
+            yesButtonImage.sprite = TutorialManager.Instance.YesButtonSprite;
             // Pulsates without end, scaling to 1.1 of its size.
-            UiEffects.Pulsate(yesButton, 1f, Mathf.Infinity, Vector3.one * 1.1f);
+            UiEffects.Pulsate(yesButtonImage, 1f, Mathf.Infinity, Vector3.one * 1.1f);
         }
 
         /// <summary>
