@@ -44,11 +44,11 @@ namespace Derby.Progression.ChallengeModel.UI
 			// prefab leaves the root empty and the texts unchanged.
 			TransformExtensions.DestroyChildren(RibbonRoot);
 
-			var challengePrefab = newChallenge.RibbonPrefab;
-			if (challengePrefab == null)
+			var ribbonPrefab = newChallenge.RibbonPrefab;
+			if (ribbonPrefab == null)
 				return;
 
-			Ribbon = Instantiate(challengePrefab);
+			Ribbon = Instantiate(ribbonPrefab);
 
 			var ribbonTransform = Ribbon.RectTransform;
 			ribbonTransform.SetParent(RibbonRoot, false);
