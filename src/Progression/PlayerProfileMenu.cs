@@ -92,26 +92,26 @@ namespace Derby.Progression
 
 		private void UpdateMatchCompletionRatio()
 		{
-			var delta = 0f;
+			var ratio = 0f;
 
 			if (Profile.MatchesPlayed > 0)
 			{
 				if (Profile.MatchesCompleted == 0)
 				{
-					delta = 0;
+					ratio = 0;
 				}
 				else
 				{
-					delta = (float) Profile.MatchesCompleted/Profile.MatchesPlayed;
+					ratio = (float) Profile.MatchesCompleted/Profile.MatchesPlayed;
 				}
 			}
 			else
 			{
 				// With no matches played the ratio shows 1.00, not a division by zero.
-				delta = 1;
+				ratio = 1;
 			}
 
-			MatchCompletionRatio.text = string.Format("{0:0.00}", delta);
+			MatchCompletionRatio.text = string.Format("{0:0.00}", ratio);
 		}
 
 		private void UpdatePlayTime()
@@ -129,11 +129,10 @@ namespace Derby.Progression
 		{
 			var score = 0f;
 
-			// PlayTime / 60 counts whole minutes, despite the name; under a minute the display
-			// stays 0.
-			var hours = Mathf.FloorToInt(Profile.PlayTime/60);
-			if (hours != 0 && Profile.Score != 0)
-				score = (float) Profile.Score/hours;
+			// PlayTime / 60 counts whole minutes; under a minute the display stays 0.
+			var minutes = Mathf.FloorToInt(Profile.PlayTime/60);
+			if (minutes != 0 && Profile.Score != 0)
+				score = (float) Profile.Score/minutes;
 
 			ScorePerMinuteText.text = string.Format("{0:0}", score);
 		}

@@ -19,7 +19,7 @@ namespace Derby.Tutorial.Steps {
         /// Static so a box closed by one step can hand its position to the box opened by the next
         /// step in the same frame.
         /// </summary>
-        private static Vector3 prevMessageBoxWorldPosisition;
+        private static Vector3 prevMessageBoxWorldPosition;
         private static int prevMessageBoxFrame;
 
         protected TutorialStep(string id, Type menuType) {
@@ -111,10 +111,10 @@ namespace Derby.Tutorial.Steps {
         public virtual void OnLeftContext() {}
 
         private void OnMessageBoxClosed() {
-            var menu = MessageBox.RectTransform;
+            var menuRect = MessageBox.RectTransform;
             // Stores the centre in world space so the next box can start from the same spot on
             // screen.
-            prevMessageBoxWorldPosisition = menu.TransformPoint(menu.rect.center);
+            prevMessageBoxWorldPosition = menuRect.TransformPoint(menuRect.rect.center);
             prevMessageBoxFrame = Time.frameCount;
         }
 
@@ -175,11 +175,11 @@ namespace Derby.Tutorial.Steps {
             var menuRect = MessageBox.RectTransform;
             Vector2 newPosition;
             if (hasPrevious) {
-                var localPos = menuRect.InverseTransformPoint(prevMessageBoxWorldPosisition);
-                var prev = menuRect.rect;
+                var localPos = menuRect.InverseTransformPoint(prevMessageBoxWorldPosition);
+                var rect = menuRect.rect;
                 // Shifts from the old centre to where the pivot sits. Example: pivot (1, 0.5) and
                 // width 900 adds +450 in x.
-                newPosition = localPos + new Vector3((menuRect.pivot.x - 0.5f) * prev.width, (menuRect.pivot.y - 0.5f) * prev.height);
+                newPosition = localPos + new Vector3((menuRect.pivot.x - 0.5f) * rect.width, (menuRect.pivot.y - 0.5f) * rect.height);
             } else {
                 var uiCamera = UiManager.Instance.UiCamera;
                 // Otherwise the box starts at the bottom centre of the UI camera's viewport,
