@@ -97,8 +97,7 @@ namespace Derby.UI.Components
 
 			steerAngle = CalculateAngle(forward, this.localInputPosition);
 
-			var inputAngle = GetInputAngle(maxSteeringAngle, steerAngle);
-			return inputAngle;
+			return GetInputAngle(maxSteeringAngle, steerAngle);
 		}
 		
 		private float CalculateAngle(Vector2 up, Vector2 localInputPosition)
