@@ -195,7 +195,7 @@ namespace Derby.UI
 
             Instance.carPrefab = newCarPrefab;
 
-            CarInstance = (DerbyCar) Instantiate(CarPrefab, Instance.CarSpawnPoint.position, Instance.CarSpawnPoint.rotation);
+            CarInstance = Instantiate(CarPrefab, Instance.CarSpawnPoint.position, Instance.CarSpawnPoint.rotation);
             // The menu car is display only: networking, state syncing and engine sound are turned
             // off.
             CarInstance.NetworkIdentity.enabled = false;
