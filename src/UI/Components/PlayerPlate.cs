@@ -126,7 +126,7 @@ namespace Derby.UI.Components
 		private void UpdateHealth()
 		{
 			// With no pawn the health bar shows empty.
-			this.normalizedHealth = this.pawn != null ? ((this.pawn.Health) / (float)this.pawn.MaxHealth) : 0.0f;
+			this.normalizedHealth = this.pawn != null ? (this.pawn.Health / (float)this.pawn.MaxHealth) : 0.0f;
 
 			// Small differences under 0.001 are ignored to avoid rewriting the fill every frame.
 			if (Math.Abs(this.HealthBarFill.fillAmount - this.normalizedHealth) > 0.001)
