@@ -378,11 +378,11 @@ namespace Derby.UI.Menus.RoundEnd
 
         public void CloseScoreMenu()
         {
-            var mm = MenuManager.MainWindow.ActiveMenu;
-            if (mm == this)
+            var currentMenu = MenuManager.MainWindow.ActiveMenu;
+            if (currentMenu == this)
                 return;
 
-            mm.Close();
+            currentMenu.Close();
         }
 
         IEnumerator DelayedCloseScoreMenu()
