@@ -221,12 +221,12 @@ namespace Derby.UI.Menus.RoundEnd
             // Levels are combined with their fractional progress so they can be compared. For
             // example, starting at level 3 with 50/100 XP gives 3.5, the profile at 4.25, and the
             // displayed 4.0. InverseLerp gives 0.5/0.75 ≈ 0.67, so 150 XP gained shows as +100.
-            float startXpDebt = Progression.StartingLevel + (float) Progression.StartingXp / startingRank.MaxXp;
-            float ourXpDebt = pp.Level + pp.LevelProgress;
-            float curXpDebt = currentLevel + (float) currentXp / currentRank.MaxXp;
-            float deltaXpDebt = Mathf.InverseLerp(startXpDebt, ourXpDebt, curXpDebt);
+            float startFractionalLevel = Progression.StartingLevel + (float) Progression.StartingXp / startingRank.MaxXp;
+            float profileFractionalLevel = pp.Level + pp.LevelProgress;
+            float displayedFractionalLevel = currentLevel + (float) currentXp / currentRank.MaxXp;
+            float displayedShare = Mathf.InverseLerp(startFractionalLevel, profileFractionalLevel, displayedFractionalLevel);
             int xp = Progression.RoundXp + Progression.ChallengeXp;
-            int displayedXp = Mathf.RoundToInt(deltaXpDebt * xp);
+            int displayedXp = Mathf.RoundToInt(displayedShare * xp);
             TotalXpText.text = String.Format(TotalXpTextFormat, displayedXp);
         }
 
