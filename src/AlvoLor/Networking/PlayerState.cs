@@ -49,7 +49,7 @@ namespace AlvoLor.Networking
                     syncVarHookGuard = false;
                 }
                 HasFinishedJoining = value;
-                SetDirtyBit(0x40u);
+                SetDirtyBit(JoinedBit);
             }
         }
 
