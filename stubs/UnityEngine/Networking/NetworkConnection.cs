@@ -20,7 +20,9 @@ namespace UnityEngine.Networking
         internal bool connected = true;
         /// <summary>The socket of a remote link (TCP on the loopback address), what it received, and whether it is the server's end.</summary>
         internal System.Net.Sockets.TcpClient tcp;
-        internal readonly System.Collections.Concurrent.ConcurrentQueue<(short type, byte[] data)> inbox = new System.Collections.Concurrent.ConcurrentQueue<(short, byte[])>();
+        internal readonly System.Collections.Concurrent.ConcurrentQueue<(short type, byte[] data)[]> inbox = new System.Collections.Concurrent.ConcurrentQueue<(short, byte[])[]>();
+        /// <summary>What this frame sent on a remote link, until Transport.Flush.</summary>
+        internal readonly System.IO.MemoryStream outbox = new System.IO.MemoryStream();
         internal bool serverSide;
 
         public bool isConnected => connected;

@@ -24,12 +24,17 @@ namespace UnityEngine.Networking
             instance = go.AddComponent<NetworkUpdater>();
         }
 
-        /// <summary>Remote messages in, posted actions, then the dirty objects' updates out.</summary>
+        /// <summary>Remote messages in, posted actions, the dirty objects' updates; at the frame's end, what it sent goes out.</summary>
         private void Update()
         {
             Transport.Poll();
             for (int n = pending.Count; n > 0; n--) pending.Dequeue()();
             NetworkServer.SendDirtyObjects();
+        }
+
+        private void LateUpdate()
+        {
+            Transport.Flush();
         }
     }
 }

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine (UnityEngine.Networking): remote links over TCP on the loopback address. A message is
-// an int length, a short type and its bytes; a reader thread queues them and the frame loop handles them.
+// an int length, a short type and its bytes. As in UNet, what a frame sends goes out at its end as one batch (an int
+// length and its messages); a reader thread queues each batch whole and the frame loop handles it in one go.
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -40,8 +41,8 @@ namespace UnityEngine.Networking
             new Thread(() =>
             {
                 try { conn.tcp.Connect(host, port); }
-                catch (Exception) { conn.inbox.Enqueue((Closed, null)); return; }
-                conn.inbox.Enqueue((Opened, null));
+                catch (Exception) { conn.inbox.Enqueue(new[] { (Closed, (byte[]) null) }); return; }
+                conn.inbox.Enqueue(new[] { (Opened, (byte[]) null) });
                 Read(conn);
             }) { IsBackground = true }.Start();
             return conn;
@@ -60,30 +61,52 @@ namespace UnityEngine.Networking
                 var reader = new BinaryReader(conn.tcp.GetStream());
                 while (true)
                 {
-                    int length = reader.ReadInt32();
-                    short type = reader.ReadInt16();
-                    conn.inbox.Enqueue((type, reader.ReadBytes(length)));
+                    var batch = new BinaryReader(new MemoryStream(reader.ReadBytes(reader.ReadInt32())));
+                    var messages = new List<(short, byte[])>();
+                    while (batch.BaseStream.Position < batch.BaseStream.Length)
+                    {
+                        int length = batch.ReadInt32();
+                        messages.Add((batch.ReadInt16(), batch.ReadBytes(length)));
+                    }
+                    conn.inbox.Enqueue(messages.ToArray());
                 }
             }
-            catch (Exception) { conn.inbox.Enqueue((Closed, null)); }
+            catch (Exception) { conn.inbox.Enqueue(new[] { (Closed, (byte[]) null) }); }
         }
 
         internal static bool Send(NetworkConnection conn, short msgType, byte[] data)
         {
+            if (!conn.tcp.Connected) return false;
+            var writer = new BinaryWriter(conn.outbox);
+            writer.Write(data.Length);
+            writer.Write(msgType);
+            writer.Write(data);
+            return true;
+        }
+
+        /// <summary>At the end of a frame: each link's messages of the frame go out as one batch.</summary>
+        internal static void Flush()
+        {
+            foreach (NetworkConnection conn in links.ToArray()) Flush(conn);
+        }
+
+        private static void Flush(NetworkConnection conn)
+        {
+            if (conn.outbox.Length == 0) return;
             try
             {
-                var frame = new byte[6 + data.Length];
-                BitConverter.GetBytes(data.Length).CopyTo(frame, 0);
-                BitConverter.GetBytes(msgType).CopyTo(frame, 4);
-                data.CopyTo(frame, 6);
-                conn.tcp.GetStream().Write(frame, 0, frame.Length);
-                return true;
+                var batch = new byte[4 + conn.outbox.Length];
+                BitConverter.GetBytes((int) conn.outbox.Length).CopyTo(batch, 0);
+                conn.outbox.ToArray().CopyTo(batch, 4);
+                conn.tcp.GetStream().Write(batch, 0, batch.Length);
             }
-            catch (Exception) { return false; }
+            catch (Exception) { }
+            conn.outbox.SetLength(0);
         }
 
         internal static void Close(NetworkConnection conn)
         {
+            Flush(conn);
             links.Remove(conn);
             try { conn.tcp.Close(); } catch (Exception) { }
         }
@@ -99,8 +122,10 @@ namespace UnityEngine.Networking
                 NetworkServer.AddConnection(conn);
             }
             foreach (NetworkConnection conn in links.ToArray())
-                while (links.Contains(conn) && conn.inbox.TryDequeue(out var msg))
+                while (links.Contains(conn) && conn.inbox.TryDequeue(out var batch))
+                foreach (var msg in batch)
                 {
+                    if (!links.Contains(conn)) break;
                     if (msg.type == Opened) conn.InvokeHandlerNoData(MsgType.Connect);
                     else if (msg.type == Closed)
                     {
