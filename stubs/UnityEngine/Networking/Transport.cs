@@ -95,10 +95,9 @@ namespace UnityEngine.Networking
             if (conn.outbox.Length == 0) return;
             try
             {
-                var batch = new byte[4 + conn.outbox.Length];
-                BitConverter.GetBytes((int) conn.outbox.Length).CopyTo(batch, 0);
-                conn.outbox.ToArray().CopyTo(batch, 4);
-                conn.tcp.GetStream().Write(batch, 0, batch.Length);
+                var stream = conn.tcp.GetStream();
+                stream.Write(BitConverter.GetBytes((int) conn.outbox.Length));
+                conn.outbox.WriteTo(stream);
             }
             catch (Exception) { }
             conn.outbox.SetLength(0);
